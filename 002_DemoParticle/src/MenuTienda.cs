@@ -222,7 +222,7 @@ public class MenuTienda : MonoBehaviour
         // modoChico is set before dressing so both read the same gender.
         TiendaConfig.modoChico = PlayerConfig.GetChico();
 
-		personajeGenerado.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica);
+		personajeGenerado.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Tienda, null);
 		personajeGenerado.transform.parent = posicionPersonaje.transform;
 		personajeGenerado.GetComponent<PlayerConfigurador>().playerRig.transform.eulerAngles = eulerAnglesPrev;
 		

@@ -6,7 +6,7 @@ using System.Collections;
 /// does not use, then loads the mesh and texture for each of the four body parts.
 /// </summary>
 public class PlayerConfigurador : MonoBehaviour {
-	public MergeSkin mergeSkin;
+	public SkinnedMeshCombiner mergeSkin;
 	public GameObject player;
 	public GameObject playerRig;
 	public GameObject playerMerge;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Model;
 using Photon;
 using UnityEngine;
 

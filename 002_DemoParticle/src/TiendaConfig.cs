@@ -270,7 +270,7 @@ public static class TiendaConfig
     /// </summary>
     class DateItemComp : IComparer
     {
-        int IComparer.Compare(Object x, Object y)
+        int IComparer.Compare(object x, object y)
         {
             ItemTienda itemX = (ItemTienda)x;
             ItemTienda itemY = (ItemTienda)y;

@@ -1,0 +1,3 @@
+public class MiniJuego {
+	public const int FITNESS = 2;
+}

@@ -1,0 +1,25 @@
+using System.IO;
+using Xunit;
+
+[Collection ("juego")]
+public class SaveFilesTest
+{
+	[Fact]
+	public void FirstStartCreatesEncryptedSavesThatKeepWhatIsWritten ()
+	{
+		string carpeta = Juego.Nuevo ();
+		XMLManager.Ini ();
+		GameConfig.Ini ();
+		foreach (string f in new[] { "game.xml", "friends.xml", "estadisticas.xml" })
+			Assert.True (File.Exists (Path.Combine (carpeta, f)), f);
+		Assert.DoesNotContain ("<primeravez>", File.ReadAllText (Path.Combine (carpeta, "game.xml")));
+		Assert.Equal ("1.20", GameConfig.GetValue (1));
+
+		XMLManager.EscribirFichero ("/game.xml", "gold", "150");
+		Juego.Nuevo ();
+		UnityEngine.Application.persistentDataPath = carpeta;
+		XMLManager.Ini ();
+		GameConfig.Ini ();
+		Assert.Equal ("150", GameConfig.GetValue (8));
+	}
+}

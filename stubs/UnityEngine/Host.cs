@@ -80,6 +80,7 @@ namespace UnityEngine
 		public static void Step () { Step (frameTime); }
 		public static void Step (float dt)
 		{
+			WWW.Esperar ();
 			Time.Avanzar (dt);
 			Input.EmpezarFrame ();
 			foreach (MonoBehaviour mb in Activos ().Where (m => !m.iniciado).ToArray ()) {

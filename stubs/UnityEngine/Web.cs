@@ -1,6 +1,7 @@
 // Stand-in for Unity 4's WWW and WWWForm: real HTTP. When the setting GAME_WEB_STANDIN is set
 // (e.g. http://127.0.0.1:8765), every request goes to that server instead, keeping the original
-// path, query and form, with the original host in the header X-Original-Host. Ping answers 1 ms at
+// path, query and form, with the original host in the header X-Original-Host. A request is answered
+// before the next frame. Ping answers 1 ms at
 // once: the only hosts pinged are the Photon cloud's, which the PUN stand-in puts on this machine.
 using System;
 using System.Collections.Generic;
@@ -41,6 +42,16 @@ namespace UnityEngine
 		{
 			this.url = url;
 			tarea = Pedir (url, post);
+			lock (pendientes) pendientes.Add (tarea);
+		}
+
+		// The loopback stand-in answers within a frame: Host waits for the requests before each frame.
+		static readonly List<Task> pendientes = new List<Task> ();
+		internal static void Esperar ()
+		{
+			Task[] t;
+			lock (pendientes) { t = pendientes.ToArray (); pendientes.Clear (); }
+			Task.WaitAll (t, TimeSpan.FromSeconds (35));
 		}
 
 		async Task Pedir (string url, byte[] post)

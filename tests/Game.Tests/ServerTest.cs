@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+[Collection ("juego")]
+public class ServerTest
+{
+	// Registers a new guest through WebServices.Registro against the stand-in signed with the key.
+	static void Registrar (string clave)
+	{
+		Juego.Nuevo ();
+		GameServerStandIn.Stop ();
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start (0, clave);
+		XMLManager.Ini ();
+		GameConfig.Ini ();
+		GameConfig.SetUsuario ("device-test", "GUEST");
+		WebServices web = new GameObject ("web").AddComponent<WebServices> ();
+		web.StartCoroutine (WebServices.Registro ("device-test", "GUEST", 1));
+		Assert.True (Host.Run (10f, () => !WebServices.GetCargando ()));
+		GameServerStandIn.Stop ();
+	}
+
+	[Fact]
+	public void RegistroOfANewGuestFillsTheSaveFromTheAnswer ()
+	{
+		Registrar (null);
+		Assert.False (WebServices.GetError (), string.Join ("\n", Debug.lines));
+		Assert.Equal ("device-test", GameConfig.GetIdUsuario ());
+		Assert.Equal ("ES", GameConfig.GetPais ());
+		Assert.Equal ("EU", GameConfig.GetContinente ());
+		Assert.Equal (0, GameConfig.GetGold ());
+		Assert.Equal (1, GameConfig.GetLevel ());
+		XMLManager.Ini ();
+		Assert.Equal ("ES", XMLManager.LeerFichero ("/game.xml") [5]);
+	}
+
+	[Fact]
+	public void AnAnswerSignedWithAnotherKeyLeavesTheSaveAsItWas ()
+	{
+		Registrar ("OTHER_KEY");
+		Assert.Equal ("", GameConfig.GetPais ());
+		Assert.Equal ("", XMLManager.LeerFichero ("/game.xml") [5]);
+	}
+}

@@ -54,7 +54,8 @@ public class GameManager : Photon.MonoBehaviour
 		for (int i=0; i<numJugador; i++) {
 			if (!jugadoresReady [i]) {
 				jugadoresReady[i] = true;
-				InstanciarPlayerLocal (i + 1, numJugador);
+				// The owner is this client's player, not the sender of the call.
+				InstanciarPlayerLocal (i + 1, NetworkManager.numJugadorRoom);
 			}
 		}
 		CheckAllReady (numJugador);

@@ -329,8 +329,10 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static int depth;
-		public static void Label (Rect r, string t) { }
-		public static void Label (Rect r, string t, GUIStyle s) { }
+		/// <summary>The text of every label drawn (GUI and GUILayout), newest last, for a host to read.</summary>
+		public static readonly List<string> labels = new List<string> ();
+		public static void Label (Rect r, string t) { labels.Add (t); }
+		public static void Label (Rect r, string t, GUIStyle s) { labels.Add (t); }
 		public static bool Button (Rect r, string t) { return false; }
 		public static void DrawTexture (Rect r, Texture t) { }
 		public static void Box (Rect r, string t) { }
@@ -338,7 +340,7 @@ namespace UnityEngine
 	public class GUIStyle { public int fontSize; public Color normalTextColor; }
 	public static class GUILayout
 	{
-		public static void Label (string t, params GUILayoutOption[] o) { }
+		public static void Label (string t, params GUILayoutOption[] o) { GUI.labels.Add (t); }
 		public static bool Button (string t, params GUILayoutOption[] o) { return false; }
 		public static void BeginArea (Rect r) { }
 		public static void EndArea () { }

@@ -33,6 +33,8 @@ public class Starter : MonoBehaviour
             yield return null;
         }
         
+        // Stops the loading dots so they do not overwrite the welcome text, as Inicializacion does.
+        menuStart.pararTextoLoading = true;
         menuStart.Ini2();
         // Fetches friends' pictures only for a returning player who is not a guest.
         if (!XMLManager.GetXMLCreadoPrimeraVez() && !GameConfig.IsInvitado())

@@ -22,6 +22,7 @@ public static class Juego
 	{
 		Host.Reset ();
 		Debug.toConsole = false;
+		Debug.lines.Clear ();
 		string carpeta = Path.Combine (Path.GetTempPath (), "gametest-" + Guid.NewGuid ().ToString ("N"));
 		Application.persistentDataPath = carpeta;
 		if (inicial == null) {

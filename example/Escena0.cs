@@ -1,0 +1,230 @@
+// The host's part of scene 0 (the menu scene): the GameObjects Unity would load, with the game's
+// components and the inspector references they read. No game logic: the game's scripts do the rest
+// when the frame loop wakes and runs them.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Escena0
+{
+	public static GameObject menu, uiRoot, barraPrincipal, panelMenuPrincipal;
+	public static Inicializacion inicializacion;
+	public static MenuStart menuStart;
+	public static MenuPrincipal menuPrincipal;
+	public static UILabel textLoading;
+
+	/// <summary>Builds scene 0 as Unity loads it: objects first, then Awake/OnEnable.</summary>
+	public static void Construir () { Host.Build (() => Objetos (false)); }
+
+	/// <summary>Scene 0 booted by Starter (the shorter boot) on its own object instead of Inicializacion.</summary>
+	public static void ConstruirConStarter () { Host.Build (() => Objetos (true)); }
+
+	/// <summary>The main menu is on screen.</summary>
+	public static bool MenuVisible () { return panelMenuPrincipal != null && panelMenuPrincipal.activeInHierarchy && barraPrincipal.activeInHierarchy; }
+
+	/// <summary>The texts of the labels that are on screen.</summary>
+	public static string[] TextosActivos ()
+	{
+		return ((UILabel[])UnityEngine.Object.FindObjectsOfType (typeof(UILabel)))
+			.Where (l => !string.IsNullOrEmpty (l.text)).Select (l => l.name + ": " + l.text).ToArray ();
+	}
+
+	static void Objetos (bool conStarter)
+	{
+		// Assets: the AudioManager prefab (two sources) and the font the labels use.
+		GameObject audio = Host.Prefab ("AudioManager");
+		audio.AddComponent<AudioSource> ();
+		audio.AddComponent<AudioSource> ();
+		audio.AddComponent<AudioManager> ();
+		UIFont fuente = Host.Prefab ("Fuente").AddComponent<UIFont> ();
+
+		uiRoot = new GameObject ("UI Root");
+		UIRoot root = uiRoot.AddComponent<UIRoot> ();
+		Transform ui = uiRoot.transform;
+
+		// Start screen (MenuStart) and the status bar shown with the main menu.
+		textLoading = Widget<UILabel> ("TextLoading", ui, false);
+		barraPrincipal = Hijo ("BarraPrincipal", ui, false);
+		Transform barra = barraPrincipal.transform;
+		panelMenuPrincipal = Hijo ("MenuPrincipal", ui, false);
+
+		// The scripts' object: boot, sign-in, start screen, main menu and its menus.
+		menu = new GameObject ("Menu");
+		GameObject arranque = conStarter ? new GameObject ("Starter") : menu;
+		inicializacion = conStarter ? null : menu.AddComponent<Inicializacion> ();
+		if (conStarter) arranque.AddComponent<Starter> ().label = textLoading;
+		else {
+			inicializacion.prefabAudioManager = audio;
+			inicializacion.uiRoot = root;
+			inicializacion.label = textLoading;
+		}
+		arranque.AddComponent<SocialApi> ();
+		menuStart = arranque.AddComponent<MenuStart> ();
+		menuPrincipal = menu.AddComponent<MenuPrincipal> ();
+		Component[] menus = {
+			menu.AddComponent<MenuRachaDiaria> (), menu.AddComponent<MenuEmergenteMiniJuegos> (),
+			menu.AddComponent<MenuJugarRanking> (), menu.AddComponent<MenuLogros> (), menu.AddComponent<MenuTienda> (),
+			menu.AddComponent<MenuTiendaNoItem> (), menu.AddComponent<MenuSetting> (), menu.AddComponent<MenuListadoRanking> (),
+			menu.AddComponent<MenuEmergenteRanking> ()
+		};
+
+		menuStart.textLoading = textLoading;
+		menuStart.alphaTextLoadingTween = Tween<TweenAlpha> (textLoading.gameObject);
+		menuStart.barraPrincipal = barraPrincipal;
+		menuStart.menuPrincipal = panelMenuPrincipal;
+		menuStart.menuPrincipalScript = menuPrincipal;
+
+		MenuPrincipal mp = menuPrincipal;
+		mp.menuPrincipal = panelMenuPrincipal;
+		mp.refTweenMenuPrincipal1 = Tweens (Hijo ("MenuPrincipal1", panelMenuPrincipal.transform, true));
+		mp.refTweenMenuPrincipal2 = Tweens (Hijo ("MenuPrincipal2", panelMenuPrincipal.transform, true));
+		mp.menuPlay = mp.refTweenMenuPlay = Tweens (Hijo ("MenuPlay", ui, false));
+		mp.menuSelectMiniGames = mp.refTweenMenuSelectMiniGames = Tweens (Hijo ("MenuSelectMiniGames", ui, false));
+		mp.menuRanking = mp.refTweenMenuRanking = Tweens (Hijo ("MenuRanking", ui, false));
+		mp.menuLogros = mp.refTweenMenuLogros = Tweens (Hijo ("MenuLogros", ui, false));
+		mp.menuTienda = mp.refTweenMenuTienda = Tweens (Hijo ("MenuTienda", ui, false));
+		mp.menuTiendaNoItem = mp.refTweenMenuTiendaNoItem = Tweens (Hijo ("MenuTiendaNoItem", ui, false));
+		mp.menuPlayRanking = mp.refTweenMenuPlayRanking = Tweens (Hijo ("MenuPlayRanking", ui, false));
+		mp.menuSetting = mp.refTweenMenuSetting = Tweens (Hijo ("MenuSetting", ui, false));
+		mp.menuRetos = mp.refTweenMenuRetos = Tweens (Hijo ("MenuRetos", ui, false));
+		mp.menuRacha = Hijo ("MenuRacha", ui, false);
+		mp.panelLoading = Hijo ("PanelLoading", ui, false);
+		mp.cargandoBloqueante = Hijo ("CargandoBloqueante", ui, false);
+		mp.ventanaConfirmar = Hijo ("VentanaConfirmar", ui, false);
+		mp.mensajeDesconectado = Hijo ("MensajeDesconectado", ui, false);
+		mp.ocultarBarra = Tween<TweenPosition> (barraPrincipal);
+		// The status bar: names as the scene gives them (Inicializacion skips these for Asian fonts).
+		mp.ranking = Widget<UILabel> ("__Ranking", barra);
+		mp.levelLabel = Widget<UILabel> ("LevelLabel", barra);
+		mp.levelNum = Widget<UILabel> ("__numLevel", barra);
+		mp.coins = Widget<UILabel> ("__Coins", barra);
+		mp.coinsPremium = Widget<UILabel> ("__Diamonds", barra);
+		mp.labelVidas = Widget<UILabel> ("LabelVidas", barra);
+		mp.logrosPendientes = Widget<UILabel> ("LogrosPendientes", barra);
+		mp.labelNumJugadoresConectados = Widget<UILabel> ("LabelNumJugadoresConectados", panelMenuPrincipal.transform);
+		// Friends list: a grid in a draggable panel; the friends check is a sprite on a button.
+		mp.grid = Grid ("GridAmigos", panelMenuPrincipal.transform).gameObject;
+		GameObject botonCheck = Hijo ("BotonCheckAmigos", mp.menuSelectMiniGames.transform, true);
+		botonCheck.AddComponent<BoxCollider> ();
+		mp.imagenCheckAmigos = Widget<UISprite> ("ImagenCheckAmigos", botonCheck.transform);
+		GameObject botonInvitar = Hijo ("BotonInviteFriends", panelMenuPrincipal.transform, true);
+		botonInvitar.AddComponent<UIButtonMessage> ();
+		mp.mensajeInviteFriendsFacebook = Widget<UILabel> ("LabelInviteFriends", botonInvitar.transform);
+		mp.mensajeConnectToFacebook = Widget<UILabel> ("LabelConnectToWin", panelMenuPrincipal.transform);
+		GameObject botonReconectar = Hijo ("BotonReconectarFacebook", mp.menuSetting.transform, true);
+		botonReconectar.AddComponent<BoxCollider> ();
+		mp.reconectarFacebookFondo = Widget<UISprite> ("Fondo", botonReconectar.transform);
+
+		// Settings: the nick field (an NGUI input with its label) and its send button.
+		GameObject nick = Hijo ("InputNick", mp.menuSetting.transform, true);
+		nick.AddComponent<BoxCollider> ();
+		nick.AddComponent<UIInput> ().label = Widget<UILabel> ("LabelNick", nick.transform);
+		MenuSetting ms = menu.GetComponent<MenuSetting> ();
+		ms.inputNick = nick.AddComponent<InputText> ();
+		ms.fondoNick = Widget<UISprite> ("FondoNick", nick.transform);
+		ms.botonEnviar = Hijo ("BotonEnviar", mp.menuSetting.transform, true);
+		ms.botonEnviar.AddComponent<BoxCollider> ();
+		ms.fondoBotonEnviar = Widget<UISprite> ("Fondo", ms.botonEnviar.transform);
+		// Lists: each a grid in a draggable panel, and the prefabs of their items.
+		mp.botonAmigoPrefab = Prefab<Friend> ("BotonAmigo");
+		mp.botonPartidaAmigosPrefab = Prefab<PartidaAmigo> ("BotonGameAmigo");
+		mp.gridPartidasAmigos = Grid ("GridPartidasAmigos", mp.menuPlay.transform);
+		MenuLogros ml = menu.GetComponent<MenuLogros> ();
+		ml.prefabLogros = Prefab<BotonLogro> ("BotonLogro");
+		ml.contenedor = Grid ("GridLogros", mp.menuLogros.transform);
+		MenuListadoRanking mr = menu.GetComponent<MenuListadoRanking> ();
+		mr.prefabItemListado = Prefab<RankUsuarioListado> ("RankedUsuario");
+		mr.grid = Grid ("GridRanking", mp.menuRanking.transform);
+		MenuTienda mt = menu.GetComponent<MenuTienda> ();
+		mt.prefabPagina = Prefab<PaginaItemGUI> ("PaginaItemGUI");
+		mt.referenciaPaginas = Grid ("Paginas", mp.menuTienda.transform).gameObject;
+		// The shop's character: a rig with its animation; no minigame player scripts (the shop drops them).
+		mt.prefabPersonaje = Prefab<PlayerConfigurador> ("Personaje");
+		PlayerConfigurador pc = mt.prefabPersonaje.GetComponent<PlayerConfigurador> ();
+		pc.playerRig.AddComponent<Animation> ();
+		foreach (MonoBehaviour j in new MonoBehaviour[] { pc.pr, pc.pf, pc.pb, pc.prope, pc.pcr, pc.pfac, pc.pkit, pc.plum })
+			UnityEngine.Object.DestroyImmediate (j.transform.parent.gameObject);
+		pc.pr = null; pc.pf = null; pc.pb = null; pc.prope = null; pc.pcr = null; pc.pfac = null; pc.pkit = null; pc.plum = null;
+
+		// The other scripts of the scene.
+		// NetworkManager shares the menu's object: it and PartidaAmigo reach MenuPrincipal through it.
+		menu.AddComponent<NetworkManager> ();
+		GameObject servicios = new GameObject ("Servicios");
+		servicios.AddComponent<IAPManager> ();
+		servicios.AddComponent<ChartboostComboManager> ();
+		FlurryManagerCombo flurry = servicios.AddComponent<FlurryManagerCombo> ();
+		mp.flurry = flurry;
+		CrossPromo cross = Hijo ("CrossPromo", ui, true).AddComponent<CrossPromo> ();
+		cross.flurry = flurry;
+		cross.crossPromoIMG = Widget<UITexture> ("CrossPromoIMG", cross.transform, false);
+
+		// Whatever else the inspector holds: blank objects, as the scene has them.
+		foreach (Component c in new Component[] { inicializacion, menuStart, menuPrincipal, cross }.Concat (menus))
+			if (c != null) Rellenar (c, true, c is MenuTiendaNoItem ? IAPManager.GANANCIA_PACK_DIAMONDS.Length : 8);
+		// The coin packs' price labels sit on their buy buttons.
+		MenuTiendaNoItem mn = menu.GetComponent<MenuTiendaNoItem> ();
+		foreach (UILabel l in mn.precio_pack_monedas.Concat (mn.precio_pack_diamantes))
+			l.transform.parent.gameObject.AddComponent<BotonComprarPack> ().menuTiendaNoItem = mn;
+		foreach (UILabel l in (UILabel[])Resources.FindObjectsOfTypeAll (typeof(UILabel)))
+			if (l.font == null) l.font = fuente;
+	}
+
+	// Fills a component's unset references with blanks. Each blank gets its own parent (a button with
+	// a collider, as the scene's widgets sit on), a bare object gets a collider (it is a button), and
+	// blank scripts of the game get their own references filled too.
+	static void Rellenar (Component c, bool scripts, int largo = 8)
+	{
+		Transform[] antes = c.transform.Cast<Transform> ().ToArray ();
+		Host.FillReferences (c, largo);
+		foreach (Transform t in c.transform.Cast<Transform> ().Except (antes).ToArray ()) {
+			GameObject caja = Hijo (t.name + "Boton", c.transform);
+			caja.AddComponent<BoxCollider> ();
+			t.parent = caja.transform;
+			if (t.GetComponents<Component> ().Length == 1) t.gameObject.AddComponent<BoxCollider> ();
+			if (scripts)
+				foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour> ())
+					if (mb.GetType ().Assembly == typeof(Inicializacion).Assembly) Rellenar (mb, false);
+		}
+	}
+
+	static GameObject Prefab<T> (string nombre) where T : Component
+	{
+		GameObject g = Host.Prefab (nombre);
+		Rellenar (g.AddComponent<T> (), false);
+		return g;
+	}
+
+	static UIGrid Grid (string nombre, Transform padre)
+	{
+		GameObject panel = Hijo (nombre + "Panel", padre, true);
+		panel.AddComponent<UIDraggablePanel> ();
+		return Widget<UIGrid> (nombre, panel.transform);
+	}
+
+	static GameObject Hijo (string nombre, Transform padre, bool activo = true)
+	{
+		GameObject g = new GameObject (nombre);
+		g.transform.parent = padre;
+		g.SetActive (activo);
+		return g;
+	}
+
+	static T Widget<T> (string nombre, Transform padre, bool activo = true) where T : Component
+	{
+		return Hijo (nombre, padre, activo).AddComponent<T> ();
+	}
+
+	static T Tween<T> (GameObject g) where T : UITweener
+	{
+		T t = g.AddComponent<T> ();
+		t.enabled = false;
+		return t;
+	}
+
+	// A menu panel with its slide tweens (in, back in, out), still until played.
+	static GameObject Tweens (GameObject g)
+	{
+		for (int i = 0; i < 3; i++) Tween<TweenPosition> (g);
+		return g;
+	}
+}

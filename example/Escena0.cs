@@ -108,7 +108,10 @@ public static class Escena0
 		botonCheck.AddComponent<BoxCollider> ();
 		mp.imagenCheckAmigos = Widget<UISprite> ("ImagenCheckAmigos", botonCheck.transform);
 		GameObject botonInvitar = Hijo ("BotonInviteFriends", panelMenuPrincipal.transform, true);
-		botonInvitar.AddComponent<UIButtonMessage> ();
+		// The Facebook button: connects, then (linked) invites friends; it messages the menu's object.
+		UIButtonMessage mensajeFacebook = botonInvitar.AddComponent<UIButtonMessage> ();
+		mensajeFacebook.target = menu;
+		mensajeFacebook.functionName = "MenuConectarFacebook";
 		mp.mensajeInviteFriendsFacebook = Widget<UILabel> ("LabelInviteFriends", botonInvitar.transform);
 		mp.mensajeConnectToFacebook = Widget<UILabel> ("LabelConnectToWin", panelMenuPrincipal.transform);
 		GameObject botonReconectar = Hijo ("BotonReconectarFacebook", mp.menuSetting.transform, true);
@@ -130,13 +133,25 @@ public static class Escena0
 		mp.botonPartidaAmigosPrefab = Prefab<PartidaAmigo> ("BotonGameAmigo");
 		mp.gridPartidasAmigos = Grid ("GridPartidasAmigos", mp.menuPlay.transform);
 		MenuLogros ml = menu.GetComponent<MenuLogros> ();
+		// An achievement: a button with its hide/show tweens.
 		ml.prefabLogros = Prefab<BotonLogro> ("BotonLogro");
+		ml.prefabLogros.AddComponent<BoxCollider> ();
+		ml.prefabLogros.AddComponent<UIButtonTween> ();
 		ml.contenedor = Grid ("GridLogros", mp.menuLogros.transform);
 		MenuListadoRanking mr = menu.GetComponent<MenuListadoRanking> ();
 		mr.prefabItemListado = Prefab<RankUsuarioListado> ("RankedUsuario");
 		mr.grid = Grid ("GridRanking", mp.menuRanking.transform);
 		MenuTienda mt = menu.GetComponent<MenuTienda> ();
-		mt.prefabPagina = Prefab<PaginaItemGUI> ("PaginaItemGUI");
+		// A shop page and its item: a button whose child 0 holds the renderer and its highlight, and
+		// the turning parent the chosen model moves under.
+		mt.prefabPagina = Host.Prefab ("PaginaItemGUI");
+		GameObject item = Host.Prefab ("ItemTienda");
+		item.AddComponent<BoxCollider> ();
+		mt.prefabPagina.AddComponent<PaginaItemGUI> ().itemPrefab = item;
+		ItemRenderer ir = Widget<ItemRenderer> ("ItemRenderer", item.transform);
+		ir.fondoEstelado = Widget<UISprite> ("FondoEstelado", ir.transform);
+		item.AddComponent<ItemBoton> ().padreRotacional = Hijo ("PadreRotacional", item.transform);
+		item.transform.GetChild (1).gameObject.AddComponent<TweenRotation> ();
 		mt.referenciaPaginas = Grid ("Paginas", mp.menuTienda.transform).gameObject;
 		// The shop's character: a rig with its animation; no minigame player scripts (the shop drops them).
 		mt.prefabPersonaje = Prefab<PlayerConfigurador> ("Personaje");
@@ -145,6 +160,8 @@ public static class Escena0
 		foreach (MonoBehaviour j in new MonoBehaviour[] { pc.pr, pc.pf, pc.pb, pc.prope, pc.pcr, pc.pfac, pc.pkit, pc.plum })
 			UnityEngine.Object.DestroyImmediate (j.transform.parent.gameObject);
 		pc.pr = null; pc.pf = null; pc.pb = null; pc.prope = null; pc.pcr = null; pc.pfac = null; pc.pkit = null; pc.plum = null;
+		mt.animacionesChico = new AnimationClip[] { new AnimationClip { name = "idle_chico" } };
+		mt.animacionesChica = new AnimationClip[] { new AnimationClip { name = "idle_chica" } };
 
 		// The other scripts of the scene.
 		// NetworkManager shares the menu's object: it and PartidaAmigo reach MenuPrincipal through it.
@@ -161,10 +178,14 @@ public static class Escena0
 		// Whatever else the inspector holds: blank objects, as the scene has them.
 		foreach (Component c in new Component[] { inicializacion, menuStart, menuPrincipal, cross }.Concat (menus))
 			if (c != null) Rellenar (c, true, c is MenuTiendaNoItem ? IAPManager.GANANCIA_PACK_DIAMONDS.Length : 8);
-		// The coin packs' price labels sit on their buy buttons.
+		// The packs' price labels sit on their buy buttons: diamond packs 1-6 and 12, then coin packs.
 		MenuTiendaNoItem mn = menu.GetComponent<MenuTiendaNoItem> ();
-		foreach (UILabel l in mn.precio_pack_monedas.Concat (mn.precio_pack_diamantes))
-			l.transform.parent.gameObject.AddComponent<BotonComprarPack> ().menuTiendaNoItem = mn;
+		for (int i = 0; i < mn.precio_pack_diamantes.Length; i++) {
+			Pack (mn, mn.precio_pack_diamantes [i]).numPack = i < 6 ? i + 1 : 12;
+			Pack (mn, mn.precio_pack_monedas [i]).numPack = 20 + i;
+		}
+		// The confirmation window's buttons send to the menu's scripts.
+		mp.botonAceptarMensaje.target = mp.botonCancelarMensaje.target = menu;
 		foreach (UILabel l in (UILabel[])Resources.FindObjectsOfTypeAll (typeof(UILabel)))
 			if (l.font == null) l.font = fuente;
 	}
@@ -185,6 +206,13 @@ public static class Escena0
 				foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour> ())
 					if (mb.GetType ().Assembly == typeof(Inicializacion).Assembly) Rellenar (mb, false);
 		}
+	}
+
+	static BotonComprarPack Pack (MenuTiendaNoItem mn, UILabel precio)
+	{
+		BotonComprarPack b = precio.transform.parent.gameObject.AddComponent<BotonComprarPack> ();
+		b.menuTiendaNoItem = mn;
+		return b;
 	}
 
 	static GameObject Prefab<T> (string nombre) where T : Component

@@ -324,7 +324,10 @@ public class BalanceManager : Photon.MonoBehaviour
             }
             if ((i+1) != NetworkManager.numJugadorRoom)
                 if (jugadoresVotosForze[i] == false)
+                {   // an empty place ranks behind the players, as in SendForzeReady
                     jugadoresVivos[i] = false;
+                    jugadoresTiempoFinal[i] = -1f;
+                }
         }
 
         yield return StartCoroutine(GamePlayGui.instance.StartGame());
@@ -543,19 +546,19 @@ public class BalanceManager : Photon.MonoBehaviour
                     else 
                     {
                         jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles = new Vector3(jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.x,jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.y,30f);
-                    
-                        if (pausar)
-                        {
-                            if (jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.z < 10f && Time.time - tiempoInicioPausa > 3f)
-                            {   
-                                pausar = false;
-                                EjecutarSonido();
-                                GamePlayGui.instance.pausar = false;
-                                GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time -tiempoInicioPausa);    
-                                tiempoInicioPausa = Time.time;
-                            }
-                        }
                     }
+                }
+            }
+            // Tilted to the positive side within the limit: back under 10 degrees ends the tutorial pause.
+            else if (pausar)
+            {
+                if (jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.z < 10f && Time.time - tiempoInicioPausa > 3f)
+                {   
+                    pausar = false;
+                    EjecutarSonido();
+                    GamePlayGui.instance.pausar = false;
+                    GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time -tiempoInicioPausa);    
+                    tiempoInicioPausa = Time.time;
                 }
             }
         }    

@@ -192,9 +192,6 @@ public class BotonLogro : MonoBehaviour {
                         GameConfig.SetGold(GameConfig.GetGold() + logroAsociado.GetRecompensa());
                     else
                         GameConfig.SetGoldPremium(GameConfig.GetGoldPremium() + logroAsociado.GetRecompensa());
-                    // Also records the last achievement that can be earned (index count minus 1)
-                    // as earned.
-                    LogrosConfig.GetInstance().SetLogroConseguido(LogrosConfig.GetInstance().GetLogrosConseguibles() - 1);
                     MenuPrincipal.instance.RefrescarStatusBar();
                 }
             }
@@ -213,7 +210,6 @@ public class BotonLogro : MonoBehaviour {
                     GameConfig.SetGold(GameConfig.GetGold() + logroAsociado.GetRecompensa());
                 else
                     GameConfig.SetGoldPremium(GameConfig.GetGoldPremium()+ logroAsociado.GetRecompensa());
-                LogrosConfig.GetInstance().SetLogroConseguido(LogrosConfig.GetInstance().GetLogrosConseguibles() - 1);
                 MenuPrincipal.instance.RefrescarStatusBar();
             }
         }

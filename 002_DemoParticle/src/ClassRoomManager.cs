@@ -216,8 +216,10 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 				Destroy(jugadores[i].GetComponent<PlayerClassRoom>().sombra);
 				Destroy(jugadores[i]);
 			}
-			if(i+1!=NetworkManager.numJugadorRoom && !jugadoresVotosForze[i])
+			if(i+1!=NetworkManager.numJugadorRoom && !jugadoresVotosForze[i]){
 				jugadoresVivos[i]=false;
+				jugadoresTiempoFinal[i]=-1; // an empty place ranks behind the players, as in SendForzeReady
+			}
 		}
 
 		yield return StartCoroutine(GamePlayGui.instance.StartGame());

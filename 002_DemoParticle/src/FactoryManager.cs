@@ -271,6 +271,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 			
 			if(i+1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i]){
 				jugadoresVivos[i]=false;
+				jugadoresTiempoFinal[i]=-1; // an empty place ranks behind the players, as in SendForzeReady
 			}
 			
 		}

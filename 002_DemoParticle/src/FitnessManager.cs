@@ -325,7 +325,10 @@ public class FitnessManager : Photon.MonoBehaviour
                 }
             }
             if (i + 1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i])
+            {   // an empty place ranks behind the players, as in SendForzeReady
                 jugadoresVivos[i] = false;
+                jugadoresTiempoFinal[i] = -1;
+            }
         }
 
         yield return StartCoroutine(GamePlayGui.instance.StartGame()) ;

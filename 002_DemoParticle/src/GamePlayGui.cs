@@ -558,8 +558,8 @@ public class GamePlayGui : MonoBehaviour
 			while(IAPManager.GetComprando()){
 				yield return 0;
 			}
-			if(!IAPManager.GetResultadoCompra()){ //Cancelada
-				respuestaCompraMiniJuegos = 1;
+			if(!IAPManager.GetResultadoCompra()){ //Cancelada: fuera el loading, y repetir vuelve a pedir vidas
+				loadingCompraMiniJuegos.SetActive(false); NoComprarVidas();
 			}else{
 				//Loading hasta que pague
 				StartCoroutine(LanzarCompraDiamantes(numPackVidas, coste, packDiamantesNecesitas));

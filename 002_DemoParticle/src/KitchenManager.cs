@@ -247,8 +247,10 @@ public class KitchenManager : Photon.MonoBehaviour
 				Destroy(jugadores[i].GetComponent<PlayerKitchen>().sombra);
 				Destroy(jugadores[i]);
 			}
-			if (i + 1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i])
+			if (i + 1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i]) {
 				jugadoresVivos[i] = false;
+				jugadoresTiempoFinal[i] = -1; // an empty place ranks behind the players, as in SendForzeReady
+			}
 		}
 
 		yield return StartCoroutine(IniciarPartida());

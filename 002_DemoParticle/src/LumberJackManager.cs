@@ -219,6 +219,7 @@ public class LumberJackManager : Photon.MonoBehaviour
 					Destroy(jugadores[i]);
 				}
 				jugadoresVivos[i] = false;
+				jugadoresTiempoFinal[i] = -1; // an empty place ranks behind the players, as in SendForzeReady
 			}
 		}
 

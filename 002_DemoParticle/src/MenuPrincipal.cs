@@ -1013,6 +1013,57 @@ public class MenuPrincipal : MonoBehaviour {
 			
 		}
 	}
+
+	// Boton de Facebook sin integrar: entra en Facebook, une la cuenta y el boton pasa a invitar amigos
+	public void MenuConectarFacebook() {
+		FacebookCombo.login();
+		StartCoroutine( EsperarConectarFacebook() );
+	}
+
+	IEnumerator EsperarConectarFacebook() {
+		while(!FacebookCombo.isSessionValid()) {
+			yield return 0;
+		}
+		IDictionary yo = null, amigos = null;
+		FacebookCombo.graphRequest("me", (error, resultado) => yo = resultado as IDictionary);
+		FacebookCombo.graphRequest("me/friends", (error, resultado) => amigos = resultado as IDictionary);
+		while(yo == null || amigos == null) {
+			yield return 0;
+		}
+		// Todos los amigos de Facebook (id de Facebook, nombre) que se envian al unir la cuenta
+		Dictionary<string, string> todos = new Dictionary<string, string>();
+		foreach(IDictionary amigo in (IList) amigos["data"])
+			todos[amigo["id"].ToString()] = amigo["name"].ToString();
+		SocialApi.SetFriendsFacebookTodos(todos);
+
+		while( WebServices.GetCargando() ){
+			yield return 0;
+		}
+		yield return StartCoroutine(WebServices.ConnectFacebook(GameConfig.GetIdUsuario(), GameConfig.GetNickUsuario(), yo["id"].ToString(), yo["name"].ToString()));
+
+		if(GameConfig.IsIntegradoFacebook()) {
+			// Como en Ini con Facebook integrado
+			mensajeConnectToFacebook.gameObject.SetActive(false);
+			mensajeInviteFriendsFacebook.gameObject.SetActive(true);
+			mensajeInviteFriendsFacebook.transform.parent.gameObject.GetComponent<UIButtonMessage>().functionName = "SendInvitationFriends";
+			StartCoroutine(QuitarRecompensaInvitarFacebook());
+			iconoFacebookGoldIcon.gameObject.SetActive(true);
+			StartCoroutine(CorreccionTexto(mensajeInviteFriendsFacebook, iconoFacebookGoldIcon));
+			iconoFacebookDiamonddIcon.gameObject.SetActive(false);
+		}
+	}
+
+	// Boton de invitar amigos (Facebook integrado): al terminar el dialogo se cobra la recompensa del dia
+	public void SendInvitationFriends() {
+		FacebookManager.dialogCompletedWithUrlEvent += InvitacionCompletada;
+		FacebookCombo.showDialog("apprequests", new Dictionary<string, string> {{ "message", Language.Get("WELCOME_KOP_2") }});
+	}
+
+	void InvitacionCompletada(string url) {
+		FacebookManager.dialogCompletedWithUrlEvent -= InvitacionCompletada;
+		if(!GameConfig.invitadoAmigoToday)
+			StartCoroutine(WebServices.ReportVarios(1, GameConfig.GetIdUsuario(), string.Empty));
+	}
 	
 	public void RefrescarStatusBar(){
 		ranking.text =  GameConfig.GetValue(7);
@@ -1085,7 +1136,8 @@ public class MenuPrincipal : MonoBehaviour {
 
 			yield return new WaitForSeconds(1);
 			
-			labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
+			if(PhotonNetwork.connected)	// sin Photon UsuariosConectados da "?"
+				labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
 			
 			foreach( RoomInfo ri in PhotonNetwork.GetRoomList()){
 			    if( ri != null && ri.open == true && ri.visible == true && 

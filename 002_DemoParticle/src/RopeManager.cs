@@ -221,6 +221,7 @@ public class RopeManager : Photon.MonoBehaviour {
 			}
 			if (i + 1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i]) {
 				jugadoresVivos[i] = false;
+				jugadoresTiempoFinal[i] = -1f; // an empty place ranks behind the players, as in SendForzeReady
 				if (jugadores[i] != null) {
 					GamePlayGui.instance.SetNick(string.Empty, conversorPosiciones[i], 0, 0);
 					jugadoresReady[i] = false;

@@ -299,7 +299,10 @@ public class RunnerManager : Photon.MonoBehaviour
             if ((i + 1 != NetworkManager.numJugadorRoom))
             {
                 if (jugadoresVotosForze[i] == false)
+                {   // an empty place ranks behind the players, as in SendForzeReady
                     jugadoresVivos[i] = false;
+                    jugadoresTiempoFinal[i] = -1;
+                }
             }
         }
         yield return StartCoroutine(GamePlayGui.instance.StartGame());

@@ -37,6 +37,8 @@ public static class GameServerStandIn
 	static HttpListener listener;
 	static int puerto;
 	static Dictionary<string, Jugador> jugadores;
+	/// <summary>Host: the login streak (days) the answers give; above 0 the menu shows it.</summary>
+	public static int racha;
 
 	public static void Main (string[] args)
 	{
@@ -328,7 +330,7 @@ public static class GameServerStandIn
 			Datos (j, r);
 			r ["f"] = Lista (j.amigosFace, false);
 			r ["rf"] = "0";
-			r ["ct"] = "0";
+			r ["ct"] = "1";
 			r ["ret_act"] = j.reto + "";
 			break;
 		case "face_graph":
@@ -365,9 +367,9 @@ public static class GameServerStandIn
 		r ["nrg"] = j.nrg + "";
 		r ["ifr"] = j.ifr ? "1" : "0";
 		r ["fus"] = j.fus ? "1" : "0";
-		r ["stk"] = "1";
+		r ["stk"] = Math.Max (1, racha) + "";
 		r ["lstk"] = "1";
-		r ["sstk"] = "0";
+		r ["sstk"] = racha > 0 ? "1" : "0";
 		r ["art"] = j.art + "";
 		r ["pw_n"] = j.pwN + "";
 		r ["pw_r"] = j.pwR + "";

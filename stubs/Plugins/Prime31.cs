@@ -1,4 +1,4 @@
-// Stand-in for the Prime31 plug-ins (in-app purchase, Etcetera, Facebook and Twitter share): plain
+// Stand-in for the Prime31 plug-ins (in-app purchase, Etcetera, Facebook, Twitter share): plain
 // stand-ins that record what they are asked. The store lists the products it is asked for and
 // answers every purchase unpaid; only a test's own call (IAP.testNextPurchaseSucceeds) may make the
 // next purchase succeed.
@@ -51,6 +51,14 @@ public static class FacebookCombo
 	{
 		dialogsShown.Add (new KeyValuePair<string, Dictionary<string, string>> (tipo, parametros));
 	}
+
+	/// <summary>Host: the graph's answers (JSON) by path, for the account the login signs in with.</summary>
+	public static readonly Dictionary<string, string> graph = new Dictionary<string, string> {
+		{ "me", "{\"id\":\"100001\",\"name\":\"Facebook Player\"}" }, { "me/friends", "{\"data\":[]}" } };
+	static bool sesion;
+	public static void login () { Debug.Log ("[Facebook stand-in] login"); sesion = true; }
+	public static bool isSessionValid () { return sesion; }
+	public static void graphRequest (string ruta, Action<string, object> completionHandler) { completionHandler (null, MiniJSON.Json.Deserialize (graph [ruta])); }
 }
 
 public static class FacebookManager

@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly List<Invocacion> invocaciones = new List<Invocacion> ();
 		static readonly List<KeyValuePair<Object, float>> destruir = new List<KeyValuePair<Object, float>> ();
 		static readonly Dictionary<int, Action> cargadores = new Dictionary<int, Action> ();
-		static readonly Dictionary<string, MethodInfo> metodos = new Dictionary<string, MethodInfo> ();
+		static readonly Dictionary<(Type, string), MethodInfo> metodos = new Dictionary<(Type, string), MethodInfo> ();
 		static List<MonoBehaviour> pendientesDespertar;
 		static int nivelPendiente = -1;
 
@@ -55,9 +55,12 @@ namespace UnityEngine
 			return g;
 		}
 
-		/// <summary>Clears the scene, the loop and the engine's static state.</summary>
+		/// <summary>Ends the run as quitting does (OnDisable/OnDestroy), then clears the scene, the loop
+		/// and the engine's static state.</summary>
 		public static void Reset ()
 		{
+			pendientesDespertar = null;
+			foreach (GameObject g in Raices ().ToArray ()) DestroyNow (g);
 			foreach (GameObject g in objetos.ToArray ()) g.destroyed = true;
 			objetos.Clear (); corrutinas.Clear (); invocaciones.Clear (); destruir.Clear (); cargadores.Clear ();
 			nivelPendiente = -1; pendientesDespertar = null;
@@ -163,7 +166,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod (Type tipo, string nombre)
 		{
-			string clave = tipo.FullName + ":" + nombre;
+			var clave = (tipo, nombre);
 			MethodInfo mi;
 			if (metodos.TryGetValue (clave, out mi)) return mi;
 			for (Type t = tipo; t != null && mi == null; t = t.BaseType)

@@ -194,8 +194,10 @@ namespace UnityEngine
 		{
 			Object o;
 			if (cargados.TryGetValue (ruta, out o) && o) return o;
-			string dir = Path.GetDirectoryName (Path.Combine (rootPath ?? ".", ruta));
-			string f = Directory.Exists (dir) ? Directory.GetFiles (dir, Path.GetFileName (ruta) + ".*").FirstOrDefault () : null;
+			// As in Unity, the path's case does not matter.
+			string r = rootPath ?? ".";
+			string f = Directory.Exists (r) ? Directory.EnumerateFiles (r, "*", SearchOption.AllDirectories).FirstOrDefault (x =>
+				string.Equals (Path.ChangeExtension (Path.GetRelativePath (r, x), null).Replace ('\\', '/'), ruta, StringComparison.OrdinalIgnoreCase)) : null;
 			if (f == null) return null;
 			string ext = Path.GetExtension (f).ToLowerInvariant ();
 			string nombre = Path.GetFileName (ruta);

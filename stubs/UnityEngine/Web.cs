@@ -35,6 +35,7 @@ namespace UnityEngine
 		byte[] cuerpo;
 		string fallo;
 		public readonly string url;
+		readonly int frame = Time.frameCount;
 
 		public WWW (string url) : this (url, (byte[])null) { }
 		public WWW (string url, WWWForm form) : this (url, form.data) { }
@@ -72,7 +73,8 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return tarea.IsCompleted; } }
+		// As in Unity, never done in the frame that made it.
+		public bool isDone { get { return tarea.IsCompleted && Time.frameCount > frame; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? fallo : null; } }
 		public byte[] bytes { get { return isDone ? cuerpo : new byte[0]; } }

@@ -1,0 +1,412 @@
+// End of a match (issue 14): the HUD (GamePlayGui) and the results screen (GanarGui) that the eight
+// minigames share, run from a Fitness scene (scene 2) that the host builds with the game's manager,
+// generator, tutorial and player, the web server stand-in answering the reports and purchases.
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection ("juego")]
+public class EndOfMatchTest : IDisposable
+{
+	public void Dispose () { GameServerStandIn.Stop (); WWW.standIn = null; }
+
+	// A registered player (as the start leaves it) in a room of Fitness (Map 1).
+	static void Sala (int tipo, int ranked = 0, int reto = 0, int diamantes = 0)
+	{
+		Juego.Nuevo ();
+		PhotonCloud.Reset ();
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
+		UnityEngine.Random.seed = 3;
+		XMLManager.Ini ();
+		GameConfig.Ini ();
+		string id = "fin-" + Guid.NewGuid ().ToString ("N");
+		GameConfig.SetUsuario (id, "Yo");
+		Pedir (WebServices.Registro (id, "Yo", 1));
+		if (diamantes > 0) { // bought earlier in the shop
+			Pedir (WebServices.ShopNoTienda (id, "t_" + diamantes));
+			Pedir (WebServices.Registro (id, "Yo", 1));
+		}
+		Pedir (WebServices.CheckStatus (id));
+		GameConfig.SetTutorialHecho (2, "1");
+		Hashtable p = new Hashtable { { "Ranked", ranked }, { "Map", 1 }, { "Tipo", tipo } };
+		if (tipo == 3) { p ["RetoNum"] = reto; NetworkManager.retoGame = true; NetworkManager.numReto = reto; }
+		NetworkManager.customGameProperties = p;
+		PhotonNetwork.ConnectUsingSettings ("1.20");
+		Host.Run (5, () => PhotonNetwork.connected);
+		PhotonNetwork.CreateRoom ("sala", true, true, 4, p, null);
+		Host.Run (5, () => PhotonNetwork.room != null);
+		PhotonNetwork.isMessageQueueRunning = false;
+	}
+
+	static void Pedir (IEnumerator r)
+	{
+		new GameObject ("web").AddComponent<WebServices> ().StartCoroutine (r);
+		Assert.True (Host.Run (10, Web));
+	}
+
+	static GameObject Go (string nombre, Transform padre = null, string hijo = null)
+	{
+		GameObject g = new GameObject (nombre);
+		g.transform.parent = padre;
+		if (hijo != null) Go (hijo, g.transform);
+		return g;
+	}
+
+	static GameObject[] Cuatro (string nombre)
+	{
+		Transform padre = Go (nombre).transform;
+		return Enumerable.Range (0, 4).Select (i => Go (nombre + i, padre, "p")).ToArray ();
+	}
+
+	static void Boton (GameObject b, Component destino, string funcion)
+	{
+		b.AddComponent<BoxCollider> ();
+		UIButtonMessage m = b.AddComponent<UIButtonMessage> ();
+		m.target = destino.gameObject;
+		m.functionName = funcion;
+	}
+
+	static void Tocar (GameObject b)
+	{
+		Assert.True (b.activeInHierarchy, b.name);
+		b.SendMessage ("OnClick");
+	}
+
+	// The HUD and results screen with what they read: button tweens, cups, the replay label, and
+	// the buttons of the leave, share and purchase popups.
+	static GamePlayGui Comunes ()
+	{
+		GamePlayGui gui = Go ("GamePlayGui").AddComponent<GamePlayGui> ();
+		Host.FillReferences (gui);
+		gui.cuentaAtrasAnimacion.clip = new AnimationClip { name = "321" };
+		GanarGui g = gui.ganarGui;
+		Host.FillReferences (g, 5);
+		g.levelVerde.gameObject.AddComponent<TweenScale> ();
+		g.textRanking.transform.parent = Go ("Ranking", g.transform).transform;
+		foreach (GameObject b in new[] { g.botonMenu, g.botonRepetir, gui.contenedorBotonesGanar }) b.AddComponent<TweenPosition> ();
+		for (int i = 0; i < 3; i++) {
+			Go ("c" + i, g.copa [4].transform);
+			Go ("b" + i, g.botonRepetir.transform);
+		}
+		g.copa [4].transform.GetChild (2).gameObject.AddComponent<UILabel> ();
+		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<UILabel> ();
+		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<LanguageTagLabel> ();
+		Go ("b1", Go ("b", gui.botonMenuTrasResume.transform, "b0").transform);
+		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
+		gui.labelPrecioDiamantes.text = "{0}";
+		foreach (GameObject o in g.copa.Append (g.estela).Concat (new[] { gui.mensajeConfirmar, gui.comprarVidasPopUp, gui.compraMiniJuegos, gui.loadingCompraMiniJuegos, gui.menuGanar }))
+			o.SetActive (false);
+		Boton (Go ("Si", gui.mensajeConfirmar.transform), gui, "SalirMenuPrincipal");
+		Boton (g.botonRepetir, gui, "RepetirPartidaBoton");
+		for (int i = 1; i <= 3; i++) Boton (Go ("Pack" + i, gui.comprarVidasPopUp.transform), gui, "ComprarPackVidas" + i);
+		Boton (Go ("Comprar", gui.compraMiniJuegos.transform), gui, "ComprarMiniJuegos");
+		Boton (g.botonFacebook, g, "ShareFacebook");
+		Go ("Pago", g.botonFacebook.transform);
+		g.botonTwitter.name = "BotonTwiter";
+		Boton (g.botonTwitter, g, "ShareTwiter");
+		Go ("NetworkMiniGamePlay").AddComponent<NetworkMiniGamePlay> ();
+		Cuatro ("VoteOponents");
+		Go ("IAPManager").AddComponent<IAPManager> ().Ini ();
+		return gui;
+	}
+
+	static GameObject Jugador ()
+	{
+		GameObject j = Host.Prefab ("Jugador");
+		PlayerFitness p = j.AddComponent<PlayerFitness> ();
+		PlayerConfigurador c = j.AddComponent<PlayerConfigurador> ();
+		Host.FillReferences (p, 5);
+		c.pf = p;
+		Host.FillReferences (c);
+		c.playerRig.AddComponent<Animation> ();
+		foreach (string n in new[] { "pr", "pb", "prope", "pcr", "pfac", "pkit", "plum" })
+			UnityEngine.Object.DestroyImmediate (j.transform.Find (n).gameObject);
+		p.refObject.AddComponent<MeshFilter> ();
+		p.colores = new Color32[5];
+		Go ("s", p.prefabSombra.transform);
+		p.prefabSombra.AddComponent<MeshRenderer> ();
+		return j;
+	}
+
+	// Scene 2 as the level loader builds it.
+	static FitnessManager Escena ()
+	{
+		Host.RegisterLevel (2, () => {
+			GamePlayGui gui = Comunes ();
+			FitnessGeneracion gen = Go ("FitnessGeneracion").AddComponent<FitnessGeneracion> ();
+			Host.FillReferences (gen, 3);
+			foreach (TouchMoneda m in gen.monedas) {
+				foreach (Type c in new[] { typeof(MeshRenderer), typeof(BoxCollider), typeof(Animation) }) m.gameObject.AddComponent (c);
+				Host.FillReferences (m);
+			}
+			GameObject go = Go ("FitnessManager");
+			go.AddComponent<PhotonView> ();
+			FitnessManager fm = go.AddComponent<FitnessManager> ();
+			GameObject audio = fm.prefabAudioManager = Host.Prefab ("AudioManager");
+			foreach (Type c in new[] { typeof(AudioSource), typeof(AudioSource), typeof(AudioManager) }) audio.AddComponent (c);
+			fm.jugadorPrefab = Jugador ();
+			fm.waitinOpponents = Cuatro ("Waiting");
+			fm.jugadoresPosiciones = Cuatro ("Posiciones");
+			fm.guiBotones = Go ("Botones");
+			TutorialFitness t = Go ("Tutorial").AddComponent<TutorialFitness> ();
+			t.enabled = false;
+			Host.FillReferences (t);
+			fm.tutoFit = t;
+			Host.FillReferences (fm, 10);
+			UnityEngine.Object.DestroyImmediate (fm.playerPrincipal.gameObject);
+			UnityEngine.Object.DestroyImmediate (fm.coronaAsignada);
+			foreach (AnimationClip c in fm.animacionesChico.Concat (fm.animacionesChica)) c.name = "clip";
+			Boton (fm.botonTestMode, fm, "TestMode");
+			Boton (gui.botonVotaEmpezar, fm, "VoteStart");
+		});
+		Application.LoadLevel (2);
+		Host.Step ();
+		return FitnessManager.instance;
+	}
+
+	static GamePlayGui Gui { get { return GamePlayGui.instance; } }
+	static GanarGui Ganar { get { return GamePlayGui.instance.ganarGui; } }
+	static string Xml (string f, int i) { XMLManager.Ini (); return XMLManager.LeerFichero (f) [i]; }
+	static bool Web () { System.Threading.Thread.Sleep (1); return !WebServices.GetCargando (); }
+	static void Rpc (PhotonPlayer de, string rpc, params object[] args) { PhotonCloud.DeliverRpc (de, FitnessManager.instance.photonView.viewID, rpc, args); }
+
+	// Remote players of the room: each joins and sends its ready (nick, level 3).
+	static PhotonPlayer[] Rivales (int n)
+	{
+		return Enumerable.Range (2, n).Select (num => {
+			PhotonPlayer r = PhotonCloud.AddRemotePlayer ("Rival" + num);
+			Host.Run (0.5f);
+			Rpc (r, "SendReady", (object)new[] { num + "", "Rival" + num, "1_1_1_1_1_1_1_1_1", r.ID + "", "-1", "3", "0" });
+			Host.Run (0.2f);
+			return r;
+		}).ToArray ();
+	}
+
+	// Both vote to start: the countdown runs and the match begins.
+	static void Empezar (FitnessManager fm, PhotonPlayer rival)
+	{
+		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
+		Tocar (Gui.botonVotaEmpezar);
+		Rpc (rival, "SendVoto", 2);
+		Assert.True (Host.Run (10, () => fm.iniciado));
+	}
+
+	static int Enviados (string texto) { return Debug.lines.ToArray ().Count (l => l.Contains (texto)); }
+
+	[Fact]
+	public void Hud ()
+	{
+		Sala (0);
+		FitnessManager fm = Escena ();
+		Assert.True (Host.Run (5, () => Gui.nicksLabels [0].text == "Yo (1)"));
+		Assert.Equal ("WAITING_OPPONENTS (3)", Gui.mensaje.text);
+		Assert.Equal ("TIME 00:00", Gui.time.text);
+		PhotonCloud.ping = 42;
+		Host.Step ();
+		Assert.Equal ("Ping :42  ", Gui.ping.text);
+		PhotonPlayer rival = Rivales (1) [0];
+		Assert.Equal ("Rival2 (3)", Gui.nicksLabels [1].text);
+		Assert.Equal ("WAITING_OPPONENTS (2)", Gui.mensaje.text);
+		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
+		Tocar (Gui.botonVotaEmpezar);
+		Rpc (rival, "SendVoto", 2);
+		// 3-2-1: the countdown plays, then the game starts and the clock runs.
+		Animation cuenta = Gui.cuentaAtrasAnimacion;
+		Assert.True (Host.Run (1, () => cuenta.played.Count > 0));
+		Host.Run (3.5f);
+		Assert.False (Gui.iniciada);
+		Assert.True (Host.Run (1, () => Gui.iniciada && fm.iniciado));
+		Assert.True (cuenta == null);
+		Host.Run (2);
+		Assert.Equal ("TIME 00:02", Gui.time.text);
+		// Escape toggles the leave confirmation; yes goes back to the menu.
+		foreach (bool visible in new[] { true, false, true }) {
+			Input.PressKey (KeyCode.Escape);
+			Host.Step ();
+			Input.ReleaseKey (KeyCode.Escape);
+			Host.Step ();
+			Assert.Equal (visible, Gui.mensajeConfirmar.activeSelf);
+		}
+		Tocar (Gui.mensajeConfirmar.transform.Find ("Si").gameObject);
+		Assert.True (Host.Run (1, () => Application.loadedLevel == 0));
+		Assert.Null (PhotonNetwork.room);
+	}
+
+	[Fact]
+	public void Resultados ()
+	{
+		Sala (0);
+		GameConfig.SetRecord (1, 1);
+		FitnessManager fm = Escena ();
+		PhotonPlayer rival = Rivales (1) [0];
+		Empezar (fm, rival);
+		Host.Run (2.5f);
+		Rpc (rival, "SendMuerte", 2, 2, 2.5f);
+		Assert.True (Host.Run (5, () => Gui.mostradoMenuGanar && Gui.menuGanar.activeSelf));
+		Assert.True (Host.Run (5, Web));
+		Assert.Equal (1, Enviados ("\"mapa\":\"2\",\"is_ranked\":\"0\",\"update\":\"1\",\"pos\":\"1\""));
+		Assert.Equal (20, GameConfig.GetGold ());
+		Assert.Equal (25, GameConfig.GetExperiencia ());
+		Assert.Equal ("WINNER_POS 1", Ganar.textCabecera.text);
+		Assert.Equal ("1", Ganar.textLevel.text);
+		TweenScale barra = Ganar.levelVerde.GetComponent<TweenScale> ();
+		// The bar grows by the reward: 25 of the 40 points to level 2.
+		Assert.Equal (0f, barra.from.x);
+		Assert.Equal (25 / 40f * 163.5f, barra.to.x, 3);
+		Assert.Equal ("BEST_TIME 00:01", Ganar.tiempoRecord.text);
+		Assert.Equal ("NEW_RECORD 00:02", Ganar.tiempoActual.text);
+		Assert.Equal ("2", Xml ("/estadisticas.xml", 1));
+		Assert.Equal ("0", Ganar.textMonedas.text);
+		Host.Run (3);
+		Assert.Equal ("+20", Ganar.textMonedas.text);
+		Assert.True (Ganar.copa [0].activeSelf && Ganar.estela.activeSelf);
+		Assert.False (Ganar.copa [1].activeSelf || Ganar.textRanking.transform.parent.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ResultadosRanked ()
+	{
+		Sala (0, 1);
+		FitnessManager fm = Escena ();
+		PhotonPlayer[] rivales = Rivales (3);
+		Assert.True (Host.Run (10, () => fm.iniciado));
+		for (int i = 0; i < 3; i++) Rpc (rivales [i], "SendMuerte", i + 2, 4 - i, 1f + i);
+		Assert.True (Host.Run (5, () => Gui.mostradoMenuGanar));
+		Assert.True (Host.Run (5, Web));
+		Assert.Equal (1, Enviados ("\"acc\":\"3\",\"id_partida\":\"sala\",\"mapa\":\"2\",\"pos\":\"1\""));
+		Assert.Equal ("20", GameConfig.GetRanking ());
+		Assert.Equal (250, GameConfig.GetGold ());
+		Assert.Equal (100, GameConfig.GetExperiencia ());
+		Assert.Equal ("20", Ganar.textRanking.text);
+		Assert.True (Ganar.textRanking.transform.parent.gameObject.activeSelf);
+		Assert.False (Ganar.botonRepetir.activeSelf);
+		Assert.True (Host.Run (12, () => Ganar.textMonedas.text == "+250"));
+	}
+
+	// Training and a challenge are played alone: the player is first of one.
+	[Fact]
+	public void EntrenamientoYReto ()
+	{
+		Sala (0);
+		GameConfig.SetRecord (1, 500);
+		FitnessManager fm = Escena ();
+		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
+		Tocar (fm.botonTestMode);
+		Assert.True (Host.Run (20, () => fm.iniciado));
+		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar)); // the first move is missed
+		Assert.True (Host.Run (5, Web));
+		Assert.Equal (1, Enviados ("\"mapa\":\"-1\",\"is_ranked\":\"0\",\"update\":\"1\",\"pos\":\"1\""));
+		Assert.Equal ("TRAINING", Ganar.textCabecera.text);
+		Assert.False (Ganar.botonFacebook.activeSelf || Ganar.botonTwitter.activeSelf);
+		Assert.Matches ("^TIME 00:0[1-9]$", Ganar.tiempoActual.text);
+		Assert.Equal ("500", Xml ("/estadisticas.xml", 1));
+		TweenScale barra = Ganar.levelVerde.GetComponent<TweenScale> ();
+		Assert.Equal (barra.from, barra.to);
+		Host.Run (3);
+		Assert.Equal ("0", Ganar.textMonedas.text);
+		Assert.False (Ganar.copa [0].activeSelf);
+
+		Sala (3, reto: 2);
+		fm = Escena ();
+		Assert.True (Host.Run (15, () => fm.iniciado));
+		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar));
+		Assert.Equal (9, GameConfig.numVidas);
+		Assert.Equal (1, GameConfig.retoAbierto);
+		Assert.Equal (1, Enviados ("\"pos\":\"1\",\"nplayer\":\"1\",\"ext\":\"0\",\"reto\":\"2\""));
+		Assert.Equal ("RETO_FAIL", Ganar.textCabecera.text);
+		Host.Run (3);
+		Assert.Equal ("+20", Ganar.textMonedas.text);
+		Assert.True (Ganar.copa [4].activeSelf && Ganar.copa [4].transform.GetChild (1).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void Compartir ()
+	{
+		Sala (3, reto: 2);
+		FitnessManager fm = Escena ();
+		Assert.True (Host.Run (15, () => fm.iniciado));
+		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar));
+		Assert.True (Host.Run (5, Web));
+		int oro = GameConfig.GetGold ();
+		Assert.True (Ganar.textPayShare.gameObject.activeSelf);
+		Tocar (Ganar.botonFacebook);
+		Assert.Equal ("stream.publish", FacebookCombo.dialogsShown.Last ().Key);
+		Assert.Equal ("http://www.game.example/kingofparty.php", FacebookCombo.dialogsShown.Last ().Value ["link"]);
+		Assert.False (Ganar.textPayShare.gameObject.activeSelf);
+		FacebookManager.CompleteDialog ("fb://ok");
+		Assert.True (Host.Run (5, Web));
+		Assert.True (GameConfig.shareFaceTwitterToday);
+		Assert.Equal (oro + 100, GameConfig.GetGold ());
+		// The tweet: a screenshot, then the tweet page; the day's reward was already given.
+		Tocar (Ganar.botonTwitter);
+		Assert.False (Ganar.botonTwitter.activeSelf);
+		Host.Run (2);
+		Assert.True (System.IO.File.Exists (Application.persistentDataPath + "/KingOfParty_Fitness.png"));
+		Assert.Equal ("http://twitter.com/intent/tweet?text=" + WWW.EscapeURL ("Playing #KingOfParty !!! My position in mini-game #Fitness is 1?? ")
+			+ "&url=" + WWW.EscapeURL ("http://www.game.example/kingofparty.php") + "&hashtags=" + WWW.EscapeURL ("KingOfParty,Zaltanix"), Application.openedURLs.Last ());
+		TwitterManager.CompleteTweetSheet (true);
+		Host.Run (1, Web);
+		Assert.Equal (1, Enviados ("\"acc\":\"2\""));
+		Assert.Equal (oro + 100, GameConfig.GetGold ());
+	}
+
+	// A lost challenge with the last life: replay offers the lives packs.
+	[Fact]
+	public void ComprarVidas ()
+	{
+		Sala (3, reto: 2, diamantes: 1);
+		GameConfig.numVidas = 1;
+		FitnessManager fm = Escena ();
+		Assert.True (Host.Run (15, () => fm.iniciado));
+		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar));
+		Assert.True (Host.Run (5, Web));
+		Assert.Equal (20, GameConfig.GetGoldPremium ());
+		Tocar (Ganar.botonRepetir);
+		Assert.True (Gui.comprarVidasPopUp.activeSelf);
+		// 50 diamonds: 30 missing, the store is asked for the 50 pack and does not charge.
+		int pedidas = IAP.purchasesAsked.Count;
+		Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack3").gameObject);
+		Host.Run (1);
+		Assert.Equal (new[] { "2" }, IAP.purchasesAsked.Skip (pedidas));
+		Assert.Equal (0, GameConfig.numVidas);
+		Assert.Equal (0, Enviados ("\"id_item\":\"v_"));
+		Assert.False (Gui.loadingCompraMiniJuegos.activeSelf);
+		Tocar (Ganar.botonRepetir);
+		Assert.True (Gui.comprarVidasPopUp.activeSelf);
+		// 5 diamonds: paid with those the player has.
+		Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack1").gameObject);
+		Assert.True (Host.Run (5, () => GameConfig.numVidas == 10));
+		Assert.Equal (15, GameConfig.GetGoldPremium ());
+		Assert.Equal (1, Enviados ("\"id_item\":\"v_1\""));
+		Assert.Equal (1, IAP.purchasesAsked.Count - pedidas);
+		Assert.True (Host.Run (10, () => FitnessManager.instance != fm && FitnessManager.instance != null));
+	}
+
+	// The fifth replay offers the minigames pack; here the store's answer is paid.
+	[Fact]
+	public void ComprarPackMiniJuegos ()
+	{
+		Sala (0);
+		FitnessManager fm = Escena ();
+		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
+		Tocar (fm.botonTestMode);
+		Assert.True (Host.Run (30, () => Gui.mostradoMenuGanar));
+		Assert.True (Host.Run (5, Web));
+		GameConfig.numRepeticiones = 4;
+		Tocar (Ganar.botonRepetir);
+		Host.Run (1);
+		Assert.True (Gui.compraMiniJuegos.activeSelf);
+		Assert.Equal ("50", Gui.labelPrecioDiamantes.text);
+		IAP.testNextPurchaseSucceeds = true;
+		Tocar (Gui.compraMiniJuegos.transform.Find ("Comprar").gameObject);
+		Assert.True (Host.Run (5, () => TiendaConfig.packMinijuegos1Comprado));
+		Assert.Equal ("2", IAP.purchasesAsked.Last ());
+		Assert.Equal (1, Enviados ("\"id_item\":\"t_2\""));
+		Assert.Equal (1, Enviados ("\"id_item\":\"1\""));
+		Assert.Equal (0, GameConfig.GetGoldPremium ());
+		Assert.True (Host.Run (10, () => FitnessManager.instance != fm && FitnessManager.instance != null));
+		Assert.False (Gui.compraMiniJuegos.activeSelf);
+	}
+}

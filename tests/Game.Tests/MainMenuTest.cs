@@ -1,0 +1,290 @@
+// The main menu (issue 6): pages, settings, friends and Facebook, daily streak, lives, online counts,
+// privacy policy; tapped on the scene-0 objects that example/Escena0 builds and boots.
+using System;
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using P = NavigatorMenu.PAGINAS_NAV;
+
+[Collection ("juego")]
+public class MainMenuTest : IDisposable
+{
+	string carpeta;
+	MenuPrincipal mp { get { return Escena0.menuPrincipal; } }
+
+	public MainMenuTest ()
+	{
+		carpeta = Juego.Nuevo ();
+		PhotonCloud.Reset ();
+		Host.frameTime = 0.1f;	// the menu waits seconds of game time: fewer, longer frames
+		GameServerStandIn.Stop ();	// a fresh store of players
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
+	}
+
+	public void Dispose ()
+	{
+		GameServerStandIn.Stop ();
+		GameServerStandIn.racha = 0;
+		Host.frameTime = 1f / 30f;
+		WWW.standIn = null;
+		PhotonCloud.reachable = true;
+		Social.localUser = new LocalUser ();
+		SystemInfo.deviceUniqueIdentifier = "standin-device-0001";
+	}
+
+	static bool Hasta (Func<bool> c) { System.Threading.Thread.Sleep (1); return c (); }
+	static void Esperar (Func<bool> c, float segundos = 10f) { Assert.True (Host.Run (segundos, () => Hasta (c))); }
+	static bool Log (string texto) { return Debug.lines.ToArray ().Any (l => l.Contains (texto)); }
+	static void Tocar (GameObject g) { g.SendMessage ("OnClick", SendMessageOptions.DontRequireReceiver); }
+
+	// Boots scene 0 to the main menu; again keeps the data folder (a restart of the game).
+	void Arrancar (bool otraVez = false, Action escena = null)
+	{
+		if (otraVez) {
+			Juego.Nuevo ();
+			Application.persistentDataPath = carpeta;
+			PhotonCloud.Reset ();
+		}
+		Host.RegisterLevel (0, Escena0.Construir);
+		Escena0.Construir ();
+		if (escena != null) Host.Build (escena);
+		Esperar (Escena0.MenuVisible, 30f);
+	}
+
+	static void Escape ()
+	{
+		Input.PressKey (KeyCode.Escape);
+		Host.Step ();
+		Input.ReleaseKey (KeyCode.Escape);
+		Host.Step ();
+	}
+
+	[Fact]
+	public void EachPageOpensWithItsTweenAndEscapeOrBackReturns ()
+	{
+		Arrancar ();
+		var paginas = new (string, P, GameObject)[] {
+			("NavigatorPrePlayMenu", P.MENU_PLAY, mp.menuPlay), ("NavigatorPlayRanking", P.MENU_PLAY_RANKING, mp.menuPlayRanking),
+			("NavigatorPlayMiniGameMenu", P.MENU_SELECTMINIGAME, mp.menuSelectMiniGames), ("NavigatorRanking", P.MENU_RANKING, mp.menuRanking),
+			("NavigatorSetting", P.MENU_SETTING, mp.menuSetting), ("NavigatorLogros", P.MENU_LOGROS, mp.menuLogros),
+			("NavigatorTienda", P.MENU_TIENDA, mp.menuTienda), ("NavigatorTiendaNoItem", P.MENU_TIENDANOITEM, mp.menuTiendaNoItem),
+			("NavigatorRetos", P.MENU_RETOS, mp.menuRetos) };
+		foreach (var (boton, pagina, menu) in paginas) {
+			Assert.True (Host.Call (mp, boton));
+			Assert.Equal (pagina, NavigatorMenu.GetMenu ());
+			Assert.True (menu.activeSelf && menu.GetComponent<TweenPosition> ().enabled, boton);
+			Host.Step ();
+			Assert.True (Host.Call (mp, "MoveBack"));
+			Assert.Equal (P.MENU_PRINCIPAL, NavigatorMenu.GetMenu ());
+		}
+		Host.Call (mp, "NavigatorPrePlayMenu");
+		Host.Call (mp, "NavigatorPlayMiniGameMenu");
+		Escape ();
+		Assert.Equal (P.MENU_PLAY, NavigatorMenu.GetMenu ());
+		Escape ();
+		Assert.Equal (P.MENU_PRINCIPAL, NavigatorMenu.GetMenu ());
+		Assert.True (mp.refTweenMenuPrincipal1.GetComponents<TweenPosition> () [1].enabled);
+		Assert.False (Log ("[engine] Quit"));
+		Escape ();
+		Assert.True (Log ("[engine] Quit"));
+		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
+	}
+
+	// The sound and music checkboxes of the settings page, as the scene holds them.
+	static CheckboxAudioMusica[] casillas;
+	static void Casillas ()
+	{
+		casillas = new[] { true, false }.Select (audio => {
+			GameObject g = new GameObject (audio ? "CheckAudio" : "CheckMusica");
+			g.transform.parent = Escena0.menuPrincipal.menuSetting.transform;
+			g.AddComponent<BoxCollider> ();
+			CheckboxAudioMusica c = g.AddComponent<CheckboxAudioMusica> ();
+			c.audio = audio;
+			c.imagen = new GameObject ("Imagen").AddComponent<UISprite> ();
+			c.imagen.transform.parent = g.transform;
+			return c;
+		}).ToArray ();
+	}
+
+	[Fact]
+	public void SettingsMuteAndNickSurviveARestartAndLinksOpen ()
+	{
+		Arrancar (false, Casillas);
+		Host.Call (mp, "NavigatorSetting");
+		Host.Step ();
+		Assert.All (casillas, c => Assert.Equal ("check", c.imagen.spriteName));
+		foreach (CheckboxAudioMusica c in casillas) Tocar (c.gameObject);
+		Assert.All (casillas, c => Assert.Equal ("casilla_check", c.imagen.spriteName));
+		Assert.True (PlayerPrefs.GetInt ("audio") == 1 && PlayerPrefs.GetInt ("musica") == 1);
+		Assert.True (AudioManager.GetMuteAudio () && AudioManager.GetMuteMusica () && NGUITools.soundVolume == 0);
+
+		MenuSetting ms = mp.GetComponent<MenuSetting> ();
+		UIInput nick = ms.inputNick.GetComponent<UIInput> ();
+		Assert.Equal ("GUEST", nick.text);
+		foreach (string malo in new[] { "", "Ana:", "www.ana.com" }) {
+			nick.text = malo;
+			Host.Call (ms, "ButtonCambioNick");
+			Assert.True (ms.botonEnviar.collider.enabled);
+			Assert.Equal (Color.red, nick.label.color);
+		}
+		Assert.False (Log (" REPORT GAME :"));
+		nick.text = "Ana";
+		Host.Call (ms, "ButtonCambioNick");
+		Assert.False (ms.botonEnviar.collider.enabled);
+		Esperar (() => Log ("SEG PASADA REPORT VARIOS"));
+		Assert.True (Log ("\"acc\":\"3\",\"val\":\"Ana\""));
+
+		int abiertas = EtceteraAndroid.webViewsShown.Count;
+		foreach (string boton in new[] { "OpenFollowFacebook", "OpenFollowTwitter", "OpenFollowWeb" }) Host.Call (ms, boton);
+		foreach (string boton in new[] { "OpenHelpWindow", "OpenVoteNewMinigames" }) Host.Call (mp, boton);
+		Assert.Equal (new[] { "https://www.facebook.com/ZaltaNix", "https://twitter.com/zaltanix", "http://zaltanix.com/?page_id=595",
+			"http://studio.example/help-king-of-party/", "http://studio.example/king-of-party-minigames-update-1-2/" },
+			EtceteraAndroid.webViewsShown.Skip (abiertas));
+
+		Arrancar (true, Casillas);
+		Host.Call (mp, "NavigatorSetting");
+		Host.Step ();
+		Assert.All (casillas, c => Assert.Equal ("casilla_check", c.imagen.spriteName));
+		Assert.True (AudioManager.GetMuteAudio () && AudioManager.GetMuteMusica ());
+		Assert.Equal ("Ana", ms.inputNick.GetText ());
+		Assert.False (mp.GetComponent<MenuSetting> ().botonEnviar.collider.enabled);
+	}
+
+	// Taps the Facebook button not yet linked: signs in as the stand-in's account and links it.
+	void ConectarFacebook (string idFace, string nombre, string amigosFace = "")
+	{
+		FacebookCombo.graph ["me"] = "{\"id\":\"" + idFace + "\",\"name\":\"" + nombre + "\"}";
+		FacebookCombo.graph ["me/friends"] = "{\"data\":[" + amigosFace + "]}";
+		GameObject boton = mp.mensajeInviteFriendsFacebook.transform.parent.gameObject;
+		Tocar (boton);
+		Esperar (() => boton.GetComponent<UIButtonMessage> ().functionName == "SendInvitationFriends");
+	}
+
+	[Fact]
+	public void FacebookConnectLinksTheAccountThenInvitingPaysTheDailyGold ()
+	{
+		Arrancar ();
+		Assert.True (mp.mensajeConnectToFacebook.gameObject.activeSelf && mp.iconoFacebookDiamonddIcon.gameObject.activeSelf);
+		ConectarFacebook ("100007", "Ana Face");
+		Assert.True (Log ("[Facebook stand-in] login") && Log (" Connect FACE :") && Log ("Face  : Seguridad basica pasada"));
+		Assert.True (GameConfig.IsIntegradoFacebook () && !GameConfig.IsInvitado ());
+		Assert.Equal ("100007", GameConfig.GetIdUsuario ());
+		Assert.False (mp.mensajeConnectToFacebook.gameObject.activeSelf || mp.iconoFacebookDiamonddIcon.gameObject.activeSelf);
+		Assert.True (mp.iconoFacebookGoldIcon.gameObject.activeSelf);
+
+		Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
+		Assert.Equal ("apprequests", FacebookCombo.dialogsShown.Last ().Key);
+		FacebookManager.CompleteDialog ("fbconnect://success?request=1");
+		Esperar (() => GameConfig.invitadoAmigoToday);
+		Assert.True (Log ("\"acc\":\"1\""));
+		// 100 for the day's invite (more if a results screen of an earlier test still listens to the dialog).
+		Assert.True (GameConfig.GetGold () >= 100);
+		Assert.Equal (GameConfig.GetGold () + "", mp.coins.text);
+		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
+	}
+
+	[Fact]
+	public void GameCenterConnectRefreshesThePlayer ()
+	{
+		Arrancar ();
+		Arrancar (true);
+		Debug.lines.Clear ();
+		Assert.True (Host.Call (mp, "MenuConectarGameCenter"));
+		Esperar (() => Log ("Refres Seguridad basica pasada"));
+		Assert.True (Log ("\"id_user_old\":\"standin-device-0001\""));
+		Assert.False (mp.botonGameCenter.activeSelf);
+		Assert.True (mp.connectToFacebook.activeSelf);
+	}
+
+	[Fact]
+	public void FriendsShowTheirOnlineDotAndFacebookPicture ()
+	{
+		// Ana links her Facebook account on her device; Beto, a Facebook friend of hers, then links his.
+		SystemInfo.deviceUniqueIdentifier = "dispositivo-ana";
+		Arrancar ();
+		ConectarFacebook ("fb-ana", "Ana");
+		SystemInfo.deviceUniqueIdentifier = "dispositivo-beto";
+		carpeta = Juego.Nuevo ();
+		PhotonCloud.Reset ();
+		Social.localUser = new LocalUser { friends = new IUserProfile[] { new LocalUser { id = "demo_1", userName = "Lola" } } };
+		Arrancar ();
+		ConectarFacebook ("fb-beto", "Beto", "{\"id\":\"fb-ana\",\"name\":\"Ana\"}");
+		// The next start: the saved friends, the check-in marks them online, Ana's picture arrives.
+		Arrancar (true);
+		Friend[] amigos = mp.grid.GetComponentsInChildren<Friend> ();
+		Assert.Equal (new[] { "Lola", "dispositivo-ana" }, amigos.Select (a => a.nombre.text == "Lola" ? "Lola" : a.key));
+		Esperar (() => amigos.All (a => a.nombre.transform.parent.name.StartsWith ("0_")));
+		Assert.True (amigos.All (a => a.circuloActivo.gameObject.activeSelf && !a.circuloInactivo.gameObject.activeSelf));
+		Friend ana = amigos.First (a => a.key == "dispositivo-ana");
+		Esperar (() => ana.texture.mainTexture != null);
+		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
+	}
+
+	[Fact]
+	public void DailyStreakShowsItsCellsAndRewardAndCloses ()
+	{
+		GameServerStandIn.racha = 3;
+		Arrancar ();
+		MenuRachaDiaria racha = mp.GetComponent<MenuRachaDiaria> ();
+		Esperar (() => racha.panel.activeSelf && racha.textoRacha.text != "");
+		Assert.Equal (new[] { true, true, true, false, false }, racha.celdas.Take (5).Select (c => c.spriteName == "boton_recompensa_verde"));
+		Assert.Equal (" +3 = " + BalanceoJuego.GetRecompensaRacha (3), racha.textoRacha.text);
+		Host.Call (racha, "ClickAndCloseDiaria");
+		Assert.False (racha.panel.activeSelf);
+	}
+
+	[Fact]
+	public void LivesCountDownAndTwoComeBackEachHour ()
+	{
+		Arrancar ();
+		// Back from challenges that cost two lives, the last ones given an hour ago less 5 s.
+		GameConfig.numVidas = 8;
+		GameConfig.ultimoTimeCobradoVidas = Time.time - 3595;
+		Application.LoadLevel (0);
+		Esperar (() => mp.tiempoRespawnVidas.text != "");
+		Assert.Matches ("^00:0[0-5]$", mp.tiempoRespawnVidas.text);
+		Assert.True (mp.numVidasHoras.text == "+2" && mp.icoMiniCorazon.enabled);
+		Esperar (() => mp.labelVidas.text == "10");
+		Assert.True (mp.tiempoRespawnVidas.text == "" && mp.numVidasHoras.text == "" && !mp.icoMiniCorazon.enabled);
+	}
+
+	[Fact]
+	public void OnlineCountAndOpenRoomsPerMinigame ()
+	{
+		Arrancar ();
+		string[] claves = { "Map", "Tipo", "Ranked" };
+		foreach (int mapa in new[] { 1, 1, 3, 6 })
+			PhotonCloud.CreateRemoteRoom ("sala" + mapa + Guid.NewGuid (), new Hashtable { { "Map", mapa }, { "Tipo", 0 }, { "Ranked", 0 } }, claves);
+		PhotonCloud.CreateRemoteRoom ("amigos", new Hashtable { { "Map", 2 }, { "Tipo", 1 }, { "Ranked", 0 } }, claves);
+		Host.Run (2.1f);
+		UILabel[] salas = mp.labelNumPartidasMiniJuego;
+		Assert.Equal (new[] { "0 games", "2 games", "0 games", "", "", "", "1 games", "" }, salas.Select (l => l.text));
+		int online = int.Parse (mp.labelNumJugadoresConectados.text.Substring ("ONLINE ".Length));
+		Assert.InRange (online - PhotonNetwork.countOfPlayers, 51, 54);
+		Assert.Equal (6, PhotonNetwork.countOfPlayers);
+		TiendaConfig.packMinijuegos1Comprado = true;
+		Host.Run (2.1f);
+		Assert.Equal ("1 games", salas [3].text);
+	}
+
+	[Fact]
+	public void WithoutPhotonTheCountsKeepRefreshing ()
+	{
+		PhotonCloud.reachable = false;
+		Arrancar ();
+		Host.Run (3f);
+		Assert.False (PhotonNetwork.connected);
+		Assert.Equal ("0 games", mp.labelNumPartidasMiniJuego [0].text);
+		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
+	}
+
+	[Fact]
+	public void PrivacyPolicyOpensTheWebView ()
+	{
+		Arrancar ();
+		Assert.True (Host.Call (mp, "OpenPrivacyPolicy"));
+		Assert.Equal ("http://studio.example/?page_id=4101", EtceteraAndroid.webViewsShown.Last ());
+	}
+}

@@ -118,6 +118,7 @@ public static class PhotonNetwork
 		if (!Listo ("CreateRoom")) return;
 		Hashtable props = PhotonCloud.Copia (customRoomProperties);
 		PhotonCloud.Responder (() => {
+			if (!connected) return; // the connection dropped before the answer
 			string nombre = roomName ?? Guid.NewGuid ().ToString ();
 			if (PhotonCloud.Buscar (nombre) != null) { PhotonCloud.Avisar ("OnPhotonCreateGameFailed"); return; }
 			Room r = PhotonCloud.NuevaSala (nombre, isVisible, isOpen, maxPlayers, props, propsToListInLobby);
@@ -129,6 +130,7 @@ public static class PhotonNetwork
 	{
 		if (!Listo ("JoinRoom")) return;
 		PhotonCloud.Responder (() => {
+			if (!connected) return;
 			Room r = PhotonCloud.Buscar (roomName);
 			if (r == null || !r.open || r.playerCount >= r.maxPlayers) PhotonCloud.Avisar ("OnPhotonJoinRoomFailed");
 			else Entrar (r, null);
@@ -143,6 +145,7 @@ public static class PhotonNetwork
 		if (!Listo ("JoinRandomRoom")) return;
 		Hashtable esperadas = PhotonCloud.Copia (expectedCustomRoomProperties);
 		PhotonCloud.Responder (() => {
+			if (!connected) return;
 			Room r = PhotonCloud.rooms.FirstOrDefault (s => s.open && s.visible && s.playerCount < s.maxPlayers
 				&& (maxPlayers == 0 || s.maxPlayers == maxPlayers) && s.Cumple (esperadas));
 			if (r == null) PhotonCloud.Avisar ("OnPhotonRandomJoinFailed");

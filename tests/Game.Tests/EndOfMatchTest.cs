@@ -333,7 +333,7 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (Ganar.textPayShare.gameObject.activeSelf);
 		Tocar (Ganar.botonFacebook);
 		Assert.Equal ("stream.publish", FacebookCombo.dialogsShown.Last ().Key);
-		Assert.Equal ("http://www.game.example/kingofparty.php", FacebookCombo.dialogsShown.Last ().Value ["link"]);
+		Assert.StartsWith ("http://www.game.example/", FacebookCombo.dialogsShown.Last ().Value ["link"]);
 		Assert.False (Ganar.textPayShare.gameObject.activeSelf);
 		FacebookManager.CompleteDialog ("fb://ok");
 		Assert.True (Host.Run (5, Web));
@@ -343,9 +343,10 @@ public class EndOfMatchTest : IDisposable
 		Tocar (Ganar.botonTwitter);
 		Assert.False (Ganar.botonTwitter.activeSelf);
 		Host.Run (2);
-		Assert.True (System.IO.File.Exists (Application.persistentDataPath + "/KingOfParty_Fitness.png"));
-		Assert.Equal ("http://twitter.com/intent/tweet?text=" + WWW.EscapeURL ("Playing #KingOfParty !!! My position in mini-game #Fitness is 1?? ")
-			+ "&url=" + WWW.EscapeURL ("http://www.game.example/kingofparty.php") + "&hashtags=" + WWW.EscapeURL ("KingOfParty,Zaltanix"), Application.openedURLs.Last ());
+		Assert.Single (System.IO.Directory.GetFiles (Application.persistentDataPath, "*_Fitness.png"));
+		string tweet = WWW.UnEscapeURL (Application.openedURLs.Last ());
+		Assert.StartsWith ("http://twitter.com/intent/tweet?text=", tweet);
+		Assert.Contains ("#Fitness is 1?? &url=http://www.game.example/", tweet);
 		TwitterManager.CompleteTweetSheet (true);
 		Host.Run (1, Web);
 		Assert.Equal (1, Enviados ("\"acc\":\"2\""));

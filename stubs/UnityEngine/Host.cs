@@ -340,6 +340,14 @@ namespace UnityEngine
 				}
 		}
 
+		/// <summary>The application goes to the background (true) or comes back (false):
+		/// OnApplicationPause on every active script, as the device sends it.</summary>
+		public static void ApplicationPause (bool pausa)
+		{
+			foreach (MonoBehaviour mb in Activos ().ToArray ())
+				Invocar (mb, FindMethod (mb.GetType (), "OnApplicationPause"), pausa, true);
+		}
+
 		internal static void LoadLevel (int nivel) { nivelPendiente = nivel; }
 
 		static void CargarNivel ()

@@ -172,17 +172,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		else if (GameConfig.IsIntegradoFacebook())
 		{
-			mensajeConnectToFacebook.gameObject.SetActive(false);//miro si se deve mostrar de inicio
-			mensajeInviteFriendsFacebook.gameObject.SetActive(true);
-			mensajeInviteFriendsFacebook.transform.parent.gameObject.GetComponent<UIButtonMessage>().functionName = "SendInvitationFriends";
-			
-			//miro el check de facebook para invitar amigos (si ha pasado 24h le doy la opcion de invitar)
-			StartCoroutine(QuitarRecompensaInvitarFacebook());
-			
-			iconoFacebookGoldIcon.gameObject.SetActive(true);//pongo el icono de recompensa dorada
-			
-			StartCoroutine(CorreccionTexto(mensajeInviteFriendsFacebook, iconoFacebookGoldIcon));
-			iconoFacebookDiamonddIcon.gameObject.SetActive(false);
+			MostrarInvitarAmigosFacebook();
 		}
 		else
 		{
@@ -1041,16 +1031,23 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		yield return StartCoroutine(WebServices.ConnectFacebook(GameConfig.GetIdUsuario(), GameConfig.GetNickUsuario(), yo["id"].ToString(), yo["name"].ToString()));
 
-		if(GameConfig.IsIntegradoFacebook()) {
-			// Como en Ini con Facebook integrado
-			mensajeConnectToFacebook.gameObject.SetActive(false);
-			mensajeInviteFriendsFacebook.gameObject.SetActive(true);
-			mensajeInviteFriendsFacebook.transform.parent.gameObject.GetComponent<UIButtonMessage>().functionName = "SendInvitationFriends";
-			StartCoroutine(QuitarRecompensaInvitarFacebook());
-			iconoFacebookGoldIcon.gameObject.SetActive(true);
-			StartCoroutine(CorreccionTexto(mensajeInviteFriendsFacebook, iconoFacebookGoldIcon));
-			iconoFacebookDiamonddIcon.gameObject.SetActive(false);
-		}
+		if(GameConfig.IsIntegradoFacebook())
+			MostrarInvitarAmigosFacebook();
+	}
+
+	// Con Facebook integrado (al iniciar o al unir la cuenta) el boton pasa a invitar amigos
+	void MostrarInvitarAmigosFacebook() {
+		mensajeConnectToFacebook.gameObject.SetActive(false);//miro si se deve mostrar de inicio
+		mensajeInviteFriendsFacebook.gameObject.SetActive(true);
+		mensajeInviteFriendsFacebook.transform.parent.gameObject.GetComponent<UIButtonMessage>().functionName = "SendInvitationFriends";
+		
+		//miro el check de facebook para invitar amigos (si ha pasado 24h le doy la opcion de invitar)
+		StartCoroutine(QuitarRecompensaInvitarFacebook());
+		
+		iconoFacebookGoldIcon.gameObject.SetActive(true);//pongo el icono de recompensa dorada
+		
+		StartCoroutine(CorreccionTexto(mensajeInviteFriendsFacebook, iconoFacebookGoldIcon));
+		iconoFacebookDiamonddIcon.gameObject.SetActive(false);
 	}
 
 	// Boton de invitar amigos (Facebook integrado): al terminar el dialogo se cobra la recompensa del dia

@@ -22,13 +22,6 @@ public static class Escena0
 	/// <summary>The main menu is on screen.</summary>
 	public static bool MenuVisible () { return panelMenuPrincipal != null && panelMenuPrincipal.activeInHierarchy && barraPrincipal.activeInHierarchy; }
 
-	/// <summary>The texts of the labels that are on screen.</summary>
-	public static string[] TextosActivos ()
-	{
-		return ((UILabel[])UnityEngine.Object.FindObjectsOfType (typeof(UILabel)))
-			.Where (l => !string.IsNullOrEmpty (l.text)).Select (l => l.name + ": " + l.text).ToArray ();
-	}
-
 	static void Objetos (bool conStarter)
 	{
 		// Assets: the AudioManager prefab (two sources) and the font the labels use.

@@ -1,6 +1,7 @@
-// The start: plays Unity's part for scene 0. Starts the game web server stand-in in this process,
-// points WWW at it, builds scene 0, runs frames until the main menu is shown (or 60 s of game
-// time), then prints the game's log and the texts of the labels on screen.
+// The start: plays Unity's part. Starts the game web server stand-in in this process, points WWW at
+// it, registers the nine scenes, loads scene 0 and runs frames until the main menu is shown (or 60 s
+// of game time), then prints the game's log and the texts of the labels on screen. Then it reads the
+// player's commands from standard input, one a line, until the input ends (see Comandos).
 using System;
 using UnityEngine;
 
@@ -11,17 +12,20 @@ public static class Program
 		int puerto = GameServerStandIn.Start ();
 		WWW.standIn = "http://127.0.0.1:" + puerto;
 		Debug.toConsole = false;
-		Host.RegisterLevel (0, Escena0.Construir);
+		Escena.Registrar ();
 		Escena0.Construir ();
 		// Frames a few milliseconds apart, so the web replies come in game time as they would.
 		bool menu = Host.Run (60f, () => { System.Threading.Thread.Sleep (5); return Escena0.MenuVisible (); });
 		Host.Run (1.5f);
-		GameServerStandIn.Stop ();
 		Console.WriteLine ("== Log");
-		foreach (string l in Debug.lines.ToArray ()) Console.WriteLine (l);
+		foreach (string l in Comandos.Ejecutar ("log")) Console.WriteLine (l);
 		Console.WriteLine ("== Labels on screen");
-		foreach (string t in Escena0.TextosActivos ()) Console.WriteLine (t);
+		foreach (string t in Comandos.Etiquetas ()) Console.WriteLine (t);
 		Console.WriteLine (menu ? "== Main menu shown at " + Time.time + " s, frame " + Time.frameCount : "== Main menu not reached");
+		string linea;
+		while (menu && (linea = Console.ReadLine ()) != null)
+			foreach (string l in Comandos.Ejecutar (linea)) Console.WriteLine ("> " + l);
+		GameServerStandIn.Stop ();
 		return menu ? 0 : 1;
 	}
 }

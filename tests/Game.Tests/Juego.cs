@@ -37,6 +37,49 @@ public static class Juego
 		return carpeta;
 	}
 
+	/// <summary>A fresh run signed in to the cloud, in a room of this game (Map = scene - 1) as
+	/// NetworkManager leaves it before the scene loads: a private test room for the tutorial (not
+	/// done), the room of a remote master (remota, returned), or a public one of its own. No web
+	/// server answers unless the caller sets one: the reports fail, as offline.</summary>
+	public static PhotonPlayer Sala (int map, bool tutorialHecho, int tipo = 0, int reto = 0, bool remota = false)
+	{
+		Nuevo ();
+		PhotonCloud.Reset ();
+		UnityEngine.Random.seed = 7;
+		WWW.standIn = "http://127.0.0.1:9";
+		XMLManager.Ini ();
+		GameConfig.Ini ();
+		if (tutorialHecho) GameConfig.SetTutorialHecho (map + 1, "1");
+		Hashtable p = new Hashtable { { "Ranked", 0 }, { "Map", map }, { "Tipo", tipo } };
+		if (tipo == 3) { p ["RetoNum"] = reto; NetworkManager.retoGame = true; NetworkManager.numReto = reto; }
+		NetworkManager.customGameProperties = p;
+		PhotonNetwork.ConnectUsingSettings ("1.20");
+		Host.Run (5, () => PhotonNetwork.insideLobby);
+		PhotonPlayer remoto = null;
+		if (remota) {
+			remoto = PhotonCloud.CreateRemoteRoom ("remota", p, new[] { "Map", "Tipo" });
+			PhotonNetwork.JoinRoom ("remota");
+		} else if (!tutorialHecho) NetworkManager.CreatePrivateTestRoom ();
+		else PhotonNetwork.CreateRoom ("sala", true, true, 4, p, new[] { "Map", "Tipo" });
+		Host.Run (5, () => PhotonNetwork.room != null);
+		PhotonNetwork.isMessageQueueRunning = false;
+		return remoto;
+	}
+
+	/// <summary>Loads the scene as the game does (Application.LoadLevel) with the start's builders.</summary>
+	public static void Cargar (int nivel)
+	{
+		Escena.Registrar ();
+		Application.LoadLevel (nivel);
+		Host.Step ();
+	}
+
+	/// <summary>The player's tap (Comandos.Tocar) on an object that must take it.</summary>
+	public static void Tocar (GameObject g)
+	{
+		Assert.True (Comandos.Tocar (g), g == null ? "null" : g.name);
+	}
+
 	static object Copia (object v)
 	{
 		if (v is Array) return ((Array)v).Clone ();

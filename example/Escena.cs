@@ -155,7 +155,25 @@ public static class Escena
 		Hijo ("NetworkMiniGamePlay").AddComponent<NetworkMiniGamePlay> ();
 		Varios ("VoteOponents");
 		Hijo ("IAPManager").AddComponent<IAPManager> ();
+		Chat ();
 		return gui;
+	}
+
+	/// <summary>The room's chat: its input, the lines, the arrow that opens it, and the delegate on its
+	/// own scene view (id 2) that takes the other players' lines.</summary>
+	static void Chat ()
+	{
+		GameObject c = Hijo ("Chat");
+		c.AddComponent<UIInput> ();
+		ChatRoom chat = c.AddComponent<ChatRoom> ();
+		chat.mInput = c.GetComponent<UIInput> ();
+		chat.chatDelegate = Hijo ("ChatDelegate").AddComponent<ChatRoomDelegate> ();
+		chat.chatDelegate.gameObject.AddComponent<PhotonView> ().viewID = 2;
+		Host.FillReferences (chat);
+		chat.chatDelegate.chat = chat;
+		chat.chatDelegate.textList = chat.textList;
+		Host.FillReferences (chat.chatDelegate);
+		Boton (chat.flecha.gameObject, chat, "OnChatPress");
 	}
 
 	/// <summary>A minigame's manager on its scene view (id 1): the audio and player prefabs, the

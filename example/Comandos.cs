@@ -16,7 +16,7 @@ public static class Comandos
 	static int lineasLeidas;
 
 	public const string Ayuda = "commands: tap NAME | text NAME WORDS | key KEYCODE | touch X Y | release | swipe up|down|left|right | tilt X Y"
-		+ " | wait SECONDS | room NICK MAP TIPO | join NICK | rpc NICK METHOD ARGS... | leave NICK | drop | labels | log";
+		+ " | button TEXT | wait SECONDS | room NICK MAP TIPO | join NICK | rpc NICK METHOD ARGS... | leave NICK | drop | labels | log";
 
 	/// <summary>Runs one command line and gives the lines to print.</summary>
 	public static string[] Ejecutar (string linea)
@@ -31,6 +31,7 @@ public static class Comandos
 			case "touch": return Uno (Tocar (Num (p [1]), Num (p [2])));
 			case "release": return Uno (Soltar ());
 			case "swipe": return Uno (Deslizar (p [1].ToLowerInvariant ()));
+			case "button": return Uno (Boton (Resto (p, 1)));
 			case "tilt":
 				Input.acceleration = new Vector3 (Num (p [1]), Num (p [2]), 0);
 				return Uno ("tilt " + Input.acceleration);
@@ -149,8 +150,20 @@ public static class Comandos
 			Input.SetTouches (new Touch { phase = f, position = f == TouchPhase.Began ? inicio : inicio + d, deltaPosition = f == TouchPhase.Moved ? d : Vector2.zero });
 			Host.Step ();
 		}
+		// A frame with no touch, which ends the gesture.
 		Input.SetTouches ();
+		Host.Step ();
 		return "swiped " + hacia;
+	}
+
+	/// <summary>A press on the GUI button (OnGUI) with that text, drawn in the last frame; it takes
+	/// the press in the next frame.</summary>
+	static string Boton (string texto)
+	{
+		if (!GUI.buttons.Contains (texto)) return "no GUI button says " + texto + " on screen";
+		GUI.Press (texto);
+		Host.Step ();
+		return "pressed the GUI button " + texto;
 	}
 
 	static string Esperar (float segundos)
@@ -221,11 +234,12 @@ public static class Comandos
 
 	static object Valor (Type t, string s) { return t == typeof(string) ? s : Convert.ChangeType (s, t, CultureInfo.InvariantCulture); }
 
-	/// <summary>The texts of the labels on screen.</summary>
+	/// <summary>The texts of the labels on screen, then those OnGUI drew in the last frame.</summary>
 	public static string[] Etiquetas ()
 	{
 		return ((UILabel[])UnityEngine.Object.FindObjectsOfType (typeof(UILabel)))
-			.Where (l => !string.IsNullOrEmpty (l.text)).Select (l => Ruta (l.gameObject) + ": " + l.text).ToArray ();
+			.Where (l => !string.IsNullOrEmpty (l.text)).Select (l => Ruta (l.gameObject) + ": " + l.text)
+			.Concat (GUI.labels.Select (t => "GUI: " + t)).ToArray ();
 	}
 
 	static string[] Registro ()

@@ -77,14 +77,15 @@ public static class Escena
 
 	static readonly string[] guiones = { "pr", "pf", "pb", "prope", "pcr", "pfac", "pkit", "plum" };
 
-	/// <summary>The player prefab: the dresser with the game's player script (T), its rig, marker,
-	/// shadow and colours.</summary>
+	/// <summary>The player prefab: the dresser with the game's player script (T), its controller, rig,
+	/// marker, shadow and colours, its hit effect hidden.</summary>
 	public static GameObject Jugador<T> () where T : MonoBehaviour
 	{
 		GameObject j = Host.Prefab ("Jugador");
 		T p = j.AddComponent<T> ();
 		PlayerConfigurador c = j.AddComponent<PlayerConfigurador> ();
 		c.player = j;
+		c.characterController = j.AddComponent<CharacterController> ();	// the games that don't move it drop it
 		Host.FillReferences (p, 5);
 		typeof(PlayerConfigurador).GetFields ().First (f => f.FieldType == typeof(T)).SetValue (c, p);
 		Host.FillReferences (c);
@@ -93,8 +94,9 @@ public static class Escena
 		c.playerRig = ((Component)Campo (p, "animationTarget")).gameObject;
 		((GameObject)Campo (p, "refObject")).AddComponent<MeshFilter> ();
 		Campo (p, "colores", new Color32[5]);
+		((GameObject)Campo (p, "efectoParticulas")).SetActive (false);	// shown when hit
 		GameObject sombra = (GameObject)Campo (p, "prefabSombra");
-		Hijo ("s", sombra.transform);
+		Hijo ("s", sombra.transform).AddComponent<MeshRenderer> ();	// the local player's coloured circle
 		sombra.AddComponent<MeshRenderer> ();
 		return j;
 	}
@@ -128,7 +130,10 @@ public static class Escena
 		g.copa [4].transform.GetChild (2).gameObject.AddComponent<UILabel> ();
 		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<UILabel> ();
 		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<LanguageTagLabel> ();
-		Hijo ("b1", Hijo ("b", gui.botonMenuTrasResume.transform).transform);
+		// The menu button shown after resuming: its box holds two parts, the second hidden in ranked games.
+		Transform caja = Hijo ("b", gui.botonMenuTrasResume.transform).transform;
+		Hijo ("b0", caja);
+		Hijo ("b1", caja);
 		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
 		gui.labelPrecioDiamantes.text = "{0}";
 		// Shown later by the game.
@@ -193,11 +198,24 @@ public static class Escena
 		// Left unset: the game sets these while it runs.
 		foreach (string n in new[] { "playerPrincipal", "coronaAsignada" })
 			if (m.transform.Find (n) != null) UnityEngine.Object.DestroyImmediate (m.transform.Find (n).gameObject);
+		// Shown later by the game.
+		foreach (GameObject g in ((GameObject[])Campo (m, "efectosConectarse")).Append ((GameObject)Campo (m, "textoTestModeReady"))) g.SetActive (false);
+		if (m.GetType ().GetField ("retoLabel") != null) ((UILabel)Campo (m, "retoLabel")).gameObject.SetActive (false);
 		GameObject test = (GameObject)Campo (m, "botonTestMode");
 		test.SetActive (false);
 		Boton (test, m, "TestMode");
 		Boton (gui.botonVotaEmpezar, m, "VoteStart");
 		return m;
+	}
+
+	/// <summary>A minigame's tutorial: its references filled, its presenter, speech bubble and labels
+	/// hidden until it shows them.</summary>
+	public static T Tutorial<T> (T t) where T : MonoBehaviour
+	{
+		Host.FillReferences (t);
+		foreach (FieldInfo f in typeof(T).GetFields ().Where (f => typeof(UIWidget).IsAssignableFrom (f.FieldType)))
+			((UIWidget)f.GetValue (t)).gameObject.SetActive (false);
+		return t;
 	}
 
 	/// <summary>A bonus coin of a game, hidden until the generator shows it: renderer, collider,

@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using static Escena;
 
 public static class Escena0
 {
@@ -100,6 +101,10 @@ public static class Escena0
 		GameObject botonCheck = Hijo ("BotonCheckAmigos", mp.menuSelectMiniGames.transform, true);
 		botonCheck.AddComponent<BoxCollider> ();
 		mp.imagenCheckAmigos = Widget<UISprite> ("ImagenCheckAmigos", botonCheck.transform);
+		// The normal or friends' game check: two boxes, the second the friends' button.
+		mp.checkFriends = Widget<CheckboxBinario> ("CheckFriends", mp.menuSelectMiniGames.transform);
+		mp.checkFriends.checkBox1 = Hijo ("CheckNormal", mp.checkFriends.transform);
+		mp.checkFriends.checkBox2 = botonCheck;
 		GameObject botonInvitar = Hijo ("BotonInviteFriends", panelMenuPrincipal.transform, true);
 		// The Facebook button: connects, then (linked) invites friends; it messages the menu's object.
 		UIButtonMessage mensajeFacebook = botonInvitar.AddComponent<UIButtonMessage> ();
@@ -179,8 +184,106 @@ public static class Escena0
 		}
 		// The confirmation window's buttons send to the menu's scripts.
 		mp.botonAceptarMensaje.target = mp.botonCancelarMensaje.target = menu;
+		Botones (mp, ms, mt, mr, cross);
 		foreach (UILabel l in (UILabel[])Resources.FindObjectsOfTypeAll (typeof(UILabel)))
 			if (l.font == null) l.font = fuente;
+	}
+
+	// A button for each handler, named after it, on its page.
+	static void Botones (Transform pagina, Component destino, params string[] funciones)
+	{
+		foreach (string f in funciones) Boton (f, pagina, destino, f);
+	}
+
+	// The pages' buttons and popups, wired as the scene holds them; what the scripts show later
+	// starts hidden.
+	static void Botones (MenuPrincipal mp, MenuSetting ms, MenuTienda mt, MenuListadoRanking mr, CrossPromo cross)
+	{
+		Transform principal = mp.refTweenMenuPrincipal1.transform;
+		Botones (principal, mp, "NavigatorPrePlayMenu", "NavigatorRetos", "NavigatorTienda", "NavigatorLogros", "NavigatorRanking", "NavigatorSetting");
+		Botones (barraPrincipal.transform, mp, "NavigatorTiendaNoItem", "MostrarComprarVidas");
+		Boton ("BotonPlayPulsado", uiRoot.transform, menuStart, "BotonPlayPulsado");
+		mp.botonGameCenter.transform.parent.parent = principal;
+		Boton (mp.botonGameCenter, mp, "MenuConectarGameCenter").SetActive (false);
+		mp.connectToFacebook.transform.parent.parent = principal;
+		mp.mensajeInviteFriendsFacebook.text = "INVITE_FRIENDS 100";
+		mp.mensajeInviteFriendsFacebook.transform.parent.gameObject.AddComponent<BoxCollider> ();
+		foreach (GameObject pagina in new[] { mp.menuPlay, mp.menuPlayRanking, mp.menuSelectMiniGames, mp.menuRanking, mp.menuSetting,
+			mp.menuLogros, mp.menuTienda, mp.menuTiendaNoItem, mp.menuRetos })
+			Boton ("MoveBack", pagina.transform, mp, "MoveBack");
+
+		// Play: the minigames, ranked play (from level 5) and the question that offers it.
+		MenuJugarRanking mj = menu.GetComponent<MenuJugarRanking> ();
+		Botones (mp.menuPlay.transform, mp, "NavigatorPlayMiniGameMenu", "PreguntarPlayRanking");
+		mj.botonRankGame.transform.parent.parent = mp.menuPlay.transform;
+		Boton (mj.botonRankGame, mp, "NavigatorPlayRanking");
+		mj.botonEmpezarJugarRanked.transform.parent.parent = mp.menuPlayRanking.transform;
+		Boton (mj.botonEmpezarJugarRanked.gameObject, mj, "LanzarRankedGame");
+		Popup popup = mp.popup;
+		foreach (GameObject o in new[] { popup.ventana.transform.parent.gameObject, popup.degradado, popup.preguntarPlayRanking }) o.SetActive (false);
+		Boton ("NavigatorPlayRanking", popup.preguntarPlayRanking.transform, mp, "NavigatorPlayRanking");
+		Boton ("Ocultar", popup.preguntarPlayRanking.transform, popup, "Ocultar");
+		MenuEmergenteRanking er = menu.GetComponent<MenuEmergenteRanking> ();
+		Boton ("PlayMenuRanking", mp.menuPlayRanking.transform, er, "PlayMenuRanking");
+		er.degradado.SetActive (false);
+		er.menuRanking.SetActive (false);
+		Boton ("HideMenuRanking", er.menuRanking.transform, er, "HideMenuRanking");
+
+		// The minigames page: quick match of each, normal or friends' game, and the pack's popup.
+		Transform juegos = mp.menuSelectMiniGames.transform;
+		Botones (juegos, mp, "JugarRunner", "JugarFitness", "JugarBalance", "JugarRope", "JugarClassroom", "JugarFactory", "JugarKitchen", "JugarLumberJack");
+		CheckboxBinario check = mp.checkFriends;
+		Boton (check.checkBox1, check, "SetCheckBox1");
+		Boton (check.checkBox2, check, "SetCheckBox2");
+		foreach (GameObject c in new[] { check.checkBox1, check.checkBox2 }) c.AddComponent<UISlicedSprite> ();
+		MenuEmergenteMiniJuegos em = menu.GetComponent<MenuEmergenteMiniJuegos> ();
+		Boton ("PlayMenuMiniJuegos", juegos, em, "PlayMenuMiniJuegos");
+		em.degradado.SetActive (false);
+		em.menuMiniJuegos.SetActive (false);
+		Boton (em.degradado, em, "HideMenuMiniJuegosDegradado");
+		Botones (em.menuMiniJuegos.transform, em, "ComprarPackMiniJuegos", "HideMenuMiniJuegos");
+
+		Botones (mp.menuRanking.transform, mr, "ClickedTopNacional", "ClickedTopInternacional");
+		Botones (mp.menuTienda.transform, mt, "BotonTiendaPremium", "BotonTiendaComprados", "BotonTiendaCabeza", "BotonTiendaTorso", "BotonTiendaPiernas",
+			"BotonTiendaPies", "BotonGeneroFemenino", "BotonGeneroMasculino", "BotonGetMoreCoins", "BotonComprarEquipar");
+
+		// Settings: the nick's send button, sound and music, the links.
+		Transform ajustes = mp.menuSetting.transform;
+		Boton (ms.botonEnviar, ms, "ButtonCambioNick");
+		Botones (ajustes, ms, "OpenFollowFacebook", "OpenFollowTwitter", "OpenFollowWeb");
+		Botones (ajustes, mp, "OpenHelpWindow", "OpenVoteNewMinigames", "OpenPrivacyPolicy");
+		foreach (bool sonido in new[] { true, false }) {
+			GameObject g = Hijo (sonido ? "CheckAudio" : "CheckMusica", ajustes);
+			g.AddComponent<BoxCollider> ();
+			CheckboxAudioMusica c = g.AddComponent<CheckboxAudioMusica> ();
+			c.audio = sonido;
+			c.imagen = Widget<UISprite> ("Imagen", g.transform);
+		}
+
+		// Challenges: a button each, with its popup (scale and alpha tweens), its arrow and its go button.
+		for (int n = 1; n <= GameConfig.RETO_ESCENARIO.Length; n++) {
+			GameObject g = Hijo ("Reto" + n, mp.menuRetos.transform);
+			g.AddComponent<BoxCollider> ();
+			BotonReto b = g.AddComponent<BotonReto> ();
+			b.numReto = n;
+			Host.FillReferences (b);
+			b.mensaje.AddComponent<TweenScale> ();
+			b.mensaje.AddComponent<TweenAlpha> ();
+			b.mensaje.SetActive (false);
+			b.flechaIndicador.SetActive (false);
+			Boton (b.botonGo, b, "LanzarReto");
+		}
+
+		// Popups: lives, the daily streak, the cross-promotion.
+		mp.popupVidas.SetActive (false);
+		Botones (mp.popupVidas.transform, mp, "ComprarPackVidas1", "ComprarPackVidas2", "ComprarPackVidas3", "OcultarComprarVidas");
+		MenuRachaDiaria racha = menu.GetComponent<MenuRachaDiaria> ();
+		racha.panel.SetActive (false);
+		Boton ("ClickAndCloseDiaria", racha.panel.transform, racha, "ClickAndCloseDiaria");
+		foreach (UITexture t in new[] { cross.fondoPopupIMG, cross.botonPopupIMG, cross.botonCancelPopupIMG }) t.gameObject.SetActive (false);
+		cross.blackFondo.SetActive (false);
+		Boton (cross.botonPopupIMG.gameObject, cross, "OnPulsadoDownload");
+		Boton (cross.botonCancelPopupIMG.gameObject, cross, "OnPulsadoCancel");
 	}
 
 	// Fills a component's unset references with blanks. Each blank gets its own parent (a button with
@@ -220,26 +323,6 @@ public static class Escena0
 		GameObject panel = Hijo (nombre + "Panel", padre, true);
 		panel.AddComponent<UIDraggablePanel> ();
 		return Widget<UIGrid> (nombre, panel.transform);
-	}
-
-	static GameObject Hijo (string nombre, Transform padre, bool activo = true)
-	{
-		GameObject g = new GameObject (nombre);
-		g.transform.parent = padre;
-		g.SetActive (activo);
-		return g;
-	}
-
-	static T Widget<T> (string nombre, Transform padre, bool activo = true) where T : Component
-	{
-		return Hijo (nombre, padre, activo).AddComponent<T> ();
-	}
-
-	static T Tween<T> (GameObject g) where T : UITweener
-	{
-		T t = g.AddComponent<T> ();
-		t.enabled = false;
-		return t;
 	}
 
 	// A menu panel with its slide tweens (in, back in, out), still until played.

@@ -222,6 +222,10 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 			}
 		}
 
+		yield return StartCoroutine(Empezar(numJugador));
+	}
+
+	IEnumerator Empezar(int numJugador){
 		yield return StartCoroutine(GamePlayGui.instance.StartGame());
 		StartCoroutine(ActivarJugadores(numJugador));
 		for(int i=0;i<MAXPLAYERS;i++){
@@ -345,8 +349,8 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 			botonesPizarra[pos].Mostrar(valoresPaso[j],pos);
 		}
 
-		//En el tutorial se espera a que acierte; si no, el tiempo del paso
-		if(!GameConfig.GetTutorialHecho(5)){
+		//En los 4 pasos del tutorial se espera a que acierte; si no, el tiempo del paso
+		if(!GameConfig.GetTutorialHecho(5) && indice<4){
 			while(!acertado && !muerto && !finalizada)
 				yield return 0;
 		}else{
@@ -454,13 +458,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		if(PhotonNetwork.room!=null && PhotonNetwork.room.open)
 			PhotonNetwork.room.open=false;
 
-		yield return StartCoroutine(GamePlayGui.instance.StartGame());
-		StartCoroutine(ActivarJugadores(numJugador));
-		for(int i=0;i<MAXPLAYERS;i++){
-			jugadoresTiempoConectado[i]=Time.time;
-		}
-		ultimoCheckeoConectados=Time.time;
-		iniciado=true;
+		yield return StartCoroutine(Empezar(numJugador));
 		Destroy(waitinOpponents[0].transform.parent.gameObject);
 		botonTestMode.SetActive(false);
 	}

@@ -19,9 +19,7 @@ public class EscenarioDestruccion : MonoBehaviour {
         if (other.tag == "Obstaculos")
         {
             other.gameObject.SetActive(false);
-            // The key is the player taken from this object's Obstaculo. This needs an Obstaculo on
-            // the same object, or the call throws.
-            RunnerManager.instance.colaObjetos[GetComponent<Obstaculo>().jugador].Add(GetComponent<Obstaculo>().obstaculo, other.gameObject);
+            RunnerManager.instance.colaObjetos[other.GetComponent<Obstaculo>().jugador].Add(other.GetComponent<Obstaculo>().obstaculo, other.gameObject);
         }
     }
 }

@@ -279,26 +279,10 @@ public class KitchenManager : Photon.MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		textoTestModeReady.SetActive(false);
 
-		yield return StartCoroutine(CheckConexion());
+		yield return StartCoroutine(NetworkMiniGamePlay.instance.CheckConexion());
 		NetworkManager.CreatePrivateTestRoom();
 		GamePlayGui.instance.PartidaPrivada();
 		StartCoroutine(ForzarReady(NetworkManager.numJugadorRoom));
-	}
-
-	IEnumerator CheckConexion()
-	{
-		while (PhotonNetwork.connectionState == ConnectionState.InitializingApplication)
-			yield return null;
-		if (PhotonNetwork.connectionState == ConnectionState.Connecting)
-			yield break;
-		while (PhotonNetwork.connectionState == ConnectionState.Disconnecting)
-			yield return null;
-
-		if (!PhotonNetwork.connected)
-			PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue(1) + string.Empty);
-
-		while (PhotonNetwork.connectionState == ConnectionState.Connecting || !PhotonNetwork.connected)
-			yield return null;
 	}
 
 	/// <summary>
@@ -460,6 +444,7 @@ public class KitchenManager : Photon.MonoBehaviour
 				continue;
 			cogidas[i] = i == acierto ? fruta : KitchenGeneracion.instance.RandomFrutaAleatoria(fruta, cogidas);
 			platos[i].Ini(cogidas[i]);
+			platos[i].collider.enabled = true;
 			platos[i].gameObject.GetComponentInChildren<UISprite>().spriteName = "kitchen_fruta_" + cogidas[i];
 		}
 	}
@@ -489,6 +474,9 @@ public class KitchenManager : Photon.MonoBehaviour
 			return;
 		}
 
+		// The order is done: its plates take no more taps while they fade out.
+		foreach (BotonPlatoKitchen plato in platos)
+			plato.collider.enabled = false;
 		StartCoroutine(OcultarPlatos(0.5f));
 		if (pausar)
 		{

@@ -1031,8 +1031,12 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		yield return StartCoroutine(WebServices.ConnectFacebook(GameConfig.GetIdUsuario(), GameConfig.GetNickUsuario(), yo["id"].ToString(), yo["name"].ToString()));
 
-		if(GameConfig.IsIntegradoFacebook())
+		if(GameConfig.IsIntegradoFacebook()) {
 			MostrarInvitarAmigosFacebook();
+			// Ya no es invitado: la casilla de partidas de amigos vuelve a poder pulsarse, como al iniciar
+			imagenCheckAmigos.color = new Color(imagenCheckAmigos.color.r, imagenCheckAmigos.color.g, imagenCheckAmigos.color.b, 1f);
+			imagenCheckAmigos.transform.parent.gameObject.collider.enabled = true;
+		}
 	}
 
 	// Con Facebook integrado (al iniciar o al unir la cuenta) el boton pasa a invitar amigos
@@ -1133,8 +1137,7 @@ public class MenuPrincipal : MonoBehaviour {
 
 			yield return new WaitForSeconds(1);
 			
-			if(PhotonNetwork.connected)	// sin Photon UsuariosConectados da "?"
-				labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
+			labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
 			
 			foreach( RoomInfo ri in PhotonNetwork.GetRoomList()){
 			    if( ri != null && ri.open == true && ri.visible == true && 

@@ -329,7 +329,7 @@ public class NetworkManager : MonoBehaviour {
             // so maps must stay within 1 to 9.
             int mapa = int.Parse(PhotonNetwork.room.name[0]+"");
             GameConfig.SetTutorialHecho(mapa,1+"");
-            customGameProperties["Map"] = (int)mapa;
+            customGameProperties["Map"] = (int)mapa-1;
             Application.LoadLevel(mapa);
         }
                 

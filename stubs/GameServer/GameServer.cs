@@ -2,8 +2,9 @@
 // WebServices makes and checks it) and for the other hosts the game asks: www.geoplugin.net
 // (country), graph.facebook.com (pictures), crosspromo.example (cross-promotion). Loopback only.
 // The engine stand-in's WWW sends it every request when GAME_WEB_STANDIN is set, with the original
-// host in the header X-Original-Host. Players are kept in memory while it runs; the shop catalogue
-// and the reward tables are in catalogo.json.
+// host in the header X-Original-Host. Players (with the days of their check-ins) are kept in memory
+// while it runs; the shop catalogue and the reward tables are in catalogo.json; the key, the
+// country, the status flags and the cross-promotion answers come from settings (README).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +23,11 @@ public static class GameServerStandIn
 	{
 		public string id, nick, nickC = "", pais, cont, idFace = "", nickFace = "", gen = "1";
 		public int gold, diam, exp, lvl = 1, puntos, vidas = 10, reto = 1, art, pwN, pwR, nrg;
-		public bool ifr, fus;
+		// The days of the check-ins, oldest first; the streak days spent on the streak achievement,
+		// by the day of the claim; the days of the last daily invite and share.
+		public List<DateTime> entradas = new List<DateTime> ();
+		public Dictionary<DateTime, int> gastados = new Dictionary<DateTime, int> ();
+		public DateTime? invito, compartio;
 		public string[] pj = { "1_1", "1_1", "1_1", "1_1" };
 		public List<string> amigos = new List<string> (), amigosFace = new List<string> (), noTienda = new List<string> ();
 		public Dictionary<string, string> comprados = new Dictionary<string, string> (), logros = new Dictionary<string, string> ();
@@ -33,12 +38,12 @@ public static class GameServerStandIn
 	static readonly object cerrojo = new object ();
 	static readonly byte[] png = Convert.FromBase64String ("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGP4DwQACfsD/fteaysAAAAASUVORK5CYII=");
 	static readonly JsonElement catalogo = JsonDocument.Parse (typeof (GameServerStandIn).Assembly.GetManifestResourceStream ("catalogo.json")).RootElement;
+	// The days in a row each level of the streak achievement asks (LogroObject).
+	static readonly int[] diasLogroRacha = { 5, 10, 20, 50, 100 };
 	static readonly int[] monedas = { 20, 20, 15, 10, 5 }, monedasRank = { 250, 250, 100, 0, 0 }, exper = { 25, 25, 15, 10, 5 }, experRank = { 100, 100, 50, 25, 15 }, puntosRank = { 20, 20, 15, 5, 0 };
 	static HttpListener listener;
 	static int puerto;
 	static Dictionary<string, Jugador> jugadores;
-	/// <summary>Host: the login streak (days) the answers give; above 0 the menu shows it.</summary>
-	public static int racha;
 
 	public static void Main (string[] args)
 	{
@@ -97,9 +102,15 @@ public static class GameServerStandIn
 			try {
 				Atender (c);
 			} catch (Exception e) {
+				// Stopped while answering: the server ends quietly.
+				if (!l.IsListening)
+					return;
 				Console.WriteLine ("GameServer: " + e);
-				c.Response.StatusCode = 500;
-				c.Response.Close ();
+				try {
+					c.Response.StatusCode = 500;
+					c.Response.Close ();
+				} catch (Exception) {
+				}
 			}
 		}
 	}
@@ -178,6 +189,8 @@ public static class GameServerStandIn
 			firmados = new[] { "i", "l", "g", "b", "lvl", "t" };
 			break;
 		case "checkin":
+			if (j != null)
+				Entrar (j);
 			r ["f"] = Lista (Amigos (d), false);
 			r ["rf"] = "0";
 			break;
@@ -187,8 +200,8 @@ public static class GameServerStandIn
 		case "status":
 			r ["v"] = "1.20";
 			r ["e"] = j == null ? "0" : "1";
-			r ["o_m"] = "0";
-			r ["ma"] = "0";
+			r ["o_m"] = Env ("GAME_SERVER_OFFER", "0");
+			r ["ma"] = Env ("GAME_SERVER_MAINTENANCE", "0");
 			r ["ret_act"] = (j == null ? 1 : j.reto) + "";
 			r ["it"] = catalogo.GetProperty ("it");
 			r ["itnt"] = catalogo.GetProperty ("itnt");
@@ -284,18 +297,18 @@ public static class GameServerStandIn
 		case "report_varios":
 			if (j == null)
 				return cero;
-			// The daily invite (acc 1) and share (acc 2) pay 100 coins once.
-			if (d ["acc"] == "1" && !j.ifr) {
-				j.ifr = true;
+			// The daily invite (acc 1) and share (acc 2) pay 100 coins once a day.
+			if (d ["acc"] == "1" && !Hoy (j.invito)) {
+				j.invito = DateTime.Today;
 				j.gold += 100;
-			} else if (d ["acc"] == "2" && !j.fus) {
-				j.fus = true;
+			} else if (d ["acc"] == "2" && !Hoy (j.compartio)) {
+				j.compartio = DateTime.Today;
 				j.gold += 100;
 			} else if (d ["acc"] == "3") {
 				j.nickC = d ["val"];
 			}
-			r ["ifr"] = j.ifr ? "1" : "0";
-			r ["fus"] = j.fus ? "1" : "0";
+			r ["ifr"] = Hoy (j.invito) ? "1" : "0";
+			r ["fus"] = Hoy (j.compartio) ? "1" : "0";
 			r ["c"] = j.gold + "";
 			break;
 		case "report_logros":
@@ -304,6 +317,8 @@ public static class GameServerStandIn
 			JsonElement premios = catalogo.GetProperty ("logros").GetProperty (d ["id_logro"]);
 			int premio = premios [Math.Min (int.Parse (d ["nivel"]), premios.GetArrayLength ()) - 1].GetInt32 ();
 			j.logros [d ["id_logro"]] = d ["nivel"];
+			if (d ["id_logro"] == "1")
+				j.gastados [DateTime.Today] = j.gastados.GetValueOrDefault (DateTime.Today) + diasLogroRacha [Math.Min (int.Parse (d ["nivel"]), 5) - 1];
 			if (d ["id_logro"] == "5")
 				j.diam += premio;
 			else
@@ -365,17 +380,51 @@ public static class GameServerStandIn
 		r ["vid"] = j.vidas + "";
 		r ["svid"] = "0";
 		r ["nrg"] = j.nrg + "";
-		r ["ifr"] = j.ifr ? "1" : "0";
-		r ["fus"] = j.fus ? "1" : "0";
-		r ["stk"] = Math.Max (1, racha) + "";
-		r ["lstk"] = "1";
-		r ["sstk"] = racha > 0 ? "1" : "0";
+		r ["ifr"] = Hoy (j.invito) ? "1" : "0";
+		r ["fus"] = Hoy (j.compartio) ? "1" : "0";
+		// The streak: the days in a row up to this check-in. Its popup shows on a day's first
+		// check-in (not the very first); the streak achievement counts the days not yet spent on it.
+		bool primera = Entrar (j);
+		int racha = 0;
+		while (j.entradas.Contains (DateTime.Today.AddDays (-racha)))
+			racha++;
+		r ["stk"] = racha + "";
+		r ["sstk"] = primera && j.entradas.Count > 1 ? "1" : "0";
+		r ["lstk"] = Math.Max (0, racha - j.gastados.Where (g => g.Key > DateTime.Today.AddDays (-racha)).Sum (g => g.Value)) + "";
 		r ["art"] = j.art + "";
 		r ["pw_n"] = j.pwN + "";
 		r ["pw_r"] = j.pwR + "";
 		if (j.nickC != "")
 			r ["ni_c"] = j.nickC;
 		Posiciones (j, r);
+	}
+
+	/// <summary>A check-in: today joins the player's days; true if it is the day's first.</summary>
+	static bool Entrar (Jugador j)
+	{
+		if (j.entradas.Contains (DateTime.Today))
+			return false;
+		j.entradas.Add (DateTime.Today);
+		return true;
+	}
+
+	static bool Hoy (DateTime? dia)
+	{
+		return dia == DateTime.Today;
+	}
+
+	/// <summary>Host: the player's last check-in was on that day; the other stored days move with it,
+	/// as if the days between had passed.</summary>
+	public static void UltimaEntrada (string id, DateTime dia)
+	{
+		lock (cerrojo) {
+			Jugador j = jugadores [id];
+			TimeSpan d = dia.Date - j.entradas.Last ();
+			j.entradas = j.entradas.Select (e => e + d).ToList ();
+			j.gastados = j.gastados.ToDictionary (g => g.Key + d, g => g.Value);
+			j.invito += d;
+			j.compartio += d;
+		}
 	}
 
 	static void Posiciones (Jugador j, Dictionary<string, object> r)

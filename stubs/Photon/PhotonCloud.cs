@@ -1,7 +1,7 @@
-// Stand-in for the Photon cloud, in process: rooms, players, the lobby list and buffered RPCs, and
-// PUN's PhotonHandler, which hands the answers to the scene's scripts a frame later (held while
-// PhotonNetwork.isMessageQueueRunning is false). The host (a test or the start) plays the other
-// players through the public calls below and reads back what this client sent.
+// Stand-in for the Photon cloud, in process: rooms, players, the lobby list, buffered RPCs and its
+// clock, and PUN's PhotonHandler, which hands the answers to the scene's scripts a frame later
+// (held while PhotonNetwork.isMessageQueueRunning is false). The host (a test or the start) plays
+// the other players through the public calls below and reads back what this client sent.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +36,8 @@ public static class PhotonCloud
 	public static int ping = 30;
 	/// <summary>While false, connecting fails (OnFailedToConnectToPhoton).</summary>
 	public static bool reachable = true;
+	/// <summary>The cloud's clock in milliseconds (Unix time, wrapping as the server's int timestamps do).</summary>
+	public static int serverTime { get { return unchecked ((int)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ()); } }
 
 	class Mensaje { public int frame; public Action accion; }
 	static readonly List<Mensaje> cola = new List<Mensaje> ();

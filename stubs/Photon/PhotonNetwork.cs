@@ -15,7 +15,10 @@ public class ServerSettings { public string ServerAddress = "app-eu.exitgamesclo
 public class PhotonPeer
 {
 	public int DisconnectTimeout = 10000;
-	public int ServerTimeInMilliSeconds { get { return (int)(Time.time * 1000); } }
+	// The cloud's time less the local tick count, known once a timestamp was fetched.
+	internal int? desfase;
+	/// <summary>The cloud's time as this client reckons it; 0 until a timestamp was fetched.</summary>
+	public int ServerTimeInMilliSeconds { get { return desfase.HasValue ? unchecked (Environment.TickCount + desfase.Value) : 0; } }
 }
 
 public static class PhotonNetwork
@@ -48,7 +51,14 @@ public static class PhotonNetwork
 	/// <summary>Everyone in the cloud's rooms, plus this client while it is outside a room.</summary>
 	public static int countOfPlayers { get { return PhotonCloud.rooms.Sum (r => r.playerCount) + (connected && room == null ? 1 : 0); } }
 	public static int GetPing () { return PhotonCloud.ping; }
-	public static void FetchServerTimestamp () { }
+	/// <summary>Asks the cloud its time; the answer (half a ping on its way) sets the peer's reckoning.</summary>
+	public static void FetchServerTimestamp ()
+	{
+		if (!connected) { Debug.Log ("FetchServerTimestamp() was skipped. Client is not connected."); return; }
+		PhotonCloud.Responder (() => {
+			if (connected) networkingPeer.desfase = unchecked (PhotonCloud.serverTime + PhotonCloud.ping / 2 - Environment.TickCount);
+		});
+	}
 
 	/// <summary>The lobby's list: the visible rooms, each with only its lobby-listed properties.</summary>
 	public static RoomInfo[] GetRoomList ()

@@ -1,5 +1,5 @@
 // Stand-ins for Chartboost (ads), Flurry (analytics) and iTween (tweens): plain stand-ins that
-// record what they are asked; iTween keeps the last tween asked for each object.
+// record what they are asked; iTween keeps every tween asked of each object.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,14 +28,19 @@ public static class FlurryAgent
 
 public static class iTween
 {
-	/// <summary>The last tween asked for each object: its kind and parameters.</summary>
-	public static readonly Dictionary<GameObject, KeyValuePair<string, Hashtable>> tweens = new Dictionary<GameObject, KeyValuePair<string, Hashtable>> ();
+	/// <summary>The tweens asked of each object, oldest first: their kind and parameters.</summary>
+	public static readonly Dictionary<GameObject, List<KeyValuePair<string, Hashtable>>> tweens = new Dictionary<GameObject, List<KeyValuePair<string, Hashtable>>> ();
 	public static Hashtable Hash (params object[] args)
 	{
 		Hashtable h = new Hashtable ();
 		for (int i = 0; i + 1 < args.Length; i += 2) h [args [i]] = args [i + 1];
 		return h;
 	}
-	public static void ScaleTo (GameObject go, Hashtable h) { tweens [go] = new KeyValuePair<string, Hashtable> ("ScaleTo", h); }
-	public static void ColorTo (GameObject go, Color c, float t) { tweens [go] = new KeyValuePair<string, Hashtable> ("ColorTo", Hash ("color", c, "time", t)); }
+	public static void ScaleTo (GameObject go, Hashtable h) { Pedir (go, "ScaleTo", h); }
+	public static void ColorTo (GameObject go, Color c, float t) { Pedir (go, "ColorTo", Hash ("color", c, "time", t)); }
+	static void Pedir (GameObject go, string tipo, Hashtable h)
+	{
+		if (!tweens.ContainsKey (go)) tweens [go] = new List<KeyValuePair<string, Hashtable>> ();
+		tweens [go].Add (new KeyValuePair<string, Hashtable> (tipo, h));
+	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for Unity 4's rendering, animation, audio, particle, physics and camera components:
-// plain holders that keep what is set and played and draw nothing. CharacterController.Move moves
-// the transform; no physics engine runs (collisions and triggers are sent by the host).
+// Stand-in for Unity 4's rendering, animation, audio, particle, physics and camera components and
+// the immediate-mode GUI: plain holders that keep what is set, played and drawn, and draw nothing.
+// CharacterController.Move moves the transform; no physics engine runs (collisions and triggers
+// are sent by the host).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,11 +37,35 @@ namespace UnityEngine
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
 		public Texture2D (int w, int h) { width = w; height = h; name = "Texture2D"; }
 		public Texture2D (int w, int h, TextureFormat f, bool mipmap) : this (w, h) { }
-		// Lays the textures side by side in one row; the rects are in 0..1 UV space, in list order.
+		// Packs the textures at their sizes in rows, tallest first, into the smallest power-of-two
+		// atlas that holds them, up to maximo a side (past that they are scaled down by halves);
+		// this texture takes the atlas's size; the rects are their places in 0..1, in list order.
 		public Rect[] PackTextures (Texture2D[] texturas, int margen, int maximo = 2048)
 		{
-			int n = texturas.Length;
-			return Enumerable.Range (0, n).Select (i => new Rect ((float)i / n, 0, 1f / n, 1)).ToArray ();
+			int[] lados = Enumerable.Range (0, 31).Select (i => 1 << i).TakeWhile (l => l <= maximo).ToArray ();
+			var tamanios = lados.SelectMany (w => lados.Select (h => new { w, h })).OrderBy (t => t.w * t.h).ThenByDescending (t => t.w).ToArray ();
+			for (float escala = 1; escala * maximo >= 1; escala /= 2)
+				foreach (var t in tamanios) {
+					Rect[] r = Colocar (texturas, margen, escala, t.w, t.h);
+					if (r == null) continue;
+					width = t.w; height = t.h;
+					return r;
+				}
+			return null;
+		}
+		static Rect[] Colocar (Texture2D[] texturas, int margen, float escala, int ancho, int alto)
+		{
+			Rect[] r = new Rect[texturas.Length];
+			int x = 0, y = 0, fila = 0;
+			foreach (int i in Enumerable.Range (0, texturas.Length).Where (i => texturas [i] != null).OrderByDescending (i => texturas [i].height)) {
+				int w = Math.Max (1, (int)(texturas [i].width * escala)), h = Math.Max (1, (int)(texturas [i].height * escala));
+				if (x > 0 && x + w > ancho) { x = 0; y += fila + margen; fila = 0; }
+				if (x + w > ancho || y + h > alto) return null;
+				r [i] = new Rect ((float)x / ancho, (float)y / alto, (float)w / ancho, (float)h / alto);
+				x += w + margen;
+				fila = Math.Max (fila, h);
+			}
+			return r;
 		}
 		public bool LoadImage (byte[] datos) { return datos != null && datos.Length > 0; }
 		public void Apply () { }
@@ -325,15 +350,30 @@ namespace UnityEngine
 
 	public class Light : Behaviour { public float intensity = 1f; public Color color = Color.white; }
 
+	/// <summary>Draws nothing; keeps what OnGUI drew in the last frame (labels, button texts) and
+	/// the buttons the host pressed, which return true in the next frame.</summary>
 	public static class GUI
 	{
 		public static Color color = Color.white;
 		public static int depth;
-		/// <summary>The text of every label drawn (GUI and GUILayout), newest last, for a host to read.</summary>
+		/// <summary>The text of every label drawn (GUI and GUILayout) in the last frame, in order.</summary>
 		public static readonly List<string> labels = new List<string> ();
+		/// <summary>The text of every button drawn in the last frame, in order.</summary>
+		public static readonly List<string> buttons = new List<string> ();
+		static readonly List<string> pulsados = new List<string> (), pulsando = new List<string> ();
+		/// <summary>Host: the player presses the button with that text; it returns true in the next frame.</summary>
+		public static void Press (string texto) { pulsados.Add (texto); }
+		// Before the frame's OnGUI calls: the last frame's drawing goes, this frame's presses come in.
+		internal static void EmpezarFrame ()
+		{
+			labels.Clear (); buttons.Clear (); pulsando.Clear ();
+			pulsando.AddRange (pulsados); pulsados.Clear ();
+		}
+		internal static void Reiniciar () { EmpezarFrame (); pulsando.Clear (); }
+		internal static bool Boton (string t) { buttons.Add (t); return pulsando.Contains (t); }
 		public static void Label (Rect r, string t) { labels.Add (t); }
 		public static void Label (Rect r, string t, GUIStyle s) { labels.Add (t); }
-		public static bool Button (Rect r, string t) { return false; }
+		public static bool Button (Rect r, string t) { return Boton (t); }
 		public static void DrawTexture (Rect r, Texture t) { }
 		public static void Box (Rect r, string t) { }
 	}
@@ -341,7 +381,7 @@ namespace UnityEngine
 	public static class GUILayout
 	{
 		public static void Label (string t, params GUILayoutOption[] o) { GUI.labels.Add (t); }
-		public static bool Button (string t, params GUILayoutOption[] o) { return false; }
+		public static bool Button (string t, params GUILayoutOption[] o) { return GUI.Boton (t); }
 		public static void BeginArea (Rect r) { }
 		public static void EndArea () { }
 		public static void BeginHorizontal () { }

@@ -1,8 +1,8 @@
 // The engine stand-in's frame loop: what Unity's player does for the game's scripts. A host (the
 // start program or a test) builds a scene's objects, registers a loader per level and calls
-// Step/Run; Host keeps the scene, calls the MonoBehaviour callbacks by reflection, runs coroutines,
-// invokes, end-of-frame destruction and level loads. An exception in a callback is logged and the
-// loop goes on, as in Unity.
+// Step/Run; Host keeps the scene, calls the MonoBehaviour callbacks by reflection (OnGUI after
+// LateUpdate), runs coroutines, invokes, end-of-frame destruction and level loads. An exception
+// in a callback is logged and the loop goes on, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,7 +64,7 @@ namespace UnityEngine
 			foreach (GameObject g in objetos.ToArray ()) g.destroyed = true;
 			objetos.Clear (); corrutinas.Clear (); invocaciones.Clear (); destruir.Clear (); cargadores.Clear ();
 			nivelPendiente = -1; pendientesDespertar = null;
-			Time.Reiniciar (); Input.Reiniciar (); PlayerPrefs.Recargar (); Resources.Vaciar ();
+			Time.Reiniciar (); Input.Reiniciar (); PlayerPrefs.Recargar (); Resources.Vaciar (); GUI.Reiniciar ();
 			Application.loadedLevel = 0;
 		}
 
@@ -101,6 +101,8 @@ namespace UnityEngine
 			}
 			foreach (Coroutine c in corrutinas.ToArray ()) if (!c.alFinal) c.Seguir ();
 			foreach (MonoBehaviour mb in Activos ().ToArray ()) if (Vivo (mb)) Call (mb, "LateUpdate");
+			GUI.EmpezarFrame ();
+			foreach (MonoBehaviour mb in Activos ().ToArray ()) if (Vivo (mb)) Call (mb, "OnGUI");
 			foreach (Coroutine c in corrutinas.ToArray ()) if (c.alFinal) c.Seguir ();
 			corrutinas.RemoveAll (c => c.terminada);
 			foreach (var d in destruir.ToArray ())

@@ -13,7 +13,6 @@ public class AchievementsRankingTest : IDisposable
 	public AchievementsRankingTest ()
 	{
 		Juego.Nuevo ();
-		PhotonCloud.Reset ();
 		Host.frameTime = 0.1f;
 		GameServerStandIn.Stop ();	// a fresh store of players
 		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
@@ -29,13 +28,11 @@ public class AchievementsRankingTest : IDisposable
 	static bool Hasta (Func<bool> c) { System.Threading.Thread.Sleep (1); return c (); }
 	static void Esperar (Func<bool> c, float segundos = 10f) { Assert.True (Host.Run (segundos, () => Hasta (c))); }
 	static bool Log (string texto) { return Debug.lines.ToArray ().Any (l => l.Contains (texto)); }
-	static void Tocar (GameObject g) { g.SendMessage ("OnClick", SendMessageOptions.DontRequireReceiver); }
 
-	void Arrancar (Action escena = null)
+	void Arrancar ()
 	{
-		Host.RegisterLevel (0, Escena0.Construir);
+		Escena.Registrar ();
 		Escena0.Construir ();
-		if (escena != null) Host.Build (escena);
 		Esperar (Escena0.MenuVisible, 30f);
 	}
 
@@ -50,7 +47,7 @@ public class AchievementsRankingTest : IDisposable
 		Host.Step ();
 		Esperar (Escena0.MenuVisible);
 		Assert.Equal ("2", mp.logrosPendientes.text);
-		Host.Call (mp, "NavigatorLogros");
+		Juego.Tocar ("NavigatorLogros");
 		Host.Step ();
 		BotonLogro[] b = mp.GetComponent<MenuLogros> ().logrosMostrados.Select (g => g.GetComponent<BotonLogro> ()).ToArray ();
 		Assert.Equal (new[] { "LOGRO_RACHA_1", "LOGRO_NIVEL_1", "LOGRO_TIENDA_1", "LOGRO_NORMAL_1", "LOGRO_RANKING_1" }, b.Select (x => x.titulo.text));
@@ -60,9 +57,9 @@ public class AchievementsRankingTest : IDisposable
 		Assert.Equal (new[] { false, false, false, true, true }, b.Select (x => x.cobrar.activeSelf));
 		Assert.True (b [4].iconoDiamantes.gameObject.activeSelf && !b [4].iconoOro.gameObject.activeSelf);
 
-		Tocar (b [0].gameObject);	// not reached: nothing
+		Juego.Tocar (b [0].gameObject);	// not reached: nothing
 		Assert.False (Log (" REPORT LOGRO :"));
-		Tocar (b [3].gameObject);
+		Juego.Tocar (b [3].gameObject);
 		Esperar (() => Log ("SEG PASADA REPORT LOGROS") && b [3].titulo.text == "LOGRO_NORMAL_2");
 		Assert.True (Log ("\"id_logro\":\"4\",\"nivel\":\"1\""));
 		Assert.Equal (60, GameConfig.GetGold ());
@@ -70,7 +67,7 @@ public class AchievementsRankingTest : IDisposable
 		Assert.False (b [3].cobrar.activeSelf);
 		// Only the claimed one moved on: the streak's first tier is still to be reached.
 		Assert.Equal (new[] { 1, 1, 1, 2, 1 }, Enumerable.Range (1, 5).Select (t => LogrosConfig.GetInstance ().GetLogroMostrar (t).GetNivel ()));
-		Tocar (b [4].gameObject);
+		Juego.Tocar (b [4].gameObject);
 		Esperar (() => GameConfig.GetGoldPremium () == 2 && b [4].titulo.text == "LOGRO_RANKING_2");
 		Assert.Equal (60, GameConfig.GetGold ());
 		Assert.Equal ("", mp.logrosPendientes.text);
@@ -82,7 +79,7 @@ public class AchievementsRankingTest : IDisposable
 	{
 		Arrancar ();
 		MenuListadoRanking mr = mp.GetComponent<MenuListadoRanking> ();
-		Host.Call (mp, "NavigatorRanking");
+		Juego.Tocar ("NavigatorRanking");
 		Esperar (() => !mr.ruedaLoading.activeSelf);
 		Assert.True (Log (" GET TOP RANKS :"));
 		Assert.Equal ("#GLOBAL UNRANKED", mr.posicionRankingGlobal.text);
@@ -91,9 +88,9 @@ public class AchievementsRankingTest : IDisposable
 			.Select (r => r.labelPosicion.text + " " + r.labelNombre.text + " " + r.labelScore.text + " " + r.cuadro.spriteName).ToArray ();
 		// The stand-in's stored players with points: all of them, then those of the player's country.
 		Assert.Equal (new[] { "1 Lola 140 posicion_ranking_1", "2 Max 95 posicion_ranking_2", "3 Yuki 60 posicion_ranking_3", "4 Pablo 30 " }, filas ());
-		Host.Call (mr, "ClickedTopNacional");
+		Juego.Tocar ("ClickedTopNacional");
 		Assert.Equal (new[] { "1 Lola 140 posicion_ranking_1", "2 Pablo 30 posicion_ranking_2" }, filas ());
-		Host.Call (mr, "ClickedTopInternacional");
+		Juego.Tocar ("ClickedTopInternacional");
 		Assert.Equal (4, filas ().Length);
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
 	}
@@ -103,64 +100,42 @@ public class AchievementsRankingTest : IDisposable
 	{
 		Arrancar ();
 		MenuJugarRanking mj = mp.GetComponent<MenuJugarRanking> ();
-		Host.Call (mp, "NavigatorPrePlayMenu");
+		Juego.Tocar ("NavigatorPrePlayMenu");
 		Assert.Equal (new[] { "0", "#GLOBAL UNRANKED", "#ES UNRANKED", "0", "NEED_LVL_5" },
 			new[] { mj.puntosRanking, mj.posicionRankingGlobal, mj.posicionRankingNacional, mj.precioJugar, mj.needsLevel5 }.Select (l => l.text));
 		Assert.False (mj.botonRankGame.collider.enabled);
 		Assert.Equal (0.4f, mj.imagenBotonRankGame.color.a);
-		Host.Call (mp, "MoveBack");
+		Juego.Tocar ("MenuPlay/MoveBack");
 
 		// Level 5, one ranked game played today, no gold: the second costs 50 and opens the store.
 		GameConfig.SetValue (11, "5");
 		GameConfig.rankedGamesToday = 1;
-		Host.Call (mp, "NavigatorPrePlayMenu");
+		Juego.Tocar ("NavigatorPrePlayMenu");
 		Assert.Equal ("50", mj.precioJugar.text);
 		Assert.True (mj.needsLevel5.text == "" && mj.botonRankGame.collider.enabled);
 		Assert.Equal (0.4f, mj.botonEmpezarJugarRanked.color.a);
-		Host.Call (mp, "NavigatorPlayRanking");
-		Host.Call (mj, "LanzarRankedGame");
+		Juego.Tocar (mj.botonRankGame);
+		Juego.Tocar (mj.botonEmpezarJugarRanked.gameObject);
 		Assert.Equal (NavigatorMenu.PAGINAS_NAV.MENU_TIENDANOITEM, NavigatorMenu.GetMenu ());
-		Host.Call (mp, "MoveBack");
+		Juego.Tocar ("MenuTiendaNoItem/MoveBack");
 		Assert.Equal (NavigatorMenu.PAGINAS_NAV.MENU_PLAY_RANKING, NavigatorMenu.GetMenu ());
 
 		GameConfig.SetGold (100);
-		Host.Call (mj, "LanzarRankedGame");
+		Juego.Tocar (mj.botonEmpezarJugarRanked.gameObject);
 		Assert.True (mp.panelLoading.activeSelf && !mp.menuPlayRanking.activeSelf);
 		Esperar (() => Log ("** EntrarRoom 0"));
 		Assert.Equal (1, NetworkManager.customGameProperties ["Ranked"]);
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
 	}
 
-	// The challenges page's buttons, as the scene holds them: each with its popup (scale and alpha
-	// tweens), its arrow (hidden) and its go button, which messages the challenge's button.
-	static BotonReto[] retos;
-	static void Retos ()
-	{
-		retos = new[] { 1, 2, 3, 20 }.Select (n => {
-			GameObject g = new GameObject ("Reto" + n);
-			g.transform.parent = Escena0.menuPrincipal.menuRetos.transform;
-			g.AddComponent<BoxCollider> ();
-			BotonReto b = g.AddComponent<BotonReto> ();
-			b.numReto = n;
-			Host.FillReferences (b);
-			b.mensaje.AddComponent<TweenScale> ();
-			b.mensaje.AddComponent<TweenAlpha> ();
-			b.mensaje.SetActive (false);
-			b.flechaIndicador.SetActive (false);
-			UIButtonMessage go = b.botonGo.AddComponent<UIButtonMessage> ();
-			go.target = g;
-			go.functionName = "LanzarReto";
-			return b;
-		}).ToArray ();
-	}
-
 	[Fact]
 	public void ChallengesShowTheirStateAndTheOpenOneStarts ()
 	{
-		Arrancar (Retos);
+		Arrancar ();
 		GameConfig.retoAbierto = 2;	// the first one won
-		Host.Call (mp, "NavigatorRetos");
+		Juego.Tocar ("NavigatorRetos");
 		Host.Step ();
+		BotonReto[] retos = new[] { 1, 2, 3, 20 }.Select (n => mp.menuRetos.transform.Find ("Reto" + n).GetComponent<BotonReto> ()).ToArray ();
 		Assert.Equal (new[] { "reto_verde", "reto_azul", "reto_azul", "reto_jefe" }, retos.Select (r => r.spriteImg.spriteName));
 		Assert.Equal (new[] { true, true, false, false }, retos.Select (r => r.botonGo.activeSelf));
 		Assert.Equal (new[] { false, true, false, false }, retos.Select (r => r.flechaIndicador.activeSelf));
@@ -169,13 +144,13 @@ public class AchievementsRankingTest : IDisposable
 		Assert.Equal ("21 EXP", retos [1].experienciaLabel.text);
 		Assert.Equal (string.Format (GameConfig.RETO_ESCENARIO_LABEL [1], GameConfig.RETO_ESCENARIO_INFO [1]), retos [1].retoLabel.text);
 
-		Tocar (retos [1].gameObject);
+		Juego.Tocar (retos [1].gameObject);
 		Assert.True (retos [1].mensaje.activeSelf);
 		GameConfig.numVidas = 0;
-		Tocar (retos [1].botonGo);
+		Juego.Tocar (retos [1].botonGo);
 		Assert.True (mp.popupVidas.activeSelf && mp.menuRetos.activeSelf);
 		GameConfig.numVidas = 10;
-		Tocar (retos [1].botonGo);
+		Juego.Tocar (retos [1].botonGo);
 		Assert.True (mp.panelLoading.activeSelf && !mp.menuRetos.activeSelf);
 		Esperar (() => Log ("** EntrarRoom 0"));
 		Assert.True (NetworkManager.retoGame && NetworkManager.numReto == 2);

@@ -1,6 +1,6 @@
 // End of a match (issue 14): the HUD (GamePlayGui) and the results screen (GanarGui) that the eight
-// minigames share, run from a Fitness scene (scene 2) that the host builds with the game's manager,
-// generator, tutorial and player, the web server stand-in answering the reports and purchases.
+// minigames share, run from a Fitness scene (scene 2) built by the start's builder
+// (example/EscenaFitness.cs), the web server stand-in answering the reports and purchases.
 using System;
 using System.Collections;
 using System.Linq;
@@ -12,15 +12,14 @@ public class EndOfMatchTest : IDisposable
 {
 	public void Dispose () { GameServerStandIn.Stop (); WWW.standIn = null; }
 
-	// A registered player (as the start leaves it) in a room of Fitness (Map 1).
+	// A registered player (as the start leaves it) in a room of Fitness (Map 1), the web server
+	// stand-in answering.
 	static void Sala (int tipo, int ranked = 0, int reto = 0, int diamantes = 0)
 	{
-		Juego.Nuevo ();
-		PhotonCloud.Reset ();
-		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
+		Juego.Sala (1, true, tipo, reto);
+		NetworkManager.customGameProperties ["Ranked"] = ranked;
 		UnityEngine.Random.seed = 3;
-		XMLManager.Ini ();
-		GameConfig.Ini ();
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
 		string id = "fin-" + Guid.NewGuid ().ToString ("N");
 		GameConfig.SetUsuario (id, "Yo");
 		Pedir (WebServices.Registro (id, "Yo", 1));
@@ -29,15 +28,9 @@ public class EndOfMatchTest : IDisposable
 			Pedir (WebServices.Registro (id, "Yo", 1));
 		}
 		Pedir (WebServices.CheckStatus (id));
-		GameConfig.SetTutorialHecho (2, "1");
-		Hashtable p = new Hashtable { { "Ranked", ranked }, { "Map", 1 }, { "Tipo", tipo } };
-		if (tipo == 3) { p ["RetoNum"] = reto; NetworkManager.retoGame = true; NetworkManager.numReto = reto; }
-		NetworkManager.customGameProperties = p;
-		PhotonNetwork.ConnectUsingSettings ("1.20");
-		Host.Run (5, () => PhotonNetwork.connected);
-		PhotonNetwork.CreateRoom ("sala", true, true, 4, p, null);
-		Host.Run (5, () => PhotonNetwork.room != null);
-		PhotonNetwork.isMessageQueueRunning = false;
+		// The store's products, loaded at the boot (Inicializacion).
+		new GameObject ("IAPManager").AddComponent<IAPManager> ().Ini ();
+		Assert.True (Host.Run (2, IAPManager.GetCargados));
 	}
 
 	static void Pedir (IEnumerator r)
@@ -46,123 +39,10 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (Host.Run (10, Web));
 	}
 
-	static GameObject Go (string nombre, Transform padre = null, string hijo = null)
-	{
-		GameObject g = new GameObject (nombre);
-		g.transform.parent = padre;
-		if (hijo != null) Go (hijo, g.transform);
-		return g;
-	}
-
-	static GameObject[] Cuatro (string nombre)
-	{
-		Transform padre = Go (nombre).transform;
-		return Enumerable.Range (0, 4).Select (i => Go (nombre + i, padre, "p")).ToArray ();
-	}
-
-	static void Boton (GameObject b, Component destino, string funcion)
-	{
-		b.AddComponent<BoxCollider> ();
-		UIButtonMessage m = b.AddComponent<UIButtonMessage> ();
-		m.target = destino.gameObject;
-		m.functionName = funcion;
-	}
-
-	static void Tocar (GameObject b)
-	{
-		Assert.True (b.activeInHierarchy, b.name);
-		b.SendMessage ("OnClick");
-	}
-
-	// The HUD and results screen with what they read: button tweens, cups, the replay label, and
-	// the buttons of the leave, share and purchase popups.
-	static GamePlayGui Comunes ()
-	{
-		GamePlayGui gui = Go ("GamePlayGui").AddComponent<GamePlayGui> ();
-		Host.FillReferences (gui);
-		gui.cuentaAtrasAnimacion.clip = new AnimationClip { name = "321" };
-		GanarGui g = gui.ganarGui;
-		Host.FillReferences (g, 5);
-		g.levelVerde.gameObject.AddComponent<TweenScale> ();
-		g.textRanking.transform.parent = Go ("Ranking", g.transform).transform;
-		foreach (GameObject b in new[] { g.botonMenu, g.botonRepetir, gui.contenedorBotonesGanar }) b.AddComponent<TweenPosition> ();
-		for (int i = 0; i < 3; i++) {
-			Go ("c" + i, g.copa [4].transform);
-			Go ("b" + i, g.botonRepetir.transform);
-		}
-		g.copa [4].transform.GetChild (2).gameObject.AddComponent<UILabel> ();
-		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<UILabel> ();
-		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<LanguageTagLabel> ();
-		Go ("b1", Go ("b", gui.botonMenuTrasResume.transform, "b0").transform);
-		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
-		gui.labelPrecioDiamantes.text = "{0}";
-		foreach (GameObject o in g.copa.Append (g.estela).Concat (new[] { gui.mensajeConfirmar, gui.comprarVidasPopUp, gui.compraMiniJuegos, gui.loadingCompraMiniJuegos, gui.menuGanar }))
-			o.SetActive (false);
-		Boton (Go ("Si", gui.mensajeConfirmar.transform), gui, "SalirMenuPrincipal");
-		Boton (g.botonRepetir, gui, "RepetirPartidaBoton");
-		for (int i = 1; i <= 3; i++) Boton (Go ("Pack" + i, gui.comprarVidasPopUp.transform), gui, "ComprarPackVidas" + i);
-		Boton (Go ("Comprar", gui.compraMiniJuegos.transform), gui, "ComprarMiniJuegos");
-		Boton (g.botonFacebook, g, "ShareFacebook");
-		Go ("Pago", g.botonFacebook.transform);
-		g.botonTwitter.name = "BotonTwiter";
-		Boton (g.botonTwitter, g, "ShareTwiter");
-		Go ("NetworkMiniGamePlay").AddComponent<NetworkMiniGamePlay> ();
-		Cuatro ("VoteOponents");
-		Go ("IAPManager").AddComponent<IAPManager> ().Ini ();
-		return gui;
-	}
-
-	static GameObject Jugador ()
-	{
-		GameObject j = Host.Prefab ("Jugador");
-		PlayerFitness p = j.AddComponent<PlayerFitness> ();
-		PlayerConfigurador c = j.AddComponent<PlayerConfigurador> ();
-		Host.FillReferences (p, 5);
-		c.pf = p;
-		Host.FillReferences (c);
-		c.playerRig.AddComponent<Animation> ();
-		foreach (string n in new[] { "pr", "pb", "prope", "pcr", "pfac", "pkit", "plum" })
-			UnityEngine.Object.DestroyImmediate (j.transform.Find (n).gameObject);
-		p.refObject.AddComponent<MeshFilter> ();
-		p.colores = new Color32[5];
-		Go ("s", p.prefabSombra.transform);
-		p.prefabSombra.AddComponent<MeshRenderer> ();
-		return j;
-	}
-
 	// Scene 2 as the level loader builds it.
 	static FitnessManager Escena ()
 	{
-		Host.RegisterLevel (2, () => {
-			GamePlayGui gui = Comunes ();
-			FitnessGeneracion gen = Go ("FitnessGeneracion").AddComponent<FitnessGeneracion> ();
-			Host.FillReferences (gen, 3);
-			foreach (TouchMoneda m in gen.monedas) {
-				foreach (Type c in new[] { typeof(MeshRenderer), typeof(BoxCollider), typeof(Animation) }) m.gameObject.AddComponent (c);
-				Host.FillReferences (m);
-			}
-			GameObject go = Go ("FitnessManager");
-			go.AddComponent<PhotonView> ();
-			FitnessManager fm = go.AddComponent<FitnessManager> ();
-			GameObject audio = fm.prefabAudioManager = Host.Prefab ("AudioManager");
-			foreach (Type c in new[] { typeof(AudioSource), typeof(AudioSource), typeof(AudioManager) }) audio.AddComponent (c);
-			fm.jugadorPrefab = Jugador ();
-			fm.waitinOpponents = Cuatro ("Waiting");
-			fm.jugadoresPosiciones = Cuatro ("Posiciones");
-			fm.guiBotones = Go ("Botones");
-			TutorialFitness t = Go ("Tutorial").AddComponent<TutorialFitness> ();
-			t.enabled = false;
-			Host.FillReferences (t);
-			fm.tutoFit = t;
-			Host.FillReferences (fm, 10);
-			UnityEngine.Object.DestroyImmediate (fm.playerPrincipal.gameObject);
-			UnityEngine.Object.DestroyImmediate (fm.coronaAsignada);
-			foreach (AnimationClip c in fm.animacionesChico.Concat (fm.animacionesChica)) c.name = "clip";
-			Boton (fm.botonTestMode, fm, "TestMode");
-			Boton (gui.botonVotaEmpezar, fm, "VoteStart");
-		});
-		Application.LoadLevel (2);
-		Host.Step ();
+		Juego.Cargar (2);
 		return FitnessManager.instance;
 	}
 
@@ -188,7 +68,7 @@ public class EndOfMatchTest : IDisposable
 	static void Empezar (FitnessManager fm, PhotonPlayer rival)
 	{
 		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
-		Tocar (Gui.botonVotaEmpezar);
+		Juego.Tocar (Gui.botonVotaEmpezar);
 		Rpc (rival, "SendVoto", 2);
 		Assert.True (Host.Run (10, () => fm.iniciado));
 	}
@@ -210,7 +90,7 @@ public class EndOfMatchTest : IDisposable
 		Assert.Equal ("Rival2 (3)", Gui.nicksLabels [1].text);
 		Assert.Equal ("WAITING_OPPONENTS (2)", Gui.mensaje.text);
 		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
-		Tocar (Gui.botonVotaEmpezar);
+		Juego.Tocar (Gui.botonVotaEmpezar);
 		Rpc (rival, "SendVoto", 2);
 		// 3-2-1: the countdown plays, then the game starts and the clock runs.
 		Animation cuenta = Gui.cuentaAtrasAnimacion;
@@ -229,7 +109,7 @@ public class EndOfMatchTest : IDisposable
 			Host.Step ();
 			Assert.Equal (visible, Gui.mensajeConfirmar.activeSelf);
 		}
-		Tocar (Gui.mensajeConfirmar.transform.Find ("Si").gameObject);
+		Juego.Tocar (Gui.mensajeConfirmar.transform.Find ("Si").gameObject);
 		Assert.True (Host.Run (1, () => Application.loadedLevel == 0));
 		Assert.Null (PhotonNetwork.room);
 	}
@@ -283,6 +163,9 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (Ganar.textRanking.transform.parent.gameObject.activeSelf);
 		Assert.False (Ganar.botonRepetir.activeSelf);
 		Assert.True (Host.Run (12, () => Ganar.textMonedas.text == "+250"));
+		// The level shown follows the ranked experience, as the bar and the save do.
+		Assert.Equal (GameConfig.GetLevel () + "", Ganar.textLevel.text);
+		Assert.NotEqual (1, GameConfig.GetLevel ());
 	}
 
 	// Training and a challenge are played alone: the player is first of one.
@@ -293,7 +176,7 @@ public class EndOfMatchTest : IDisposable
 		GameConfig.SetRecord (1, 500);
 		FitnessManager fm = Escena ();
 		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
-		Tocar (fm.botonTestMode);
+		Juego.Tocar (fm.botonTestMode);
 		Assert.True (Host.Run (20, () => fm.iniciado));
 		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar)); // the first move is missed
 		Assert.True (Host.Run (5, Web));
@@ -331,7 +214,7 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (Host.Run (5, Web));
 		int oro = GameConfig.GetGold ();
 		Assert.True (Ganar.textPayShare.gameObject.activeSelf);
-		Tocar (Ganar.botonFacebook);
+		Juego.Tocar (Ganar.botonFacebook);
 		Assert.Equal ("stream.publish", FacebookCombo.dialogsShown.Last ().Key);
 		Assert.StartsWith ("http://www.game.example/", FacebookCombo.dialogsShown.Last ().Value ["link"]);
 		Assert.False (Ganar.textPayShare.gameObject.activeSelf);
@@ -340,7 +223,7 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (GameConfig.shareFaceTwitterToday);
 		Assert.Equal (oro + 100, GameConfig.GetGold ());
 		// The tweet: a screenshot, then the tweet page; the day's reward was already given.
-		Tocar (Ganar.botonTwitter);
+		Juego.Tocar (Ganar.botonTwitter);
 		Assert.False (Ganar.botonTwitter.activeSelf);
 		Host.Run (2);
 		Assert.Single (System.IO.Directory.GetFiles (Application.persistentDataPath, "*_Fitness.png"));
@@ -364,20 +247,20 @@ public class EndOfMatchTest : IDisposable
 		Assert.True (Host.Run (10, () => Gui.mostradoMenuGanar));
 		Assert.True (Host.Run (5, Web));
 		Assert.Equal (20, GameConfig.GetGoldPremium ());
-		Tocar (Ganar.botonRepetir);
+		Juego.Tocar (Ganar.botonRepetir);
 		Assert.True (Gui.comprarVidasPopUp.activeSelf);
 		// 50 diamonds: 30 missing, the store is asked for the 50 pack and does not charge.
 		int pedidas = IAP.purchasesAsked.Count;
-		Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack3").gameObject);
+		Juego.Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack3").gameObject);
 		Host.Run (1);
 		Assert.Equal (new[] { "2" }, IAP.purchasesAsked.Skip (pedidas));
 		Assert.Equal (0, GameConfig.numVidas);
 		Assert.Equal (0, Enviados ("\"id_item\":\"v_"));
 		Assert.False (Gui.loadingCompraMiniJuegos.activeSelf);
-		Tocar (Ganar.botonRepetir);
+		Juego.Tocar (Ganar.botonRepetir);
 		Assert.True (Gui.comprarVidasPopUp.activeSelf);
 		// 5 diamonds: paid with those the player has.
-		Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack1").gameObject);
+		Juego.Tocar (Gui.comprarVidasPopUp.transform.Find ("Pack1").gameObject);
 		Assert.True (Host.Run (5, () => GameConfig.numVidas == 10));
 		Assert.Equal (15, GameConfig.GetGoldPremium ());
 		Assert.Equal (1, Enviados ("\"id_item\":\"v_1\""));
@@ -392,16 +275,16 @@ public class EndOfMatchTest : IDisposable
 		Sala (0);
 		FitnessManager fm = Escena ();
 		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
-		Tocar (fm.botonTestMode);
+		Juego.Tocar (fm.botonTestMode);
 		Assert.True (Host.Run (30, () => Gui.mostradoMenuGanar));
 		Assert.True (Host.Run (5, Web));
 		GameConfig.numRepeticiones = 4;
-		Tocar (Ganar.botonRepetir);
+		Juego.Tocar (Ganar.botonRepetir);
 		Host.Run (1);
 		Assert.True (Gui.compraMiniJuegos.activeSelf);
 		Assert.Equal ("50", Gui.labelPrecioDiamantes.text);
 		IAP.testNextPurchaseSucceeds = true;
-		Tocar (Gui.compraMiniJuegos.transform.Find ("Comprar").gameObject);
+		Juego.Tocar (Gui.compraMiniJuegos.transform.Find ("Comprar").gameObject);
 		Assert.True (Host.Run (5, () => TiendaConfig.packMinijuegos1Comprado));
 		Assert.Equal ("2", IAP.purchasesAsked.Last ());
 		Assert.Equal (1, Enviados ("\"id_item\":\"t_2\""));

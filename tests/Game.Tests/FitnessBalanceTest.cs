@@ -1,6 +1,6 @@
-// Minigames Fitness (scene 2) and Balance (scene 3): the host builds each scene's objects and
-// references, joins a room, and plays taps, tilts and the other players.
-using System.Collections;
+// Minigames Fitness (scene 2) and Balance (scene 3): each scene is loaded through the start's
+// builders (example/EscenaFitness.cs, EscenaBalance.cs) in a room, and the test plays taps, tilts
+// and the other players.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,179 +11,17 @@ public class FitnessBalanceTest : System.IDisposable
 	readonly string web = WWW.standIn;
 	public void Dispose () { Host.frameTime = 1f / 30; Mano.accion = null; WWW.standIn = web; }
 
-	// A room of this game (Map = scene - 1) before the scene loads, as NetworkManager leaves it.
+	// A room of this game (Map = scene - 1) before the scene loads, frames of 0.1 s.
 	static void Sala (int map, int tipo, bool tutorialHecho, int reto = 0)
 	{
-		Juego.Nuevo ();
-		PhotonCloud.Reset ();
+		Juego.Sala (map, tutorialHecho, tipo, reto);
 		Host.frameTime = 0.1f;
-		Random.seed = 7;
-		WWW.standIn = "http://127.0.0.1:9"; // no web server: its reports fail, as offline
-		XMLManager.Ini ();
-		GameConfig.Ini ();
-		if (tutorialHecho) GameConfig.SetTutorialHecho (map + 1, "1");
-		Hashtable p = new Hashtable { { "Ranked", 0 }, { "Map", map }, { "Tipo", tipo } };
-		if (tipo == 3) { p ["RetoNum"] = reto; NetworkManager.retoGame = true; NetworkManager.numReto = reto; }
-		NetworkManager.customGameProperties = p;
-		PhotonNetwork.ConnectUsingSettings ("1.20");
-		Host.Run (5, () => PhotonNetwork.connected);
-		PhotonNetwork.CreateRoom ("sala", true, true, 4, p, null);
-		Host.Run (5, () => PhotonNetwork.room != null);
-		PhotonNetwork.isMessageQueueRunning = false;
-	}
-
-	static GameObject ConHijo (string nombre, Transform padre = null)
-	{
-		GameObject g = new GameObject (nombre);
-		g.transform.parent = padre;
-		new GameObject (nombre + "_0").transform.parent = g.transform;
-		return g;
-	}
-
-	static GameObject[] Cuatro (string nombre)
-	{
-		Transform padre = new GameObject (nombre).transform;
-		return Enumerable.Range (0, 4).Select (i => ConHijo (nombre + i, padre)).ToArray ();
-	}
-
-	// A flag button: an NGUI button with a collider and the scale tween the tutorial pulses.
-	static TweenScale Boton (string nombre, Transform padre, Component destino, string funcion)
-	{
-		GameObject b = new GameObject (nombre);
-		b.transform.parent = padre;
-		ComoBoton (b, destino, funcion);
-		b.SetActive (true);
-		return b.AddComponent<TweenScale> ();
-	}
-
-	static void ComoBoton (GameObject b, Component destino, string funcion)
-	{
-		b.SetActive (false);
-		b.AddComponent<BoxCollider> ();
-		UIButtonMessage m = b.AddComponent<UIButtonMessage> ();
-		m.target = destino.gameObject;
-		m.functionName = funcion;
-	}
-
-	static void Tocar (Component boton)
-	{
-		Assert.True (boton.gameObject.activeInHierarchy && boton.collider.enabled, boton.name);
-		boton.gameObject.SendMessage ("OnClick");
-	}
-
-	// The scene's shared parts: HUD and results screen, replay helper, vote marks, audio prefab.
-	static GamePlayGui Comunes ()
-	{
-		GamePlayGui gui = new GameObject ("GamePlayGui").AddComponent<GamePlayGui> ();
-		Host.FillReferences (gui);
-		GanarGui g = gui.ganarGui;
-		Host.FillReferences (g, 5);
-		g.levelVerde.gameObject.AddComponent<TweenScale> ();
-		g.botonMenu.AddComponent<TweenPosition> ();
-		g.botonRepetir.AddComponent<TweenPosition> ();
-		for (int i = 0; i < 3; i++) {
-			new GameObject ("c" + i).transform.parent = g.copa [4].transform;
-			new GameObject ("b" + i).transform.parent = g.botonRepetir.transform;
-		}
-		g.copa [4].transform.GetChild (2).gameObject.AddComponent<UILabel> ();
-		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<UILabel> ();
-		g.botonRepetir.transform.GetChild (1).gameObject.AddComponent<LanguageTagLabel> ();
-		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
-		new GameObject ("NetworkMiniGamePlay").AddComponent<NetworkMiniGamePlay> ();
-		Cuatro ("VoteOponents");
-		gui.botonVotaEmpezar.SetActive (false);
-		gui.menuGanar.SetActive (false);
-		return gui;
-	}
-
-	// The bonus coins a generator shows: a tappable, animated coin.
-	static TouchMoneda[] Monedas ()
-	{
-		return Enumerable.Range (0, 3).Select (i => {
-			GameObject m = new GameObject ("Moneda" + i);
-			m.AddComponent<MeshRenderer> ();
-			m.AddComponent<BoxCollider> ();
-			m.AddComponent<Animation> ();
-			TouchMoneda t = m.AddComponent<TouchMoneda> ();
-			Host.FillReferences (t);
-			return t;
-		}).ToArray ();
-	}
-
-	static GameObject Audio ()
-	{
-		GameObject a = Host.Prefab ("AudioManager");
-		a.AddComponent<AudioSource> ();
-		a.AddComponent<AudioSource> ();
-		a.AddComponent<AudioManager> ();
-		return a;
-	}
-
-	// The player prefab: the dresser with every game's player script, as the shared prefab has.
-	static GameObject Jugador<T> () where T : Component
-	{
-		GameObject j = Host.Prefab ("Jugador");
-		dynamic p = j.AddComponent<T> ();
-		PlayerConfigurador c = j.AddComponent<PlayerConfigurador> ();
-		Host.FillReferences (p, 5);
-		typeof(PlayerConfigurador).GetFields ().First (f => f.FieldType == typeof(T)).SetValue (c, p);
-		c.playerRig = p.animationTarget.gameObject;
-		Host.FillReferences (c);
-		foreach (string n in new[] { "pr", "pf", "pb", "prope", "pcr", "pfac", "pkit", "plum" })
-			if (j.transform.Find (n) != null) Object.DestroyImmediate (j.transform.Find (n).gameObject);
-		((GameObject)p.refObject).AddComponent<MeshFilter> ();
-		p.colores = new Color32[5];
-		new GameObject ("s").transform.parent = p.prefabSombra.transform;
-		((GameObject)p.prefabSombra).AddComponent<MeshRenderer> ();
-		return j;
-	}
-
-	// What both scenes hold: the shared parts, the generator's coins, the manager with its view,
-	// audio, player prefab, waiting marks and player spots, and its buttons.
-	static M Escena<M, G, P> (int vista, System.Action<dynamic> propio) where M : Component where G : Component where P : Component
-	{
-		M m = null;
-		Host.Build (() => {
-			GamePlayGui gui = Comunes ();
-			((dynamic)new GameObject ("Generacion").AddComponent<G> ()).monedas = Monedas ();
-			GameObject go = new GameObject ("Manager");
-			go.AddComponent<PhotonView> ().viewID = vista;
-			dynamic d = m = go.AddComponent<M> ();
-			d.prefabAudioManager = Audio ();
-			d.jugadorPrefab = Jugador<P> ();
-			d.waitinOpponents = Cuatro ("Waiting");
-			d.jugadoresPosiciones = Cuatro ("Posiciones");
-			propio (d);
-			Host.FillReferences (m, 10);
-			// Left unset: the game sets these while it runs.
-			foreach (string n in new[] { "playerPrincipal", "coronaAsignada" }) Object.DestroyImmediate (m.transform.Find (n).gameObject);
-			// Clips by the names the player's fall asks for.
-			for (int i = 0; i < 10; i++) {
-				string lado = i == 0 ? "derecha" : i == 1 ? "izquierda" : "" + i;
-				d.animacionesChico [i].name = "anim_balance_chico_caer_" + lado;
-				d.animacionesChica [i].name = "anim_balance_chica_caer_" + lado;
-			}
-			ComoBoton (d.botonTestMode, m, "TestMode");
-			ComoBoton (gui.botonVotaEmpezar, m, "VoteStart");
-		});
-		return m;
 	}
 
 	static FitnessManager EscenaFitness ()
 	{
-		return Escena<FitnessManager, FitnessGeneracion, PlayerFitness> (0, fm => {
-			fm.guiBotones = new GameObject ("Botones");
-			TutorialFitness t = fm.tutoFit = new GameObject ("Tutorial").AddComponent<TutorialFitness> ();
-			t.enabled = false;
-			t.botonIzq = Boton ("BanderaIzq", fm.guiBotones.transform, fm, "ButtonBanderaIzq");
-			t.botonDer = Boton ("BanderaDer", fm.guiBotones.transform, fm, "ButtonBanderaDer");
-			t.fleIzq = new GameObject ("FleIzq");
-			t.fleIzq.AddComponent<TweenAlpha> ();
-			t.fleDer = new GameObject ("FleDer");
-			t.fleDer.AddComponent<TweenAlpha> ();
-			Host.FillReferences (t);
-			fm.guiBotones.SetActive (false);
-		});
+		Juego.Cargar (2);
+		return FitnessManager.instance;
 	}
 
 	static GamePlayGui Gui { get { return GamePlayGui.instance; } }
@@ -196,7 +34,7 @@ public class FitnessBalanceTest : System.IDisposable
 		int paso = gen.indiceSecuencia;
 		var vistas = fm.masterAnimation.played;
 		Assert.True (Host.Run (10, () => vistas.Count > 0 && !vistas.Last ().EndsWith ("idle")), "no move");
-		Tocar ((vistas.Last ().EndsWith ("_r") == bien) ? fm.tutoFit.botonIzq : fm.tutoFit.botonDer);
+		Juego.Tocar (((vistas.Last ().EndsWith ("_r") == bien) ? fm.tutoFit.botonIzq : fm.tutoFit.botonDer).gameObject);
 		Host.Run (10, () => gen.indiceSecuencia != paso || fm.finalizada);
 	}
 
@@ -227,7 +65,7 @@ public class FitnessBalanceTest : System.IDisposable
 		Sala (1, 0, true);
 		FitnessManager fm = EscenaFitness ();
 		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
-		Tocar (fm.botonTestMode.transform);
+		Juego.Tocar (fm.botonTestMode);
 		Assert.True (Host.Run (20, () => fm.iniciado));
 		for (int i = 0; i < 4; i++) Responder (fm, true);
 		Assert.False (fm.muerto);
@@ -258,7 +96,7 @@ public class FitnessBalanceTest : System.IDisposable
 		Host.Run (1);
 		RivalRemoto rival = Rival (fm.photonView.viewID, otro, 2);
 		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
-		Tocar (Gui.botonVotaEmpezar.transform);
+		Juego.Tocar (Gui.botonVotaEmpezar);
 		rival.Enviar ("SendVoto", 2);
 		Assert.True (Host.Run (10, () => fm.iniciado));
 		PhotonRpc sec = PhotonCloud.sent.First (r => r.method == "SendSecuencia");
@@ -315,18 +153,10 @@ public class FitnessBalanceTest : System.IDisposable
 		Assert.All (v.Skip (24), x => Assert.Equal (0.95f, x, 3));
 	}
 
-	static BalanceManager EscenaBalance (int vista = 0)
+	static BalanceManager EscenaBalance ()
 	{
-		return Escena<BalanceManager, BalanceGeneracion, PlayerBalance> (vista, bm => {
-			new GameObject ("InputManager").AddComponent<InputManager> ();
-			bm.palosCorrectores = Cuatro ("Palos");
-			foreach (GameObject p in bm.palosCorrectores) p.AddComponent<MeshRenderer> ();
-			bm.flechaViento = ConHijo ("Viento").transform.GetChild (0).gameObject.AddComponent<UISprite> ();
-			bm.coloresFlechaViento = new Color32[8];
-			TutorialBalance t = bm.tutoMovimiento = new GameObject ("Tutorial").AddComponent<TutorialBalance> ();
-			t.enabled = false;
-			Host.FillReferences (t);
-		});
+		Juego.Cargar (3);
+		return BalanceManager.instance;
 	}
 
 	// The tilt of the player's board, -180 to 180 degrees.
@@ -378,7 +208,7 @@ public class FitnessBalanceTest : System.IDisposable
 		BalanceManager bm = EscenaBalance ();
 		new GameObject ("Mano").AddComponent<Mano> ();
 		Assert.True (Host.Run (10, () => bm.botonTestMode.activeSelf));
-		Tocar (bm.botonTestMode.transform);
+		Juego.Tocar (bm.botonTestMode);
 		Assert.True (Host.Run (20, () => bm.iniciado));
 		Inclinar (bm, 0);
 		Assert.True (Host.Run (30, () => BalanceGeneracion.instance.indiceSecuencia == 5));
@@ -397,25 +227,19 @@ public class FitnessBalanceTest : System.IDisposable
 	[Fact]
 	public void BalancePartidaOnline ()
 	{
-		Sala (2, 0, true);
-		PhotonNetwork.isMessageQueueRunning = true;
-		PhotonNetwork.LeaveRoom ();
-		Host.Run (1);
+		PhotonPlayer master = Juego.Sala (2, true, remota: true);
+		Host.frameTime = 0.1f;
 		int[] vientos = Enumerable.Range (0, 100).Select (i => i % 2 == 0 ? 3 : -4).ToArray ();
 		float[] tiempos = Enumerable.Repeat (2.5f, 100).ToArray ();
-		PhotonPlayer master = PhotonCloud.CreateRemoteRoom ("salaRival", NetworkManager.customGameProperties, new[] { "Map", "Tipo" });
 		PhotonCloud.BufferRpc (master, 1, "SendSecuencia", vientos, tiempos);
-		PhotonNetwork.JoinRoom ("salaRival");
-		Host.Run (5, () => PhotonNetwork.room != null);
-		PhotonNetwork.isMessageQueueRunning = false;
-		BalanceManager bm = EscenaBalance (1);
+		BalanceManager bm = EscenaBalance ();
 		new GameObject ("Mano").AddComponent<Mano> ();
 		RivalRemoto rival = Rival (1, master, 1);
 		Assert.True (Host.Run (10, () => Gui.botonVotaEmpezar.activeSelf));
 		Assert.Equal (vientos, BalanceGeneracion.instance.secuenciaMovimientos);
 		Assert.Equal (2, NetworkManager.numJugadorRoom);
 		rival.Enviar ("SendVoto", 1);
-		Tocar (Gui.botonVotaEmpezar.transform);
+		Juego.Tocar (Gui.botonVotaEmpezar);
 		Assert.True (Host.Run (10, () => bm.iniciado));
 		Inclinar (bm, 0);
 		Host.Run (6);

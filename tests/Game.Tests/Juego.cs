@@ -1,5 +1,6 @@
-// Test helper: each test starts as a new run of the game, with its own empty data folder, a clear
-// engine scene and the game's static state as the program loads it.
+// Test helper: each test starts as a new run of the game, with its own empty data folder (inside one
+// folder for the whole run, removed when the run ends), a clear engine scene and cloud, and the
+// statics of the game and of the plug-ins' stand-ins as the program loads them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,24 +17,47 @@ public class ColeccionJuego { }
 public static class Juego
 {
 	static Dictionary<FieldInfo, object> inicial;
+	static readonly string raiz = Raiz ();
 
-	/// <summary>A fresh start: empty data folder, empty scene, the game's statics as first loaded.</summary>
+	static string Raiz ()
+	{
+		string r = Path.Combine (Path.GetTempPath (), "gametest-" + Guid.NewGuid ().ToString ("N"));
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists (r)) Directory.Delete (r, true); };
+		return r;
+	}
+
+	/// <summary>A fresh start: empty data folder, empty scene and cloud, the statics as first loaded.</summary>
 	public static string Nuevo ()
 	{
 		Host.Reset ();
+		PhotonCloud.Reset ();
 		Debug.toConsole = false;
 		Debug.lines.Clear ();
-		string carpeta = Path.Combine (Path.GetTempPath (), "gametest-" + Guid.NewGuid ().ToString ("N"));
+		string carpeta = Path.Combine (raiz, Guid.NewGuid ().ToString ("N"));
 		Application.persistentDataPath = carpeta;
 		if (inicial == null) {
 			inicial = new Dictionary<FieldInfo, object> ();
-			foreach (Type t in typeof(GameConfig).Assembly.GetTypes ().Where (t => !t.ContainsGenericParameters)) {
+			foreach (Type t in new[] { typeof(GameConfig), typeof(IAP) }.SelectMany (a => a.Assembly.GetTypes ()).Where (t => !t.ContainsGenericParameters)) {
 				RuntimeHelpers.RunClassConstructor (t.TypeHandle);
-				foreach (FieldInfo f in t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly) inicial [f] = f.GetValue (null);
+				foreach (FieldInfo f in t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					object v = f.IsLiteral ? null : f.GetValue (null);
+					if (!f.IsLiteral && !f.IsInitOnly) inicial [f] = v;
+					else if ((v is IList || v is IDictionary) && !(v is Array)) inicial [f] = Copia (v);
+				}
 			}
 		}
-		foreach (var e in inicial) e.Key.SetValue (null, Copia (e.Value));
+		foreach (var e in inicial) {
+			if (!e.Key.IsInitOnly) e.Key.SetValue (null, Copia (e.Value));
+			else if (e.Value is IList) {
+				IList l = (IList)e.Key.GetValue (null);
+				l.Clear ();
+				foreach (object x in (IList)e.Value) l.Add (x);
+			} else {
+				IDictionary d = (IDictionary)e.Key.GetValue (null);
+				d.Clear ();
+				foreach (DictionaryEntry x in (IDictionary)e.Value) d.Add (x.Key, x.Value);
+			}
+		}
 		return carpeta;
 	}
 
@@ -44,7 +68,6 @@ public static class Juego
 	public static PhotonPlayer Sala (int map, bool tutorialHecho, int tipo = 0, int reto = 0, bool remota = false)
 	{
 		Nuevo ();
-		PhotonCloud.Reset ();
 		UnityEngine.Random.seed = 7;
 		WWW.standIn = "http://127.0.0.1:9";
 		XMLManager.Ini ();
@@ -80,11 +103,18 @@ public static class Juego
 		Assert.True (Comandos.Tocar (g), g == null ? "null" : g.name);
 	}
 
+	/// <summary>The player's tap on the one active object of that name (or end of path, Parent/Child).</summary>
+	public static void Tocar (string nombre)
+	{
+		GameObject[] g = Comandos.Buscar (nombre);
+		Assert.True (g.Length == 1, nombre + ": " + g.Length + " active objects");
+		Tocar (g [0]);
+	}
+
 	static object Copia (object v)
 	{
 		if (v is Array) return ((Array)v).Clone ();
-		if (v != null && (v is IList || v is IDictionary) && v.GetType ().IsGenericType)
-			return Activator.CreateInstance (v.GetType (), v);
+		if (v is IList || v is IDictionary) return Activator.CreateInstance (v.GetType (), v);
 		return v;
 	}
 }

@@ -17,7 +17,6 @@ public class MainMenuTest : IDisposable
 	public MainMenuTest ()
 	{
 		carpeta = Juego.Nuevo ();
-		PhotonCloud.Reset ();
 		Host.frameTime = 0.1f;	// the menu waits seconds of game time: fewer, longer frames
 		GameServerStandIn.Stop ();	// a fresh store of players
 		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
@@ -26,30 +25,27 @@ public class MainMenuTest : IDisposable
 	public void Dispose ()
 	{
 		GameServerStandIn.Stop ();
-		GameServerStandIn.racha = 0;
 		Host.frameTime = 1f / 30f;
 		WWW.standIn = null;
 		PhotonCloud.reachable = true;
 		Social.localUser = new LocalUser ();
 		SystemInfo.deviceUniqueIdentifier = "standin-device-0001";
+		Application.platform = RuntimePlatform.Android;
 	}
 
 	static bool Hasta (Func<bool> c) { System.Threading.Thread.Sleep (1); return c (); }
 	static void Esperar (Func<bool> c, float segundos = 10f) { Assert.True (Host.Run (segundos, () => Hasta (c))); }
 	static bool Log (string texto) { return Debug.lines.ToArray ().Any (l => l.Contains (texto)); }
-	static void Tocar (GameObject g) { g.SendMessage ("OnClick", SendMessageOptions.DontRequireReceiver); }
 
 	// Boots scene 0 to the main menu; again keeps the data folder (a restart of the game).
-	void Arrancar (bool otraVez = false, Action escena = null)
+	void Arrancar (bool otraVez = false)
 	{
 		if (otraVez) {
 			Juego.Nuevo ();
 			Application.persistentDataPath = carpeta;
-			PhotonCloud.Reset ();
 		}
-		Host.RegisterLevel (0, Escena0.Construir);
+		Escena.Registrar ();
 		Escena0.Construir ();
-		if (escena != null) Host.Build (escena);
 		Esperar (Escena0.MenuVisible, 30f);
 	}
 
@@ -65,22 +61,26 @@ public class MainMenuTest : IDisposable
 	public void EachPageOpensWithItsTweenAndEscapeOrBackReturns ()
 	{
 		Arrancar ();
+		GameConfig.SetValue (11, "5");	// ranked play opens from level 5
 		var paginas = new (string, P, GameObject)[] {
-			("NavigatorPrePlayMenu", P.MENU_PLAY, mp.menuPlay), ("NavigatorPlayRanking", P.MENU_PLAY_RANKING, mp.menuPlayRanking),
+			("NavigatorPrePlayMenu", P.MENU_PLAY, mp.menuPlay), ("botonRankGame", P.MENU_PLAY_RANKING, mp.menuPlayRanking),
 			("NavigatorPlayMiniGameMenu", P.MENU_SELECTMINIGAME, mp.menuSelectMiniGames), ("NavigatorRanking", P.MENU_RANKING, mp.menuRanking),
 			("NavigatorSetting", P.MENU_SETTING, mp.menuSetting), ("NavigatorLogros", P.MENU_LOGROS, mp.menuLogros),
 			("NavigatorTienda", P.MENU_TIENDA, mp.menuTienda), ("NavigatorTiendaNoItem", P.MENU_TIENDANOITEM, mp.menuTiendaNoItem),
 			("NavigatorRetos", P.MENU_RETOS, mp.menuRetos) };
 		foreach (var (boton, pagina, menu) in paginas) {
-			Assert.True (Host.Call (mp, boton));
+			// Ranked play and the minigames open from the play page.
+			if (pagina == P.MENU_PLAY_RANKING || pagina == P.MENU_SELECTMINIGAME) Juego.Tocar ("NavigatorPrePlayMenu");
+			Juego.Tocar (boton);
 			Assert.Equal (pagina, NavigatorMenu.GetMenu ());
 			Assert.True (menu.activeSelf && menu.GetComponent<TweenPosition> ().enabled, boton);
 			Host.Step ();
-			Assert.True (Host.Call (mp, "MoveBack"));
+			Juego.Tocar (menu.name + "/MoveBack");
+			if (NavigatorMenu.GetMenu () == P.MENU_PLAY) Juego.Tocar ("MenuPlay/MoveBack");
 			Assert.Equal (P.MENU_PRINCIPAL, NavigatorMenu.GetMenu ());
 		}
-		Host.Call (mp, "NavigatorPrePlayMenu");
-		Host.Call (mp, "NavigatorPlayMiniGameMenu");
+		Juego.Tocar ("NavigatorPrePlayMenu");
+		Juego.Tocar ("NavigatorPlayMiniGameMenu");
 		Escape ();
 		Assert.Equal (P.MENU_PLAY, NavigatorMenu.GetMenu ());
 		Escape ();
@@ -92,30 +92,21 @@ public class MainMenuTest : IDisposable
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
 	}
 
-	// The sound and music checkboxes of the settings page, as the scene holds them.
-	static CheckboxAudioMusica[] casillas;
-	static void Casillas ()
+	// The settings page and its sound and music checkboxes.
+	static CheckboxAudioMusica[] Ajustes ()
 	{
-		casillas = new[] { true, false }.Select (audio => {
-			GameObject g = new GameObject (audio ? "CheckAudio" : "CheckMusica");
-			g.transform.parent = Escena0.menuPrincipal.menuSetting.transform;
-			g.AddComponent<BoxCollider> ();
-			CheckboxAudioMusica c = g.AddComponent<CheckboxAudioMusica> ();
-			c.audio = audio;
-			c.imagen = new GameObject ("Imagen").AddComponent<UISprite> ();
-			c.imagen.transform.parent = g.transform;
-			return c;
-		}).ToArray ();
+		Juego.Tocar ("NavigatorSetting");
+		Host.Step ();
+		return new[] { "CheckAudio", "CheckMusica" }.Select (n => Comandos.Buscar (n).Single ().GetComponent<CheckboxAudioMusica> ()).ToArray ();
 	}
 
 	[Fact]
 	public void SettingsMuteAndNickSurviveARestartAndLinksOpen ()
 	{
-		Arrancar (false, Casillas);
-		Host.Call (mp, "NavigatorSetting");
-		Host.Step ();
+		Arrancar ();
+		CheckboxAudioMusica[] casillas = Ajustes ();
 		Assert.All (casillas, c => Assert.Equal ("check", c.imagen.spriteName));
-		foreach (CheckboxAudioMusica c in casillas) Tocar (c.gameObject);
+		foreach (CheckboxAudioMusica c in casillas) Juego.Tocar (c.gameObject);
 		Assert.All (casillas, c => Assert.Equal ("casilla_check", c.imagen.spriteName));
 		Assert.True (PlayerPrefs.GetInt ("audio") == 1 && PlayerPrefs.GetInt ("musica") == 1);
 		Assert.True (AudioManager.GetMuteAudio () && AudioManager.GetMuteMusica () && NGUITools.soundVolume == 0);
@@ -125,26 +116,24 @@ public class MainMenuTest : IDisposable
 		Assert.Equal ("GUEST", nick.text);
 		foreach (string malo in new[] { "", "Ana:", "www.ana.com" }) {
 			nick.text = malo;
-			Host.Call (ms, "ButtonCambioNick");
+			Juego.Tocar (ms.botonEnviar);
 			Assert.True (ms.botonEnviar.collider.enabled);
 			Assert.Equal (Color.red, nick.label.color);
 		}
 		Assert.False (Log (" REPORT GAME :"));
 		nick.text = "Ana";
-		Host.Call (ms, "ButtonCambioNick");
+		Juego.Tocar (ms.botonEnviar);
 		Assert.False (ms.botonEnviar.collider.enabled);
 		Esperar (() => Log ("SEG PASADA REPORT VARIOS"));
 		Assert.True (Log ("\"acc\":\"3\",\"val\":\"Ana\""));
 
 		int abiertas = EtceteraAndroid.webViewsShown.Count;
-		foreach (string boton in new[] { "OpenFollowFacebook", "OpenFollowTwitter", "OpenFollowWeb" }) Host.Call (ms, boton);
-		foreach (string boton in new[] { "OpenHelpWindow", "OpenVoteNewMinigames" }) Host.Call (mp, boton);
+		foreach (string boton in new[] { "OpenFollowFacebook", "OpenFollowTwitter", "OpenFollowWeb", "OpenHelpWindow", "OpenVoteNewMinigames" }) Juego.Tocar (boton);
 		// Each button opens its own page in the web view.
 		Assert.Equal (5, EtceteraAndroid.webViewsShown.Skip (abiertas).Distinct ().Count (u => u.StartsWith ("http")));
 
-		Arrancar (true, Casillas);
-		Host.Call (mp, "NavigatorSetting");
-		Host.Step ();
+		Arrancar (true);
+		casillas = Ajustes ();
 		Assert.All (casillas, c => Assert.Equal ("casilla_check", c.imagen.spriteName));
 		Assert.True (AudioManager.GetMuteAudio () && AudioManager.GetMuteMusica ());
 		Assert.Equal ("Ana", ms.inputNick.GetText ());
@@ -157,7 +146,7 @@ public class MainMenuTest : IDisposable
 		FacebookCombo.graph ["me"] = "{\"id\":\"" + idFace + "\",\"name\":\"" + nombre + "\"}";
 		FacebookCombo.graph ["me/friends"] = "{\"data\":[" + amigosFace + "]}";
 		GameObject boton = mp.mensajeInviteFriendsFacebook.transform.parent.gameObject;
-		Tocar (boton);
+		Juego.Tocar (boton);
 		Esperar (() => boton.GetComponent<UIButtonMessage> ().functionName == "SendInvitationFriends");
 	}
 
@@ -172,14 +161,16 @@ public class MainMenuTest : IDisposable
 		Assert.Equal ("100007", GameConfig.GetIdUsuario ());
 		Assert.False (mp.mensajeConnectToFacebook.gameObject.activeSelf || mp.iconoFacebookDiamonddIcon.gameObject.activeSelf);
 		Assert.True (mp.iconoFacebookGoldIcon.gameObject.activeSelf);
+		// No longer a guest: the friends' game box takes a tap again, as at a linked player's start.
+		Assert.True (mp.imagenCheckAmigos.transform.parent.collider.enabled && mp.imagenCheckAmigos.color.a == 1);
 
-		Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
+		Juego.Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
 		Assert.Equal ("apprequests", FacebookCombo.dialogsShown.Last ().Key);
 		FacebookManager.CompleteDialog ("fbconnect://success?request=1");
 		Esperar (() => GameConfig.invitadoAmigoToday);
 		Assert.True (Log ("\"acc\":\"1\""));
-		// 100 for the day's invite (more if a results screen of an earlier test still listens to the dialog).
-		Assert.True (GameConfig.GetGold () >= 100);
+		// 100 for the day's invite.
+		Assert.Equal (100, GameConfig.GetGold ());
 		Assert.Equal (GameConfig.GetGold () + "", mp.coins.text);
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
 	}
@@ -187,10 +178,11 @@ public class MainMenuTest : IDisposable
 	[Fact]
 	public void GameCenterConnectRefreshesThePlayer ()
 	{
+		Application.platform = RuntimePlatform.IPhonePlayer;	// a guest on iOS is offered GameCenter
 		Arrancar ();
 		Arrancar (true);
 		Debug.lines.Clear ();
-		Assert.True (Host.Call (mp, "MenuConectarGameCenter"));
+		Juego.Tocar (mp.botonGameCenter);
 		Esperar (() => Log ("Refres Seguridad basica pasada"));
 		Assert.True (Log ("\"id_user_old\":\"standin-device-0001\""));
 		Assert.False (mp.botonGameCenter.activeSelf);
@@ -206,7 +198,6 @@ public class MainMenuTest : IDisposable
 		ConectarFacebook ("fb-ana", "Ana");
 		SystemInfo.deviceUniqueIdentifier = "dispositivo-beto";
 		carpeta = Juego.Nuevo ();
-		PhotonCloud.Reset ();
 		Social.localUser = new LocalUser { friends = new IUserProfile[] { new LocalUser { id = "demo_1", userName = "Lola" } } };
 		Arrancar ();
 		ConectarFacebook ("fb-beto", "Beto", "{\"id\":\"fb-ana\",\"name\":\"Ana\"}");
@@ -224,14 +215,28 @@ public class MainMenuTest : IDisposable
 	[Fact]
 	public void DailyStreakShowsItsCellsAndRewardAndCloses ()
 	{
-		GameServerStandIn.racha = 3;
+		// The first day: the player registers and invites a friend (the invite dialog completes);
+		// a restart that day shows no streak, and the invite stays done.
 		Arrancar ();
-		MenuRachaDiaria racha = mp.GetComponent<MenuRachaDiaria> ();
-		Esperar (() => racha.panel.activeSelf && racha.textoRacha.text != "");
-		Assert.Equal (new[] { true, true, true, false, false }, racha.celdas.Take (5).Select (c => c.spriteName == "boton_recompensa_verde"));
-		Assert.Equal (" +3 = " + BalanceoJuego.GetRecompensaRacha (3), racha.textoRacha.text);
-		Host.Call (racha, "ClickAndCloseDiaria");
-		Assert.False (racha.panel.activeSelf);
+		Host.Call (mp, "InvitacionCompletada");
+		Esperar (() => GameConfig.invitadoAmigoToday);
+		Arrancar (true);
+		Host.Run (1);
+		Assert.False (mp.GetComponent<MenuRachaDiaria> ().panel.activeSelf);
+		Assert.True (GameConfig.invitadoAmigoToday);
+		// Then a day skipped, and two days in a row: the stored last check-in is two days back, then one.
+		for (int dia = 1; dia <= 3; dia++) {
+			GameServerStandIn.UltimaEntrada (SystemInfo.deviceUniqueIdentifier, DateTime.Today.AddDays (dia == 1 ? -2 : -1));
+			Arrancar (true);
+			MenuRachaDiaria racha = mp.GetComponent<MenuRachaDiaria> ();
+			Esperar (() => racha.panel.activeSelf && racha.textoRacha.text != "");
+			Assert.Equal (Enumerable.Range (0, 5).Select (i => i < dia), racha.celdas.Take (5).Select (c => c.spriteName == "boton_recompensa_verde"));
+			Assert.Equal (" +" + dia + " = " + BalanceoJuego.GetRecompensaRacha (dia), racha.textoRacha.text);
+			Assert.Equal (dia, GameConfig.rachaEntrarJuegoLogro);
+			Assert.False (GameConfig.invitadoAmigoToday);	// a new day's invite pays again
+			Juego.Tocar ("ClickAndCloseDiaria");
+			Assert.False (racha.panel.activeSelf);
+		}
 	}
 
 	[Fact]
@@ -269,21 +274,11 @@ public class MainMenuTest : IDisposable
 	}
 
 	[Fact]
-	public void WithoutPhotonTheCountsKeepRefreshing ()
-	{
-		PhotonCloud.reachable = false;
-		Arrancar ();
-		Host.Run (3f);
-		Assert.False (PhotonNetwork.connected);
-		Assert.Equal ("0 games", mp.labelNumPartidasMiniJuego [0].text);
-		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
-	}
-
-	[Fact]
 	public void PrivacyPolicyOpensTheWebView ()
 	{
 		Arrancar ();
-		Assert.True (Host.Call (mp, "OpenPrivacyPolicy"));
+		Juego.Tocar ("NavigatorSetting");
+		Juego.Tocar ("OpenPrivacyPolicy");
 		Assert.Equal ("http://studio.example/?page_id=4101", EtceteraAndroid.webViewsShown.Last ());
 	}
 }

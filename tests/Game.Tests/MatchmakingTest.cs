@@ -12,7 +12,6 @@ public class MatchmakingTest : IDisposable
 	public MatchmakingTest ()
 	{
 		Juego.Nuevo ();
-		PhotonCloud.Reset ();
 		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
 	}
 
@@ -23,49 +22,18 @@ public class MatchmakingTest : IDisposable
 	// A report to the game server that holds these JSON fields.
 	static bool Reporte (params string[] campos) { return Debug.lines.ToArray ().Any (l => l.StartsWith (" REPORT GAME :") && campos.All (l.Contains)); }
 
-	static GamePlayGui gui;
+	static GamePlayGui gui { get { return GamePlayGui.instance; } }
 
-	// The objects of a game scene these jobs use: the HUD with its end-of-match buttons and the
-	// replay helper.
-	static void Partida ()
+	// From the main menu to a minigame's quick match, through the play and minigames pages.
+	static void Jugar (string boton)
 	{
-		gui = new GameObject ("GamePlayGui").AddComponent<GamePlayGui> ();
-		Host.FillReferences (gui);
-		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
-		gui.contenedorBotonesGanar.AddComponent<TweenPosition> ().enabled = false;
-		gui.msgDC.SetActive (false);
-		new GameObject ("NetworkMiniGamePlay").AddComponent<NetworkMiniGamePlay> ();
-	}
-
-	static ChatRoom chat;
-
-	// Rope's scene with its chat: the game's manager seats the players and gives the HUD their nicks.
-	static void CuerdaConChat ()
-	{
-		Partida ();
-		GameObject g = new GameObject ("RopeManager");
-		g.AddComponent<PhotonView> ();
-		RopeManager rm = g.AddComponent<RopeManager> ();
-		Host.FillReferences (rm);
-		foreach (GameObject w in rm.waitinOpponents) new GameObject ("p").transform.parent = w.transform;
-		Host.FillReferences (new GameObject ("RopeGeneracion").AddComponent<RopeGeneracion> ());
-		GameObject c = new GameObject ("Chat");
-		c.AddComponent<UIInput> ();
-		chat = c.AddComponent<ChatRoom> ();
-		chat.mInput = c.GetComponent<UIInput> ();
-		chat.chatDelegate = new GameObject ("ChatDelegate").AddComponent<ChatRoomDelegate> ();
-		chat.chatDelegate.gameObject.AddComponent<PhotonView> ();
-		Host.FillReferences (chat);
-		chat.chatDelegate.chat = chat;
-		chat.chatDelegate.textList = chat.textList;
-		Host.FillReferences (chat.chatDelegate);
+		foreach (string b in new[] { "NavigatorPrePlayMenu", "NavigatorPlayMiniGameMenu", boton }) Juego.Tocar (b);
 	}
 
 	// Boots scene 0 to the main menu.
 	static void Menu ()
 	{
-		Host.RegisterLevel (0, Escena0.Construir);
-		for (int i = 1; i <= 8; i++) Host.RegisterLevel (i, Partida);
+		Escena.Registrar ();
 		Escena0.Construir ();
 		Host.Run (30f, () => { System.Threading.Thread.Sleep (1); return Escena0.MenuVisible (); });
 		Assert.True (PhotonNetwork.connected);
@@ -98,13 +66,14 @@ public class MatchmakingTest : IDisposable
 	public void QuickMatchPlaysTheTutorialFirstThenJoinsOrCreatesARoom ()
 	{
 		Menu ();
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
+		Assert.Equal ("Rope", FlurryAgent.events.Single (e => e.Key == "MiniJuego").Value ["juego"]);
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		Assert.StartsWith ("test_", PhotonNetwork.room.name);
 		Assert.False (Sala ().open || Sala ().visible);
 		Volver ();
 		GameConfig.SetTutorialHecho (4, "1");
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		Assert.True (Sala ().open && Sala ().visible);
 		Assert.Equal (3, (int)Sala ().customProperties ["Map"]);
@@ -113,7 +82,7 @@ public class MatchmakingTest : IDisposable
 		Hashtable p = new Hashtable { { "Map", 3 }, { "Tipo", 0 }, { "Ranked", 0 } };
 		PhotonCloud.CreateRemoteRoom ("otra", new Hashtable { { "Map", 2 }, { "Tipo", 0 }, { "Ranked", 0 } }, new[] { "Map", "Tipo", "Ranked" });
 		PhotonCloud.CreateRemoteRoom ("suya", p, new[] { "Map", "Tipo", "Ranked" });
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		Assert.Equal ("suya", PhotonNetwork.room.name);
 		Assert.Equal (2, NetworkManager.numJugadorRoom);
@@ -127,18 +96,18 @@ public class MatchmakingTest : IDisposable
 	{
 		Menu ();
 		GameConfig.SetTutorialHecho (4, "1");
-		CheckboxBinario check = Escena0.menuPrincipal.checkFriends;
-		check.checkBox1.AddComponent<UISlicedSprite> ();
-		check.checkBox2.AddComponent<UISlicedSprite> ();
-		check.SendMessage ("SetCheckBox2");
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		// A player signed in (not a guest) may choose a friends' game.
+		GameConfig.SetValue (6, "0");
+		Application.LoadLevel (0);
+		Host.Step ();
+		Assert.True (Host.Run (5f, () => Escena0.MenuVisible ()));
+		foreach (string boton in new[] { "NavigatorPrePlayMenu", "NavigatorPlayMiniGameMenu", "BotonCheckAmigos", "JugarRope" }) Juego.Tocar (boton);
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		Hashtable p = Sala ().customProperties;
 		Assert.Equal (1, (int)p ["Tipo"]);
 		Assert.Equal (GameConfig.GetIdUsuario (), p ["Own"]);
 		Assert.Equal (GameConfig.GetNickUsuarioLimited (), p ["Nick"]);
-		// A player signed in with a friend who has opened two friends' games of Rope.
-		GameConfig.SetValue (6, "0");
+		// A friend of the player has opened two friends' games of Rope.
 		SocialApi.SetFriends (new System.Collections.Generic.Dictionary<string, string> { { "amigo", "Ana" } });
 		string[] lobby = { "Map", "Tipo", "Own", "Nick" };
 		Hashtable suya = new Hashtable { { "Map", 3 }, { "Tipo", 1 }, { "Own", "amigo" }, { "Nick", "Ana" } };
@@ -146,7 +115,7 @@ public class MatchmakingTest : IDisposable
 		PhotonPlayer ana = PhotonCloud.CreateRemoteRoom ("deAna2", suya, lobby, "Ana");
 		PhotonCloud.CreateRemoteRoom ("deOtro", new Hashtable { { "Map", 3 }, { "Tipo", 1 }, { "Own", "otro" }, { "Nick", "Otro" } }, lobby);
 		Volver ();
-		Host.Call (Escena0.menuPrincipal, "NavigatorPrePlayMenu");
+		Juego.Tocar ("NavigatorPrePlayMenu");
 		Assert.True (Host.Run (5f, () => Partidas ().Length == 2));
 		PartidaAmigo b = Partidas () [1];
 		Assert.Equal ("Ana", b.labelNickHost.text);
@@ -155,14 +124,22 @@ public class MatchmakingTest : IDisposable
 		// The second game is gone when tapped: back to the menu.
 		PhotonCloud.RemoveRemotePlayer (ana);
 		Debug.lines.Clear ();
-		b.SendMessage ("OnClick");
+		Juego.Tocar (b.gameObject);
 		Assert.True (Host.Run (5f, () => Log ("[engine] LoadLevel 0")));
 		Assert.True (Host.Run (5f, () => Escena0.MenuVisible ()));
-		Host.Call (Escena0.menuPrincipal, "NavigatorPrePlayMenu");
+		Juego.Tocar ("NavigatorPrePlayMenu");
 		Assert.True (Host.Run (5f, () => Partidas ().Length == 1));
-		Partidas () [0].SendMessage ("OnClick");
+		Juego.Tocar (Partidas () [0].gameObject);
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		Assert.Equal ("deAna", PhotonNetwork.room.name);
+	}
+
+	// The play page's ranked button, then the ranked page's start.
+	static void Ranked ()
+	{
+		Juego.Tocar ("NavigatorPrePlayMenu");
+		Juego.Tocar (Escena0.menu.GetComponent<MenuJugarRanking> ().botonRankGame);
+		Juego.Tocar (Escena0.menu.GetComponent<MenuJugarRanking> ().botonEmpezarJugarRanked.gameObject);
 	}
 
 	[Fact]
@@ -170,21 +147,24 @@ public class MatchmakingTest : IDisposable
 	{
 		Menu ();
 		UnityEngine.Random.seed = 3;
-		Host.Call (Escena0.menuPrincipal, "JugarRankedGame");
+		GameConfig.SetValue (11, "5");	// ranked play opens from level 5
+		Ranked ();
+		Assert.Equal ("Ranked", FlurryAgent.events.Single (e => e.Key == "MiniJuego").Value ["juego"]);
 		Assert.True (Host.Run (10f, () => PhotonNetwork.room != null && Application.loadedLevel > 0));
 		int mapa = PhotonNetwork.room.name [0] - '0';
 		Assert.Equal (mapa, Application.loadedLevel);
-		Assert.Equal (mapa, (int)NetworkManager.customGameProperties ["Map"]);
+		Assert.Equal (mapa - 1, (int)NetworkManager.customGameProperties ["Map"]);
 		Assert.True (GameConfig.GetTutorialHecho (mapa));
 		Assert.True (Reporte ("\"acc\":\"1\"", "\"id_partida\":\"" + PhotonNetwork.room.name + "\"", "\"mapa\":\"" + (mapa - 1) + "\""));
 		Volver ();
 		PhotonCloud.CreateRemoteRoom ("6_suya", new Hashtable { { "Ranked", 1 }, { "Tipo", 0 }, { "Map", 6 } }, new[] { "Ranked", "Tipo" });
-		Host.Call (Escena0.menuPrincipal, "JugarRankedGame");
+		Ranked ();
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 6));
 		Assert.Equal ("6_suya", PhotonNetwork.room.name);
 		Volver ();
 		GameConfig.SetTutorialHecho (2, "1");
-		Escena0.menuPrincipal.JugarRetoGame (2);
+		GameConfig.retoAbierto = 2;
+		foreach (string b in new[] { "NavigatorRetos", "Reto2", "Reto2/botonGo" }) Juego.Tocar (b);
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 2));
 		Assert.StartsWith ("reto_", PhotonNetwork.room.name);
 		Assert.False (Sala ().open || Sala ().visible);
@@ -197,7 +177,7 @@ public class MatchmakingTest : IDisposable
 	{
 		Menu ();
 		GameConfig.SetTutorialHecho (4, "1");
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4));
 		string primera = PhotonNetwork.room.name;
 		PhotonPlayer otro = PhotonCloud.CreateRemoteRoom ("suya", new Hashtable { { "Map", 3 }, { "Tipo", 0 }, { "Ranked", 0 } }, new[] { "Map", "Tipo", "Ranked" });
@@ -233,7 +213,7 @@ public class MatchmakingTest : IDisposable
 		PhotonCloud.reachable = false;
 		PhotonCloud.DropConnection (DisconnectCause.TimeoutDisconnect);
 		Host.Run (0.5f);
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
 		for (int i = 0; i < 2; i++) {
 			Host.Run (0.5f);
 			Assert.False (Escena0.menuPrincipal.mensajeDesconectado.activeSelf);
@@ -252,8 +232,7 @@ public class MatchmakingTest : IDisposable
 	{
 		Menu ();
 		GameConfig.SetTutorialHecho (4, "1");
-		Host.RegisterLevel (4, CuerdaConChat);
-		Host.Call (Escena0.menuPrincipal, "JugarRope");
+		Jugar ("JugarRope");
 		Assert.True (Host.Run (10f, () => Application.loadedLevel == 4 && PhotonNetwork.isMessageQueueRunning));
 	}
 
@@ -274,6 +253,7 @@ public class MatchmakingTest : IDisposable
 		PhotonCloud.DeliverRpc (ana, RopeManager.instance.photonView.viewID, "SendReady", "2", "Ana", PlayerConfig.GetFormatRPCConfig (), ana.ID + "", "-1", "3", "0");
 		Assert.True (Host.Run (1f, () => gui.nicksLabels [1].text == "Ana (3)"));
 		// The players' figures are not built here: the manager logs their exceptions.
+		ChatRoom chat = (ChatRoom)UnityEngine.Object.FindObjectOfType (typeof(ChatRoom));
 		UITextList lista = chat.textList;
 		chat.mInput.text = "[ff0000]hola";
 		chat.SendMessage ("OnSubmit");
@@ -290,7 +270,7 @@ public class MatchmakingTest : IDisposable
 		Assert.Equal (new[] { "[ff2b2b]Ana (3):", "[FFFFFF]que tal" }, lista.lines.Skip (3));
 		Assert.NotEqual (Color.white, chat.flecha.color);
 		// Opening the chat stops the arrow.
-		chat.SendMessage ("OnChatPress");
+		Juego.Tocar (chat.flecha.gameObject);
 		Host.Run (0.1f);
 		Assert.Equal (Color.white, chat.flecha.color);
 	}

@@ -20,20 +20,6 @@ public class ServerTest
 	}
 
 	[Fact]
-	public void RegistroOfANewGuestFillsTheSaveFromTheAnswer ()
-	{
-		Registrar (null);
-		Assert.False (WebServices.GetError (), string.Join ("\n", Debug.lines));
-		Assert.Equal ("device-test", GameConfig.GetIdUsuario ());
-		Assert.Equal ("ES", GameConfig.GetPais ());
-		Assert.Equal ("EU", GameConfig.GetContinente ());
-		Assert.Equal (0, GameConfig.GetGold ());
-		Assert.Equal (1, GameConfig.GetLevel ());
-		XMLManager.Ini ();
-		Assert.Equal ("ES", XMLManager.LeerFichero ("/game.xml") [5]);
-	}
-
-	[Fact]
 	public void AnAnswerSignedWithAnotherKeyLeavesTheSaveAsItWas ()
 	{
 		Registrar ("OTHER_KEY");

@@ -23,8 +23,7 @@ public class ShopTest : IDisposable
 
 	void Arrancar ()
 	{
-		PhotonCloud.Reset ();
-		Host.RegisterLevel (0, Escena0.Construir);
+		Escena.Registrar ();
 		Escena0.Construir ();
 		Esperar (Escena0.MenuVisible, 30f);
 		mt = Escena0.menu.GetComponent<MenuTienda> ();
@@ -38,8 +37,8 @@ public class ShopTest : IDisposable
 	ItemBoton Item (string nombre) { return Items ().FirstOrDefault (i => i.GetItemAsociado ().GetNombre () == nombre); }
 	string Modelos () { return string.Join (" ", Items ().Select (i => i.GetComponentInChildren<ItemRenderer> ().objeto.name.Replace ("(Clone)", ""))); }
 	GameObject Cabeza () { return mt.posicionPersonaje.GetComponentInChildren<PlayerConfigurador> ().cabeza; }
-	void Boton (string metodo, Component c = null) { Host.Call (c ?? Escena0.menuPrincipal, metodo); Host.Step (); Host.Step (); }
-	void Tocar (Component c) { c.SendMessage ("OnClick"); Host.Step (); Host.Step (); }
+	void Boton (string nombre) { Juego.Tocar (nombre); Host.Step (); Host.Step (); }
+	void Tocar (Component c) { Juego.Tocar (c.gameObject); Host.Step (); Host.Step (); }
 	GameObject Pack (UILabel[] precios, int i) { return precios [i].transform.parent.gameObject; }
 	bool Cargando () { return MenuPrincipal.instance.cargandoBloqueante.activeSelf; }
 
@@ -55,11 +54,11 @@ public class ShopTest : IDisposable
 	void ComprarCabeza4 ()
 	{
 		PagarPackDiamantes ();
-		Boton ("MoveBack");
+		Boton ("MenuTiendaNoItem/MoveBack");
 		Boton ("NavigatorTienda");
-		Boton ("BotonTiendaCabeza", mt);
+		Boton ("BotonTiendaCabeza");
 		Tocar (Item ("Cabeza 4"));
-		Boton ("BotonComprarEquipar", mt);
+		Boton ("BotonComprarEquipar");
 		Assert.True (Esperar (() => Log ("SHOP OK")));
 	}
 
@@ -71,7 +70,7 @@ public class ShopTest : IDisposable
 		Assert.Equal ("t_chico_cabeza_002 t_chico_torso_002 t_chico_pies_002", Modelos ());
 		Assert.Equal ("chico_cabeza_001(Clone)", Cabeza ().name);
 		GameObject avatar = Cabeza ();
-		Boton ("BotonTiendaTorso", mt);
+		Boton ("BotonTiendaTorso");
 		Assert.Equal ("1/2", mt.textoPaginado.text);
 		Assert.Equal (7, Items ().Length);
 		Assert.Equal (6, mt.referenciaPaginas.transform.GetChild (0).childCount);
@@ -81,7 +80,7 @@ public class ShopTest : IDisposable
 		panel.GetComponent<UIDraggablePanel> ().Press (false);
 		Host.Run (0.5f);
 		Assert.Equal ("2/2", mt.textoPaginado.text);
-		Boton ("BotonGeneroFemenino", mt);
+		Boton ("BotonGeneroFemenino");
 		Assert.StartsWith ("t_chica_torso_", Modelos ());
 		Assert.Equal ("chica_cabeza_001(Clone)", Cabeza ().name);
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
@@ -107,12 +106,12 @@ public class ShopTest : IDisposable
 		Assert.Equal (100, mt.texturaBotonComprar.color.a * 255, 0);
 		// Above the player's level: refused.
 		Tocar (Item ("Cabeza 3"));
-		Boton ("BotonComprarEquipar", mt);
+		Boton ("BotonComprarEquipar");
 		Assert.NotNull (Item ("Cabeza 3"));
 		Assert.Equal (NavigatorMenu.PAGINAS_NAV.MENU_TIENDA, NavigatorMenu.GetMenu ());
 		// Too little gold: the store page opens instead.
 		Tocar (Item ("Cabeza 2"));
-		Boton ("BotonComprarEquipar", mt);
+		Boton ("BotonComprarEquipar");
 		Assert.Equal (NavigatorMenu.PAGINAS_NAV.MENU_TIENDANOITEM, NavigatorMenu.GetMenu ());
 		Assert.True (mt.GetComponent<MenuPrincipal> ().menuTiendaNoItem.activeSelf);
 		Assert.Equal (0, GameConfig.GetGold ());
@@ -123,12 +122,12 @@ public class ShopTest : IDisposable
 	public void EquipIsSentOnLeavingAndShownAtTheNextStart ()
 	{
 		ComprarCabeza4 ();
-		Boton ("BotonTiendaComprados", mt);
+		Boton ("BotonTiendaComprados");
 		Tocar (Item ("Cabeza 4"));
 		Assert.Equal ("EQUIP", mt.textoBotonComprar.text);
-		Boton ("BotonComprarEquipar", mt);
+		Boton ("BotonComprarEquipar");
 		Assert.False (Log ("EQUIP :"));
-		Boton ("MoveBack");
+		Boton ("MenuTienda/MoveBack");
 		Assert.True (Esperar (() => Log ("EQUIPADOS OK")));
 		Assert.Contains (Debug.lines.ToArray (), l => l.StartsWith (" EQUIP :") && l.Contains ("\"cabeza\":\"2_2\""));
 		Juego.Nuevo ();
@@ -139,7 +138,7 @@ public class ShopTest : IDisposable
 		Boton ("NavigatorTienda");
 		Assert.Equal ("chico_cabeza_002(Clone)", Cabeza ().name);
 		// Leaving without a change sends nothing.
-		Boton ("MoveBack");
+		Boton ("MenuTienda/MoveBack");
 		Host.Run (1f);
 		Assert.False (Log ("EQUIP :"));
 	}
@@ -185,25 +184,27 @@ public class ShopTest : IDisposable
 		Debug.lines.Clear ();
 		int vidas = GameConfig.numVidas;
 		// 50 lives for 20 diamonds: paid from the 20.
+		Boton ("MostrarComprarVidas");
 		Boton ("ComprarPackVidas2");
 		Assert.True (Esperar (() => !Cargando () && GameConfig.numVidas == vidas + 50));
 		Assert.True (Log ("\"id_item\":\"v_2\""));
 		Assert.Equal (0, GameConfig.GetGoldPremium ());
 		// 10 lives for 5: short, the store is asked and answers unpaid.
 		IAP.purchasesAsked.Clear ();
+		Boton ("MostrarComprarVidas");
 		Boton ("ComprarPackVidas1");
 		Assert.True (Esperar (() => !Cargando ()));
 		Assert.Equal (new[] { "12" }, IAP.purchasesAsked);
 		Assert.Equal (vidas + 50, GameConfig.numVidas);
 		// The minigames pack (50): short, unpaid, not bought.
 		MenuEmergenteMiniJuegos me = Escena0.menu.GetComponent<MenuEmergenteMiniJuegos> ();
-		Boton ("ComprarPackMiniJuegos", me);
+		foreach (string b in new[] { "NavigatorPrePlayMenu", "NavigatorPlayMiniGameMenu", "PlayMenuMiniJuegos", "ComprarPackMiniJuegos" }) Boton (b);
 		Assert.True (Esperar (() => Log ("FALLO LA COMPRA PACK MINIJUEGOS")));
 		Assert.False (TiendaConfig.packMinijuegos1Comprado || Cargando ());
 		Assert.Equal (1, Debug.lines.ToArray ().Count (l => l.StartsWith (" SHOPNOTIENDA :")));
 		// At price 0 it is a free trial.
 		TiendaConfig.precioDiamantesPackMiniJuegos1 = 0;
-		Boton ("ComprarPackMiniJuegos", me);
+		Boton ("ComprarPackMiniJuegos");
 		Assert.True (MenuEmergenteMiniJuegos.probando);
 		Assert.False (me.precioDiamantesPack.transform.parent.gameObject.activeSelf);
 	}

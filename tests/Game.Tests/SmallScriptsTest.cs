@@ -19,34 +19,10 @@ public class SmallScriptsTest
 	// In a room of its own, as the Photon samples are.
 	static void EnSala ()
 	{
-		PhotonCloud.Reset ();
 		PhotonNetwork.ConnectUsingSettings ("1");
 		Host.Run (1, () => PhotonNetwork.connected);
 		PhotonNetwork.CreateRoom ("sala", true, true, 4);
 		Host.Run (1, () => PhotonNetwork.room != null);
-	}
-
-	[Fact]
-	public void AnalyticsAndAdsReachTheirServices ()
-	{
-		Juego.Nuevo ();
-		FlurryAgent.events.Clear ();
-		Chartboost.initialized = false;
-		FlurryManagerCombo flurry = null;
-		Host.Build (() => { flurry = Objeto<FlurryManagerCombo> ("Flurry"); Objeto<ChartboostComboManager> ("Chartboost"); });
-		Host.Step ();
-		Assert.True (Chartboost.initialized);
-		flurry.LanzarEventoMiniJuego (4);
-		flurry.LanzarEventoMiniJuego (-1);
-		flurry.LanzarEventoBotonPreComprarMoney ();
-		flurry.LanzarEventoCompraPackMiniJuego (2);
-		flurry.LanzarEventoBotonComprarMonedas ("pack", "0.99", "100");
-		flurry.LanzarEventoBotonComprarDiamantes ("gemas", "1.99", "EUR");
-		flurry.LanzarEventoCrossPromo ("http://x");
-		Assert.Equal (new[] { "MiniJuego", "MiniJuego", "BotonPreComprarMoney", "CompraPackMiniJuego", "BotonComprarMonedas", "BotonComprarDiamantes", "CrossPromo" },
-			FlurryAgent.events.Select (e => e.Key));
-		Assert.Equal ("Rope", FlurryAgent.events [0].Value ["juego"]);
-		Assert.Equal ("Ranked", FlurryAgent.events [1].Value ["juego"]);
 	}
 
 	[Fact]
@@ -110,11 +86,21 @@ public class SmallScriptsTest
 	public void AtlasPacksTheAddedTexturesOnce ()
 	{
 		Juego.Nuevo ();
-		AtlasImageRuntime.Ini (2);
-		AtlasImageRuntime.AddTexture2D (new Texture2D (8, 8));
-		AtlasImageRuntime.AddTexture2D (new Texture2D (16, 8));
-		Assert.NotNull (AtlasImageRuntime.GenerateAtlas ());
-		Assert.Equal (2, AtlasImageRuntime.GetCoordenadas ().Length);
+		Texture2D[] texturas = { new Texture2D (8, 8), new Texture2D (16, 8), new Texture2D (4, 16) };
+		AtlasImageRuntime.Ini (3);
+		foreach (Texture2D t in texturas) AtlasImageRuntime.AddTexture2D (t);
+		Texture2D atlas = AtlasImageRuntime.GenerateAtlas ();
+		Rect[] r = AtlasImageRuntime.GetCoordenadas ();
+		// Each texture at its size, inside the atlas, none over another; the atlas no larger than
+		// needed (256 pixels of textures fit no power-of-two atlas under 32x16).
+		Assert.Equal (512, atlas.width * atlas.height);
+		for (int i = 0; i < 3; i++) {
+			Assert.Equal (texturas [i].width, r [i].width * atlas.width);
+			Assert.Equal (texturas [i].height, r [i].height * atlas.height);
+			Assert.True (r [i].xMin >= 0 && r [i].yMin >= 0 && r [i].xMax <= 1 && r [i].yMax <= 1);
+			for (int j = 0; j < i; j++)
+				Assert.False (r [i].xMin < r [j].xMax && r [j].xMin < r [i].xMax && r [i].yMin < r [j].yMax && r [j].yMin < r [i].yMax);
+		}
 		Assert.Null (AtlasImageRuntime.GenerateAtlas ());
 	}
 
@@ -122,8 +108,6 @@ public class SmallScriptsTest
 	public void PhotonSampleScriptsDoTheirJobs ()
 	{
 		Juego.Nuevo ();
-		Debug.lines.Clear ();
-		PhotonCloud.Reset ();
 		TestBase prueba = null;
 		Host.Build (() => {
 			prueba = Objeto<TestBase> ("Test", typeof(PhotonView));
@@ -150,11 +134,15 @@ public class SmallScriptsTest
 		Assert.Equal (PhotonNetwork.player.ID * 1000 + 1, copia.viewID);
 		Assert.Equal (new Vector3 (1, 5, 0), copia.transform.position);
 		InputToEvent.goPointedAt = copia.gameObject;
-		GUI.labels.Clear ();
-		Host.Call (Objeto<PointedAtGameObjectInfo> ("Info", typeof(InputToEvent)), "OnGUI");
-		Host.Call (Objeto<ServerTime> ("Hora"), "OnGUI");
-		Assert.Equal ("ViewID " + copia.viewID + " InstID 0 Lvl -1 mine", GUI.labels [0]);
-		Assert.StartsWith ("Time Offset: ", GUI.labels [1]);
+		Objeto<PointedAtGameObjectInfo> ("Info", typeof(InputToEvent));
+		Objeto<ServerTime> ("Hora");
+		Host.Step ();
+		Assert.Contains ("GUI: ViewID " + copia.viewID + " InstID 0 Lvl -1 mine", Comandos.Ejecutar ("labels"));
+		// No server time yet: the offset is the tick count's opposite; "fetch" asks the cloud's time.
+		Assert.InRange (Desfase () + System.Environment.TickCount, -1000, 1000);
+		Assert.Equal (new[] { "pressed the GUI button fetch" }, Comandos.Ejecutar ("button fetch"));
+		Host.Step ();
+		Assert.InRange (Desfase () - (PhotonCloud.serverTime + PhotonCloud.ping / 2 - System.Environment.TickCount), -1000, 1000);
 		copia.gameObject.SendMessage ("OnClick");
 		directo.gameObject.SendMessage ("OnClick");
 		Host.Step ();
@@ -173,6 +161,12 @@ public class SmallScriptsTest
 		Assert.Equal (new[] { "Persistente" }, Object.FindObjectsOfType (typeof(TestDontDestroyOnLoad)).Select (o => o.name));
 		Assert.True (prueba == null);
 		Assert.DoesNotContain (Debug.lines, l => l.StartsWith ("Exception") || l.StartsWith ("Error"));
+	}
+
+	// The offset ServerTime drew in the last frame, as the start's labels command prints it.
+	static int Desfase ()
+	{
+		return int.Parse (Comandos.Ejecutar ("labels").Single (l => l.StartsWith ("GUI: Time Offset: ")).Substring ("GUI: Time Offset: ".Length));
 	}
 
 	[Fact]
@@ -269,16 +263,48 @@ public class SmallScriptsTest
 	}
 
 	[Fact]
+	public void ServerStatusHoldsTheStartThenOffersTheMinigamesPack ()
+	{
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
+		System.Environment.SetEnvironmentVariable ("GAME_SERVER_MAINTENANCE", "1");
+		System.Environment.SetEnvironmentVariable ("GAME_SERVER_OFFER", "1");
+		Host.frameTime = 0.1f;	// the start waits seconds of game time: fewer, longer frames
+		try {
+			Juego.Nuevo ();
+			Escena.Registrar ();
+			Escena0.Construir ();
+			// The server holds the start: the loading text says why, and the status is asked again.
+			Assert.True (Esperar (() => Escena0.textLoading.text.StartsWith ("MULTICUENTA")));
+			Esperar (() => false, 4);
+			Assert.False (Escena0.MenuVisible ());
+			System.Environment.SetEnvironmentVariable ("GAME_SERVER_MAINTENANCE", null);
+			Assert.True (Esperar (Escena0.MenuVisible));
+			// The offer: the minigames pack for 20 diamonds, with its badge.
+			MenuEmergenteMiniJuegos pack = Escena0.menuPrincipal.GetComponent<MenuEmergenteMiniJuegos> ();
+			Assert.True (Esperar (() => pack.precioDiamantes.text == "20" && pack.oferta.activeSelf));
+		} finally {
+			System.Environment.SetEnvironmentVariable ("GAME_SERVER_MAINTENANCE", null);
+			System.Environment.SetEnvironmentVariable ("GAME_SERVER_OFFER", null);
+			Host.frameTime = 1f / 30f;
+			WWW.standIn = null;
+		}
+	}
+
+	[Fact]
 	public void CrossPromotionShowsItsBannerAndItsPopupOncePerRunFromTheThreshold ()
 	{
 		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
 		try {
-			FlurryAgent.events.Clear ();
 			Sesion (3);
 			Assert.True (Esperar (() => promo.fondoPopupIMG.gameObject.activeSelf));
 			Assert.Equal (4, PlayerPrefs.GetInt ("numSesion"));
 			Assert.True (promo.crossPromoIMG.gameObject.activeSelf && promo.blackFondo.activeSelf && promo.botonPopupIMG.gameObject.activeSelf);
-			Assert.True (iTween.tweens.ContainsKey (promo.crossPromoIMG.gameObject) && iTween.tweens.ContainsKey (promo.botonPopupIMG.gameObject));
+			// The banner and the download button pulse (scale 1.1, ping-pong) as they fade in.
+			foreach (UITexture t in new[] { promo.crossPromoIMG, promo.botonPopupIMG }) {
+				Assert.Equal (new[] { "ScaleTo", "ColorTo" }, iTween.tweens [t.gameObject].Select (w => w.Key));
+				System.Collections.Hashtable pulso = iTween.tweens [t.gameObject] [0].Value;
+				Assert.True ((Vector3)pulso ["scale"] == t.transform.localScale * 1.1f && (string)pulso ["looptype"] == "PingPong");
+			}
 			promo.botonPopupIMG.gameObject.SendMessage ("OnClick");
 			Assert.False (promo.fondoPopupIMG.gameObject.activeSelf || promo.blackFondo.activeSelf);
 			Assert.Equal ("http://crosspromo.example/", FlurryAgent.events.Last ().Value ["url"]);

@@ -13,8 +13,6 @@ public class StartTest : IDisposable
 	public StartTest ()
 	{
 		carpeta = Juego.Nuevo ();
-		PhotonCloud.Reset ();
-		Debug.lines.Clear ();
 		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
 	}
 
@@ -29,7 +27,7 @@ public class StartTest : IDisposable
 	static List<string> Arrancar ()
 	{
 		List<string> textos = new List<string> ();
-		Host.RegisterLevel (0, Escena0.Construir);
+		Escena.Registrar ();
 		Escena0.Construir ();
 		Host.Run (30f, () => Hasta (() => {
 			string t = Escena0.textLoading.text;
@@ -57,6 +55,7 @@ public class StartTest : IDisposable
 		Assert.Equal ("Welcome GUEST!!!", textos.Last ());
 		Assert.True (Inicializacion.inicializado);
 		Assert.True (Log ("*** MEJOR REGION") && PhotonNetwork.connected);
+		Assert.True (Chartboost.initialized);
 		Assert.Same (Escena0.menuPrincipal, MenuPrincipal.instance);
 		Assert.Equal (GameConfig.GetValue (8), Escena0.menuPrincipal.coins.text);
 		Assert.Equal (GameConfig.GetValue (9), Escena0.menuPrincipal.coinsPremium.text);
@@ -71,8 +70,6 @@ public class StartTest : IDisposable
 		string id = GameConfig.GetIdUsuario ();
 		Juego.Nuevo ();
 		Application.persistentDataPath = carpeta;
-		PhotonCloud.Reset ();
-		Debug.lines.Clear ();
 		Arrancar ();
 		Assert.True (Escena0.MenuVisible ());
 		Assert.True (Log ("Ref ") && !Log ("Registro "));

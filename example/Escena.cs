@@ -136,6 +136,9 @@ public static class Escena
 		Hijo ("b1", caja);
 		foreach (UILabel l in gui.GetComponentsInChildren<UILabel> (true)) Host.FillReferences (l);
 		gui.labelPrecioDiamantes.text = "{0}";
+		// The central message fades with its backdrop; the pack's price sits on its popup.
+		gui.mensaje.transform.parent = gui.degraMensaje.transform;
+		gui.labelPrecioDiamantes.transform.parent = gui.compraMiniJuegos.transform;
 		// Shown later by the game.
 		foreach (GameObject o in g.copa.Append (g.estela).Concat (new[] { gui.mensajeConfirmar, gui.comprarVidasPopUp, gui.compraMiniJuegos,
 			gui.loadingCompraMiniJuegos, gui.menuGanar, gui.botonVotaEmpezar, gui.botonMenuInicio, gui.botonMenuTrasResume, gui.msgDC }))

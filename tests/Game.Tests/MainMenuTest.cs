@@ -215,10 +215,12 @@ public class MainMenuTest : IDisposable
 	[Fact]
 	public void DailyStreakShowsItsCellsAndRewardAndCloses ()
 	{
-		// The first day: the player registers and invites a friend (the invite dialog completes);
-		// a restart that day shows no streak, and the invite stays done.
+		// The first day: the player registers, links Facebook and invites friends; a restart that
+		// day shows no streak, and the invite stays done.
 		Arrancar ();
-		Host.Call (mp, "InvitacionCompletada");
+		ConectarFacebook ("fb-racha", "Ana");
+		Juego.Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
+		FacebookManager.CompleteDialog ("fbconnect://success?request=1");
 		Esperar (() => GameConfig.invitadoAmigoToday);
 		Arrancar (true);
 		Host.Run (1);
@@ -226,7 +228,7 @@ public class MainMenuTest : IDisposable
 		Assert.True (GameConfig.invitadoAmigoToday);
 		// Then a day skipped, and two days in a row: the stored last check-in is two days back, then one.
 		for (int dia = 1; dia <= 3; dia++) {
-			GameServerStandIn.UltimaEntrada (SystemInfo.deviceUniqueIdentifier, DateTime.Today.AddDays (dia == 1 ? -2 : -1));
+			GameServerStandIn.UltimaEntrada (GameConfig.GetIdUsuario (), DateTime.Today.AddDays (dia == 1 ? -2 : -1));
 			Arrancar (true);
 			MenuRachaDiaria racha = mp.GetComponent<MenuRachaDiaria> ();
 			Esperar (() => racha.panel.activeSelf && racha.textoRacha.text != "");

@@ -12,19 +12,19 @@ using UnityEngine;
 using Xunit;
 
 [CollectionDefinition ("juego", DisableParallelization = true)]
-public class ColeccionJuego { }
+public class ColeccionJuego : ICollectionFixture<ColeccionJuego.Carpeta>
+{
+	/// <summary>When the run's tests are done, its data folders go.</summary>
+	public class Carpeta : IDisposable
+	{
+		public void Dispose () { if (Directory.Exists (Juego.raiz)) Directory.Delete (Juego.raiz, true); }
+	}
+}
 
 public static class Juego
 {
 	static Dictionary<FieldInfo, object> inicial;
-	static readonly string raiz = Raiz ();
-
-	static string Raiz ()
-	{
-		string r = Path.Combine (Path.GetTempPath (), "gametest-" + Guid.NewGuid ().ToString ("N"));
-		AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists (r)) Directory.Delete (r, true); };
-		return r;
-	}
+	internal static readonly string raiz = Path.Combine (Path.GetTempPath (), "gametest-" + Guid.NewGuid ().ToString ("N"));
 
 	/// <summary>A fresh start: empty data folder, empty scene and cloud, the statics as first loaded.</summary>
 	public static string Nuevo ()

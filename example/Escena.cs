@@ -221,6 +221,15 @@ public static class Escena
 		return t;
 	}
 
+	/// <summary>The floor's part of the physics stand-ins: the character controllers stand on it, at y 0.</summary>
+	public static void Suelo ()
+	{
+		foreach (CharacterController c in UnityEngine.Object.FindObjectsOfType (typeof(CharacterController))) {
+			if (c.transform.position.y < 0) c.transform.position = new Vector3 (c.transform.position.x, 0, c.transform.position.z);
+			c.isGrounded = c.transform.position.y <= 0.001f;
+		}
+	}
+
 	/// <summary>A bonus coin of a game, hidden until the generator shows it: renderer, collider,
 	/// animation and its effect.</summary>
 	public static TouchMoneda Moneda (int tipo, string nombre = "Moneda")

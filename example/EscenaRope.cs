@@ -95,10 +95,7 @@ public class FisicaRope : MonoBehaviour
 
 	void FixedUpdate ()
 	{
-		foreach (CharacterController c in FindObjectsOfType (typeof(CharacterController))) {
-			if (c.transform.position.y < 0) c.transform.position = new Vector3 (c.transform.position.x, 0, c.transform.position.z);
-			c.isGrounded = c.transform.position.y <= 0.001f;
-		}
+		Escena.Suelo ();
 		GameObject yo = GameObject.FindGameObjectWithTag ("PlayerMine"), moneda = RopeGeneracion.instance.moneda;
 		if (yo != null && moneda.activeInHierarchy && Mathf.Abs (yo.transform.position.x - moneda.transform.position.x) < 0.8f
 			&& yo.transform.position.y + 2 > moneda.transform.position.y - 0.5f) yo.SendMessage ("OnTriggerEnter", moneda.collider);

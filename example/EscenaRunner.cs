@@ -167,10 +167,7 @@ public class FisicaRunner : MonoBehaviour
 
 	void FixedUpdate ()
 	{
-		foreach (CharacterController c in FindObjectsOfType (typeof(CharacterController))) {
-			if (c.transform.position.y < 0) c.transform.position = new Vector3 (c.transform.position.x, 0, c.transform.position.z);
-			c.isGrounded = c.transform.position.y <= 0.001f;
-		}
+		Escena.Suelo ();
 		Obstaculo[] objetos = FindObjectsOfType (typeof(Obstaculo)).Cast<Obstaculo> ().ToArray ();
 		tocados.RemoveWhere (o => o == null || !o.activeInHierarchy);
 		limpiados.RemoveWhere (o => o == null || !o.activeInHierarchy);

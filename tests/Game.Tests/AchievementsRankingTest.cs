@@ -29,17 +29,10 @@ public class AchievementsRankingTest : IDisposable
 	static void Esperar (Func<bool> c, float segundos = 10f) { Assert.True (Host.Run (segundos, () => Hasta (c))); }
 	static bool Log (string texto) { return Debug.lines.ToArray ().Any (l => l.Contains (texto)); }
 
-	void Arrancar ()
-	{
-		Escena.Registrar ();
-		Escena0.Construir ();
-		Esperar (Escena0.MenuVisible, 30f);
-	}
-
 	[Fact]
 	public void AchievementsListAndClaimMarksTheClaimedOne ()
 	{
-		Arrancar ();
+		Juego.Menu ();
 		// Back from games: 3 normal and 5 ranked wins reach the first tier of those two achievements.
 		GameConfig.partidasNormalesGanadas = 3;
 		GameConfig.partidasRankingGanadas = 5;
@@ -77,7 +70,7 @@ public class AchievementsRankingTest : IDisposable
 	[Fact]
 	public void RankingShowsPositionsAndTheTwoTops ()
 	{
-		Arrancar ();
+		Juego.Menu ();
 		MenuListadoRanking mr = mp.GetComponent<MenuListadoRanking> ();
 		Juego.Tocar ("NavigatorRanking");
 		Esperar (() => !mr.ruedaLoading.activeSelf);
@@ -98,7 +91,7 @@ public class AchievementsRankingTest : IDisposable
 	[Fact]
 	public void RankedPageNeedsLevelFiveAndGoldThenStartsTheMatch ()
 	{
-		Arrancar ();
+		Juego.Menu ();
 		MenuJugarRanking mj = mp.GetComponent<MenuJugarRanking> ();
 		Juego.Tocar ("NavigatorPrePlayMenu");
 		Assert.Equal (new[] { "0", "#GLOBAL UNRANKED", "#ES UNRANKED", "0", "NEED_LVL_5" },
@@ -131,7 +124,7 @@ public class AchievementsRankingTest : IDisposable
 	[Fact]
 	public void ChallengesShowTheirStateAndTheOpenOneStarts ()
 	{
-		Arrancar ();
+		Juego.Menu ();
 		GameConfig.retoAbierto = 2;	// the first one won
 		Juego.Tocar ("NavigatorRetos");
 		Host.Step ();

@@ -97,6 +97,15 @@ public static class Juego
 		Host.Step ();
 	}
 
+	/// <summary>Boots scene 0 to the main menu, frames a millisecond apart at least, so a slow web
+	/// reply does not take many seconds of game time.</summary>
+	public static void Menu ()
+	{
+		Escena.Registrar ();
+		Escena0.Construir ();
+		Assert.True (Host.Run (30f, () => { System.Threading.Thread.Sleep (1); return Escena0.MenuVisible (); }));
+	}
+
 	/// <summary>The player's tap (Comandos.Tocar) on an object that must take it.</summary>
 	public static void Tocar (GameObject g)
 	{

@@ -44,9 +44,7 @@ public class MainMenuTest : IDisposable
 			Juego.Nuevo ();
 			Application.persistentDataPath = carpeta;
 		}
-		Escena.Registrar ();
-		Escena0.Construir ();
-		Esperar (Escena0.MenuVisible, 30f);
+		Juego.Menu ();
 	}
 
 	static void Escape ()

@@ -33,9 +33,7 @@ public class MatchmakingTest : IDisposable
 	// Boots scene 0 to the main menu.
 	static void Menu ()
 	{
-		Escena.Registrar ();
-		Escena0.Construir ();
-		Host.Run (30f, () => { System.Threading.Thread.Sleep (1); return Escena0.MenuVisible (); });
+		Juego.Menu ();
 		Assert.True (PhotonNetwork.connected);
 	}
 

@@ -23,9 +23,7 @@ public class ShopTest : IDisposable
 
 	void Arrancar ()
 	{
-		Escena.Registrar ();
-		Escena0.Construir ();
-		Esperar (Escena0.MenuVisible, 30f);
+		Juego.Menu ();
 		mt = Escena0.menu.GetComponent<MenuTienda> ();
 		mn = Escena0.menu.GetComponent<MenuTiendaNoItem> ();
 		Debug.lines.Clear ();

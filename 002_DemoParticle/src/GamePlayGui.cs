@@ -298,7 +298,7 @@ public class GamePlayGui : MonoBehaviour
 				
 					mostradoMenuGanar = true;
 				
-					ganarGui.Inicializacion(isRankedGame?GameConfig.GetRanking():null, bonusExtra, BalanceoJuego.CalculoNivel(GameConfig.GetLevel(), (GameConfig.GetExperiencia() + BalanceoJuego.RecompensaExperiencia(isRankedGame?GameConfig.GetRanking():null, GanarGui.tuPosicionFinal)))+"", 12, masVivos, true, timeF+"");
+					ganarGui.Inicializacion(isRankedGame?GameConfig.GetRanking():null, bonusExtra, (GanarGui.testMode?GameConfig.GetLevel():BalanceoJuego.CalculoNivel(GameConfig.GetLevel(), (GameConfig.GetExperiencia() + BalanceoJuego.RecompensaExperiencia(isRankedGame?GameConfig.GetRanking():null, GanarGui.tuPosicionFinal))))+"", 12, masVivos, true, timeF+"");
 					
 					menuGanar.SetActive(true);
 					yield return new WaitForSeconds(0.1f);

@@ -1137,7 +1137,8 @@ public class MenuPrincipal : MonoBehaviour {
 
 			yield return new WaitForSeconds(1);
 			
-			labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
+			if(NetworkManager.UsuariosConectados() != "?")
+				labelNumJugadoresConectados.text = Language.Get("ONLINE") + " " + (int.Parse(NetworkManager.UsuariosConectados()) + UnityEngine.Random.Range(1, 5) + 50);
 			
 			foreach( RoomInfo ri in PhotonNetwork.GetRoomList()){
 			    if( ri != null && ri.open == true && ri.visible == true && 

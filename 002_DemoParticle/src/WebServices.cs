@@ -539,6 +539,7 @@ public class WebServices : MonoBehaviour
 		if (datos ["r"].ToString () == "0") {
 			ultimaRespuesta = "Resultado STATUS vacio";
 			error = true;
+			cargando = false;
 		} else {
 			if (datos ["r"].ToString () == "1" && (Encrypt (datos ["i"].ToString () + datos ["t"].ToString() ) == datos ["s"].ToString () )) {
 				Debug.Log ("STATUS Seguridad basica pasada");

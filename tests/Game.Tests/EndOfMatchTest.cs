@@ -174,6 +174,7 @@ public class EndOfMatchTest : IDisposable
 	{
 		Sala (0);
 		GameConfig.SetRecord (1, 500);
+		GameConfig.SetValue (10, "25");
 		FitnessManager fm = Escena ();
 		Assert.True (Host.Run (10, () => fm.botonTestMode.activeSelf));
 		Juego.Tocar (fm.botonTestMode);
@@ -189,6 +190,7 @@ public class EndOfMatchTest : IDisposable
 		Assert.Equal (barra.from, barra.to);
 		Host.Run (3);
 		Assert.Equal ("0", Ganar.textMonedas.text);
+		Assert.Equal ("1", Ganar.textLevel.text); // no experience, no level-up
 		Assert.False (Ganar.copa [0].activeSelf);
 
 		Sala (3, reto: 2);

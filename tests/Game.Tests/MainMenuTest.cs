@@ -258,6 +258,13 @@ public class MainMenuTest : IDisposable
 	public void OnlineCountAndOpenRoomsPerMinigame ()
 	{
 		Arrancar ();
+		// The counts go on after a time without a connection (the cloud out of reach, then back).
+		PhotonCloud.reachable = false;
+		PhotonCloud.DropConnection (DisconnectCause.DisconnectByServer);
+		Host.Run (1.5f);
+		PhotonCloud.reachable = true;
+		PhotonCloud.DropConnection (DisconnectCause.DisconnectByServer);
+		Esperar (() => PhotonNetwork.insideLobby);
 		string[] claves = { "Map", "Tipo", "Ranked" };
 		foreach (int mapa in new[] { 1, 1, 3, 6 })
 			PhotonCloud.CreateRemoteRoom ("sala" + mapa + Guid.NewGuid (), new Hashtable { { "Map", mapa }, { "Tipo", 0 }, { "Ranked", 0 } }, claves);

@@ -104,6 +104,16 @@ public class StartTest : IDisposable
 	}
 
 	[Fact]
+	public void ServerRefusingTheSignatureShowsTheTextAndRetries ()
+	{
+		GameServerStandIn.Stop ();
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start (0, "another key");
+		Escena0.Construir ();
+		Assert.True (Host.Run (20f, () => Hasta (() => Log ("** INI FAIL - STATUS CHECK IN"))));
+		Assert.True (Log ("Resultado STATUS:{\"r\":\"0\"") && !Escena0.MenuVisible ());
+	}
+
+	[Fact]
 	public void StarterReachesTheWelcome ()
 	{
 		Escena0.ConstruirConStarter ();

@@ -178,6 +178,7 @@ public static class Escena
 		chat.chatDelegate = Hijo ("ChatDelegate").AddComponent<ChatRoomDelegate> ();
 		chat.chatDelegate.gameObject.AddComponent<PhotonView> ().viewID = 2;
 		Host.FillReferences (chat);
+		chat.textList.textLabel = Widget<UILabel> ("Lineas", chat.textList.transform);
 		chat.chatDelegate.chat = chat;
 		chat.chatDelegate.textList = chat.textList;
 		Host.FillReferences (chat.chatDelegate);

@@ -214,14 +214,15 @@ public static class Escena0
 
 		// Play: the minigames, ranked play (from level 5) and the question that offers it.
 		MenuJugarRanking mj = menu.GetComponent<MenuJugarRanking> ();
-		Botones (mp.menuPlay.transform, mp, "NavigatorPlayMiniGameMenu", "PreguntarPlayRanking");
+		Botones (mp.menuPlay.transform, mp, "NavigatorPlayMiniGameMenu");
 		mj.botonRankGame.transform.parent.parent = mp.menuPlay.transform;
-		Boton (mj.botonRankGame, mp, "NavigatorPlayRanking");
+		Boton (mj.botonRankGame, mp, "PreguntarPlayRanking");
 		mj.botonEmpezarJugarRanked.transform.parent.parent = mp.menuPlayRanking.transform;
 		Boton (mj.botonEmpezarJugarRanked.gameObject, mj, "LanzarRankedGame");
 		Popup popup = mp.popup;
 		foreach (GameObject o in new[] { popup.ventana.transform.parent.gameObject, popup.degradado, popup.preguntarPlayRanking }) o.SetActive (false);
-		Boton ("NavigatorPlayRanking", popup.preguntarPlayRanking.transform, mp, "NavigatorPlayRanking");
+		// The question's play button: one button, two messages.
+		Boton (Boton ("NavigatorPlayRanking", popup.preguntarPlayRanking.transform, mp, "NavigatorPlayRanking"), popup, "Ocultar");
 		Boton ("Ocultar", popup.preguntarPlayRanking.transform, popup, "Ocultar");
 		MenuEmergenteRanking er = menu.GetComponent<MenuEmergenteRanking> ();
 		Boton ("PlayMenuRanking", mp.menuPlayRanking.transform, er, "PlayMenuRanking");
@@ -245,7 +246,14 @@ public static class Escena0
 
 		Botones (mp.menuRanking.transform, mr, "ClickedTopNacional", "ClickedTopInternacional");
 		Botones (mp.menuTienda.transform, mt, "BotonTiendaPremium", "BotonTiendaComprados", "BotonTiendaCabeza", "BotonTiendaTorso", "BotonTiendaPiernas",
-			"BotonTiendaPies", "BotonGeneroFemenino", "BotonGeneroMasculino", "BotonGetMoreCoins", "BotonComprarEquipar");
+			"BotonTiendaPies", "BotonGeneroFemenino", "BotonGeneroMasculino", "BotonGetMoreCoins");
+		// BUY/EQUIP: the parent of its label and its texture, which the shop hides and shows.
+		GameObject comprar = Boton ("BotonComprarEquipar", mp.menuTienda.transform, mt, "BotonComprarEquipar");
+		foreach (Component w in new Component[] { mt.textoBotonComprar, mt.texturaBotonComprar }) {
+			GameObject caja = w.transform.parent.gameObject;
+			w.transform.parent = comprar.transform;
+			UnityEngine.Object.DestroyImmediate (caja);
+		}
 
 		// Settings: the nick's send button, sound and music, the links.
 		Transform ajustes = mp.menuSetting.transform;

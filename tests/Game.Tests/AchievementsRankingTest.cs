@@ -107,7 +107,11 @@ public class AchievementsRankingTest : IDisposable
 		Assert.Equal ("50", mj.precioJugar.text);
 		Assert.True (mj.needsLevel5.text == "" && mj.botonRankGame.collider.enabled);
 		Assert.Equal (0.4f, mj.botonEmpezarJugarRanked.color.a);
+		// The ranked button asks first; the question's play opens the ranked page and goes.
 		Juego.Tocar (mj.botonRankGame);
+		Assert.True (mp.popup.preguntarPlayRanking.activeSelf && NavigatorMenu.GetMenu () == NavigatorMenu.PAGINAS_NAV.MENU_PLAY);
+		Juego.Tocar ("NavigatorPlayRanking");
+		Assert.False (mp.popup.preguntarPlayRanking.activeSelf || mp.popup.degradado.activeSelf);
 		Juego.Tocar (mj.botonEmpezarJugarRanked.gameObject);
 		Assert.Equal (NavigatorMenu.PAGINAS_NAV.MENU_TIENDANOITEM, NavigatorMenu.GetMenu ());
 		Juego.Tocar ("MenuTiendaNoItem/MoveBack");

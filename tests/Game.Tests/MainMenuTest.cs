@@ -61,7 +61,7 @@ public class MainMenuTest : IDisposable
 		Arrancar ();
 		GameConfig.SetValue (11, "5");	// ranked play opens from level 5
 		var paginas = new (string, P, GameObject)[] {
-			("NavigatorPrePlayMenu", P.MENU_PLAY, mp.menuPlay), ("botonRankGame", P.MENU_PLAY_RANKING, mp.menuPlayRanking),
+			("NavigatorPrePlayMenu", P.MENU_PLAY, mp.menuPlay), ("NavigatorPlayRanking", P.MENU_PLAY_RANKING, mp.menuPlayRanking),
 			("NavigatorPlayMiniGameMenu", P.MENU_SELECTMINIGAME, mp.menuSelectMiniGames), ("NavigatorRanking", P.MENU_RANKING, mp.menuRanking),
 			("NavigatorSetting", P.MENU_SETTING, mp.menuSetting), ("NavigatorLogros", P.MENU_LOGROS, mp.menuLogros),
 			("NavigatorTienda", P.MENU_TIENDA, mp.menuTienda), ("NavigatorTiendaNoItem", P.MENU_TIENDANOITEM, mp.menuTiendaNoItem),
@@ -69,6 +69,7 @@ public class MainMenuTest : IDisposable
 		foreach (var (boton, pagina, menu) in paginas) {
 			// Ranked play and the minigames open from the play page.
 			if (pagina == P.MENU_PLAY_RANKING || pagina == P.MENU_SELECTMINIGAME) Juego.Tocar ("NavigatorPrePlayMenu");
+			if (pagina == P.MENU_PLAY_RANKING) Juego.Tocar ("botonRankGame");
 			Juego.Tocar (boton);
 			Assert.Equal (pagina, NavigatorMenu.GetMenu ());
 			Assert.True (menu.activeSelf && menu.GetComponent<TweenPosition> ().enabled, boton);

@@ -137,6 +137,7 @@ public class MatchmakingTest : IDisposable
 	{
 		Juego.Tocar ("NavigatorPrePlayMenu");
 		Juego.Tocar (Escena0.menu.GetComponent<MenuJugarRanking> ().botonRankGame);
+		Juego.Tocar ("NavigatorPlayRanking");
 		Juego.Tocar (Escena0.menu.GetComponent<MenuJugarRanking> ().botonEmpezarJugarRanked.gameObject);
 	}
 
@@ -255,7 +256,7 @@ public class MatchmakingTest : IDisposable
 		UITextList lista = chat.textList;
 		chat.mInput.text = "[ff0000]hola";
 		chat.SendMessage ("OnSubmit");
-		Assert.Equal (new[] { "[48abff]GUEST (1):", "[FFFFFF]hola" }, lista.lines);
+		Assert.Equal ("[48abff]GUEST (1):\n[FFFFFF]hola", lista.textLabel.text);
 		PhotonRpc rpc = PhotonCloud.sent.Last ();
 		Assert.Equal ("SendTextChat(hola, 0) view " + chat.chatDelegate.photonView.viewID + " to Others", rpc.ToString ());
 		chat.mInput.text = "otra";
@@ -265,7 +266,7 @@ public class MatchmakingTest : IDisposable
 		Assert.Equal ("", chat.mInput.text);
 		PhotonCloud.DeliverRpc (ana, chat.chatDelegate.photonView.viewID, "SendTextChat", "que tal", 1);
 		Host.Run (0.5f);
-		Assert.Equal (new[] { "[ff2b2b]Ana (3):", "[FFFFFF]que tal" }, lista.lines.Skip (3));
+		Assert.EndsWith ("< Spamer, try again >\n[ff2b2b]Ana (3):\n[FFFFFF]que tal", lista.textLabel.text);
 		Assert.NotEqual (Color.white, chat.flecha.color);
 		// Opening the chat stops the arrow.
 		Juego.Tocar (chat.flecha.gameObject);

@@ -64,6 +64,7 @@ public class ShopTest : IDisposable
 	public void PagesFollowCategoryGenderAndDrag ()
 	{
 		Boton ("NavigatorTienda");
+		Assert.Empty (Comandos.Buscar ("BotonComprarEquipar")); // BUY shows once an item is chosen
 		Assert.Equal ("1/1", mt.textoPaginado.text);
 		Assert.Equal ("t_chico_cabeza_002 t_chico_torso_002 t_chico_pies_002", Modelos ());
 		Assert.Equal ("chico_cabeza_001(Clone)", Cabeza ().name);
@@ -101,6 +102,7 @@ public class ShopTest : IDisposable
 		Assert.Equal ("chico_cabeza_001(Clone)", Cabeza ().name);
 		Assert.Equal (2, PlayerConfig.numTexturaCabeza);
 		Assert.Equal ("BUY", mt.textoBotonComprar.text);
+		Assert.Contains (Comandos.Etiquetas (), l => l.EndsWith ("/BotonComprarEquipar/textoBotonComprar: BUY"));
 		Assert.Equal (100, mt.texturaBotonComprar.color.a * 255, 0);
 		// Above the player's level: refused.
 		Tocar (Item ("Cabeza 3"));

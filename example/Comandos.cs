@@ -15,8 +15,8 @@ public static class Comandos
 	static readonly Dictionary<string, PhotonPlayer> jugadores = new Dictionary<string, PhotonPlayer> ();
 	static int lineasLeidas;
 
-	public const string Ayuda = "commands: tap NAME | text NAME WORDS | key KEYCODE | touch X Y | release | swipe up|down|left|right | tilt X Y"
-		+ " | button TEXT | wait SECONDS | room NICK MAP TIPO | join NICK | rpc NICK METHOD ARGS... | leave NICK | drop | labels | log";
+	public const string Ayuda = "commands: tap NAME [N] | text NAME WORDS | key KEYCODE | touch X Y | release | swipe up|down|left|right | tilt X Y"
+		+ " | button TEXT | wait SECONDS | room NICK MAP TIPO [ranked] | join NICK | rpc NICK METHOD ARGS... | leave NICK | drop | labels | log";
 
 	/// <summary>Runs one command line and gives the lines to print.</summary>
 	public static string[] Ejecutar (string linea)
@@ -25,7 +25,11 @@ public static class Comandos
 		if (p.Length == 0 || p [0].StartsWith ("#")) return new string[0];
 		try {
 			switch (p [0].ToLowerInvariant ()) {
-			case "tap": return Uno (Tap (Resto (p, 1)));
+			case "tap":
+				// A number after the name picks the Nth of the active objects of that name.
+				int n = 0;
+				bool enesimo = p.Length > 2 && int.TryParse (p [p.Length - 1], out n);
+				return Uno (Tap (string.Join (" ", p.Skip (1).Take (p.Length - (enesimo ? 2 : 1))), n));
 			case "text": return Uno (Texto (p [1], Resto (p, 2)));
 			case "key": return Uno (Tecla ((KeyCode)Enum.Parse (typeof(KeyCode), p [1], true)));
 			case "touch": return Uno (Tocar (Num (p [1]), Num (p [2])));
@@ -36,7 +40,7 @@ public static class Comandos
 				Input.acceleration = new Vector3 (Num (p [1]), Num (p [2]), 0);
 				return Uno ("tilt " + Input.acceleration);
 			case "wait": return Uno (Esperar (Num (p [1])));
-			case "room": return Uno (Sala (p [1], int.Parse (p [2]), int.Parse (p [3])));
+			case "room": return Uno (Sala (p [1], int.Parse (p [2]), int.Parse (p [3]), p.Length > 4 && p [4] == "ranked"));
 			case "join": return Uno (Entrar (p [1]));
 			case "rpc": return Uno (Rpc (p [1], p [2], p.Skip (3).ToArray ()));
 			case "leave": return Uno (Salir (p [1]));
@@ -65,12 +69,12 @@ public static class Comandos
 
 	static string Ruta (GameObject g) { return g.transform.parent == null ? g.name : Ruta (g.transform.parent.gameObject) + "/" + g.name; }
 
-	static string Uno (string nombre, out GameObject g)
+	static string Uno (string nombre, out GameObject g, int n = 0)
 	{
 		GameObject[] gs = Buscar (nombre);
-		g = gs.Length == 1 ? gs [0] : null;
+		g = gs.Length == 1 && n <= 1 ? gs [0] : n >= 1 && n <= gs.Length ? gs [n - 1] : null;
 		if (gs.Length == 0) return "no such active object: " + nombre;
-		if (gs.Length > 1) return gs.Length + " active objects are named " + nombre + ": " + string.Join (", ", gs.Select (Ruta));
+		if (g == null) return gs.Length + " active objects are named " + nombre + " (a number after the name picks one): " + string.Join (", ", gs.Select (Ruta));
 		return null;
 	}
 
@@ -85,10 +89,10 @@ public static class Comandos
 		return true;
 	}
 
-	static string Tap (string nombre)
+	static string Tap (string nombre, int n)
 	{
 		GameObject g;
-		string error = Uno (nombre, out g);
+		string error = Uno (nombre, out g, n);
 		if (error != null) return error;
 		return Tocar (g) ? "tapped " + Ruta (g) : Ruta (g) + ": its collider is off";
 	}
@@ -172,11 +176,20 @@ public static class Comandos
 		return "waited " + segundos.ToString (CultureInfo.InvariantCulture) + " s (game time " + Time.time.ToString ("0.0", CultureInfo.InvariantCulture) + " s, level " + Application.loadedLevel + ")";
 	}
 
-	static string Sala (string nick, int mapa, int tipo)
+	/// <summary>A remote player's room, as NetworkManager.CreatePartida makes it: a friends' game (Tipo 1)
+	/// shows its owner (the id of the seeded player with that nick) and nick; a ranked one shows
+	/// Ranked and Tipo, and its name starts with its scene.</summary>
+	static string Sala (string nick, int mapa, int tipo, bool ranked)
 	{
-		string[] lobby = { "Map", "Tipo", "Ranked" };
-		jugadores [nick] = PhotonCloud.CreateRemoteRoom ("room_" + nick, new Hashtable { { "Map", mapa }, { "Tipo", tipo }, { "Ranked", 0 } }, lobby, nick);
-		return nick + " opens the room room_" + nick + " (Map " + mapa + ", Tipo " + tipo + ")";
+		Hashtable p = new Hashtable { { "Map", ranked ? mapa + 1 : mapa }, { "Tipo", tipo }, { "Ranked", ranked ? 1 : 0 } };
+		string[] lobby = ranked ? new[] { "Ranked", "Tipo" } : tipo == 1 ? new[] { "Map", "Tipo", "Own", "Nick" } : new[] { "Map", "Tipo", "Ranked" };
+		if (tipo == 1) {
+			p ["Own"] = GameServerStandIn.Sembrados.Where (j => j [1] == nick).Select (j => j [0]).FirstOrDefault () ?? nick;
+			p ["Nick"] = nick;
+		}
+		string nombre = (ranked ? mapa + 1 + "_" : "") + "room_" + nick;
+		jugadores [nick] = PhotonCloud.CreateRemoteRoom (nombre, p, lobby, nick);
+		return nick + " opens the room " + nombre + " (Map " + p ["Map"] + ", Tipo " + tipo + (ranked ? ", ranked" : "") + ")";
 	}
 
 	static string Entrar (string nick)
@@ -234,12 +247,31 @@ public static class Comandos
 
 	static object Valor (Type t, string s) { return t == typeof(string) ? s : Convert.ChangeType (s, t, CultureInfo.InvariantCulture); }
 
-	/// <summary>The texts of the labels on screen, then those OnGUI drew in the last frame.</summary>
+	/// <summary>What the screen shows: the texts of the labels, the sprites the game set, the clip
+	/// each animation plays, the objects a tap reaches that show neither text nor sprite, then what
+	/// OnGUI drew in the last frame.</summary>
 	public static string[] Etiquetas ()
 	{
-		return ((UILabel[])UnityEngine.Object.FindObjectsOfType (typeof(UILabel)))
-			.Where (l => !string.IsNullOrEmpty (l.text)).Select (l => Ruta (l.gameObject) + ": " + l.text)
+		return Activos<UILabel> ().Where (l => !string.IsNullOrEmpty (l.text)).Select (l => Ruta (l.gameObject) + ": " + l.text)
+			.Concat (Activos<UISprite> ().Where (Muestra).Select (s => Ruta (s.gameObject) + ": sprite " + s.spriteName))
+			.Concat (Activos<Animation> ().Where (a => a.isPlaying && a.played.Count > 0).Select (a => Ruta (a.gameObject) + ": plays " + a.played.Last ()))
+			.Concat (Activos<Collider> ().Where (c => c.enabled && Tocable (c.gameObject)).Select (c => Ruta (c.gameObject) + ": can be tapped"))
 			.Concat (GUI.labels.Select (t => "GUI: " + t)).ToArray ();
+	}
+
+	static T[] Activos<T> () where T : Component { return (T[])UnityEngine.Object.FindObjectsOfType (typeof(T)); }
+
+	static bool Muestra (UIWidget w)
+	{
+		return w is UILabel ? !string.IsNullOrEmpty (((UILabel)w).text) : w is UISprite && !string.IsNullOrEmpty (((UISprite)w).spriteName);
+	}
+
+	// Takes NGUI's tap (has OnClick or OnPress) and shows no text or sprite of its own or its children's.
+	static bool Tocable (GameObject g)
+	{
+		const BindingFlags todos = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+		return g.GetComponents<MonoBehaviour> ().Any (mb => mb.GetType ().GetMethods (todos).Any (m => m.Name == "OnClick" || m.Name == "OnPress"))
+			&& !g.GetComponentsInChildren<UIWidget> ().Any (Muestra);
 	}
 
 	static string[] Registro ()

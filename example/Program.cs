@@ -1,7 +1,8 @@
-// The start: plays Unity's part. Starts the game web server stand-in in this process, points WWW at
-// it, registers the nine scenes, loads scene 0 and runs frames until the main menu is shown (or 60 s
-// of game time), then prints the game's log and the texts of the labels on screen. Then it reads the
-// player's commands from standard input, one a line, until the input ends (see Comandos).
+// The start: plays Unity's part. Unless GAME_WEB_STANDIN points WWW at a game server stand-in run
+// alone, starts one in this process and points WWW at it; registers the nine scenes, loads scene 0
+// and runs frames until the main menu is shown (or 60 s of game time), then prints the game's log and
+// the texts of the labels on screen. Then it reads the player's commands from standard input, one a
+// line, until the input ends (see Comandos).
 using System;
 using UnityEngine;
 
@@ -9,8 +10,8 @@ public static class Program
 {
 	public static int Main ()
 	{
-		int puerto = GameServerStandIn.Start ();
-		WWW.standIn = "http://127.0.0.1:" + puerto;
+		if (WWW.standIn == null)
+			WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start ();
 		Debug.toConsole = false;
 		Escena.Registrar ();
 		Escena0.Construir ();

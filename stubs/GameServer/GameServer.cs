@@ -45,10 +45,26 @@ public static class GameServerStandIn
 	static int puerto;
 	static Dictionary<string, Jugador> jugadores;
 
+	/// <summary>The seeded players, Facebook friends of the Facebook stand-in's account: id, nick,
+	/// country, continent, ranking points, Facebook id.</summary>
+	public static readonly string[][] Sembrados = {
+		new[] { "demo_1", "Lola", "ES", "EU", "140", "100002" }, new[] { "demo_2", "Max", "US", "NA", "95", "100003" },
+		new[] { "demo_3", "Yuki", "JP", "AS", "60", "100004" }, new[] { "demo_4", "Pablo", "ES", "EU", "30", "100005" } };
+
+	/// <summary>Run alone: serves until stopped; the command "day" on its input moves every player's
+	/// check-ins one day back.</summary>
 	public static void Main (string[] args)
 	{
 		int port = int.Parse (args.Length > 0 ? args [0] : Env ("GAME_SERVER_PORT", "8765"));
 		Console.WriteLine ("Game server stand-in on http://127.0.0.1:" + Start (port) + "/");
+		string linea;
+		while ((linea = Console.ReadLine ()) != null)
+			if (linea.Trim () == "day") {
+				lock (cerrojo)
+					foreach (Jugador j in jugadores.Values.Distinct ().Where (j => j.entradas.Count > 0))
+						UltimaEntrada (j.id, j.entradas.Last ().AddDays (-1));
+				Console.WriteLine ("every player's check-ins are a day older");
+			}
 		Thread.Sleep (Timeout.Infinite);
 	}
 
@@ -67,10 +83,8 @@ public static class GameServerStandIn
 				libre.Stop ();
 			}
 			jugadores = new Dictionary<string, Jugador> ();
-			Semilla ("demo_1", "Lola", "ES", "EU", 140);
-			Semilla ("demo_2", "Max", "US", "NA", 95);
-			Semilla ("demo_3", "Yuki", "JP", "AS", 60);
-			Semilla ("demo_4", "Pablo", "ES", "EU", 30);
+			foreach (string[] s in Sembrados)
+				jugadores [s [0]] = new Jugador { id = s [0], nick = s [1], pais = s [2], cont = s [3], puntos = int.Parse (s [4]), lvl = 5, exp = 500, idFace = s [5], nickFace = s [1] };
 			HttpListener l = new HttpListener ();
 			l.Prefixes.Add ("http://127.0.0.1:" + port + "/");
 			l.Start ();
@@ -340,11 +354,12 @@ public static class GameServerStandIn
 			j.idFace = d ["id_facebook"];
 			j.nickFace = d ["nick_facebook"];
 			jugadores [j.idFace] = j;
-			List<string> face = Amigos (d);
+			List<string> face = Amigos (d), antes = j.amigosFace;
 			j.amigosFace = jugadores.Values.Distinct ().Where (p => p != j && face.Contains (p.idFace)).Select (p => p.id).ToList ();
 			Datos (j, r);
 			r ["f"] = Lista (j.amigosFace, false);
-			r ["rf"] = "0";
+			// New friends: the game rebuilds its friends list.
+			r ["rf"] = j.amigosFace.SequenceEqual (antes) ? "0" : "1";
 			r ["ct"] = "1";
 			r ["ret_act"] = j.reto + "";
 			break;
@@ -496,11 +511,6 @@ public static class GameServerStandIn
 	static Dictionary<string, string> S (string valor)
 	{
 		return new Dictionary<string, string> { { "S", valor } };
-	}
-
-	static void Semilla (string id, string nick, string pais, string cont, int puntos)
-	{
-		jugadores [id] = new Jugador { id = id, nick = nick, pais = pais, cont = cont, puntos = puntos, lvl = 5, exp = 500 };
 	}
 
 	static string Nick (Jugador j)

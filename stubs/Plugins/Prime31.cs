@@ -50,11 +50,15 @@ public static class FacebookCombo
 	public static void showDialog (string tipo, Dictionary<string, string> parametros)
 	{
 		dialogsShown.Add (new KeyValuePair<string, Dictionary<string, string>> (tipo, parametros));
+		// The player posts: the dialog completes.
+		FacebookManager.CompleteDialog ("fbconnect://success");
 	}
 
-	/// <summary>Host: the graph's answers (JSON) by path, for the account the login signs in with.</summary>
+	/// <summary>Host: the graph's answers (JSON) by path, for the account the login signs in with; its
+	/// friends are the game server stand-in's seeded players.</summary>
 	public static readonly Dictionary<string, string> graph = new Dictionary<string, string> {
-		{ "me", "{\"id\":\"100001\",\"name\":\"Facebook Player\"}" }, { "me/friends", "{\"data\":[]}" } };
+		{ "me", "{\"id\":\"100001\",\"name\":\"Facebook Player\"}" },
+		{ "me/friends", "{\"data\":[{\"id\":\"100002\",\"name\":\"Lola\"},{\"id\":\"100003\",\"name\":\"Max\"},{\"id\":\"100004\",\"name\":\"Yuki\"},{\"id\":\"100005\",\"name\":\"Pablo\"}]}" } };
 	static bool sesion;
 	public static void login () { Debug.Log ("[Facebook stand-in] login"); sesion = true; }
 	public static bool isSessionValid () { return sesion; }
@@ -64,8 +68,8 @@ public static class FacebookCombo
 public static class FacebookManager
 {
 	public static event Action<string> dialogCompletedWithUrlEvent;
-	/// <summary>Host: the share dialog completes.</summary>
-	public static void CompleteDialog (string url) { if (dialogCompletedWithUrlEvent != null) dialogCompletedWithUrlEvent (url); }
+	/// <summary>A dialog completes.</summary>
+	internal static void CompleteDialog (string url) { if (dialogCompletedWithUrlEvent != null) dialogCompletedWithUrlEvent (url); }
 }
 
 public static class TwitterManager

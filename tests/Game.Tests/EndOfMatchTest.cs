@@ -220,7 +220,6 @@ public class EndOfMatchTest : IDisposable
 		Assert.Equal ("stream.publish", FacebookCombo.dialogsShown.Last ().Key);
 		Assert.StartsWith ("http://www.game.example/", FacebookCombo.dialogsShown.Last ().Value ["link"]);
 		Assert.False (Ganar.textPayShare.gameObject.activeSelf);
-		FacebookManager.CompleteDialog ("fb://ok");
 		Assert.True (Host.Run (5, Web));
 		Assert.True (GameConfig.shareFaceTwitterToday);
 		Assert.Equal (oro + 100, GameConfig.GetGold ());

@@ -165,13 +165,22 @@ public class MainMenuTest : IDisposable
 
 		Juego.Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
 		Assert.Equal ("apprequests", FacebookCombo.dialogsShown.Last ().Key);
-		FacebookManager.CompleteDialog ("fbconnect://success?request=1");
 		Esperar (() => GameConfig.invitadoAmigoToday);
 		Assert.True (Log ("\"acc\":\"1\""));
 		// 100 for the day's invite.
 		Assert.Equal (100, GameConfig.GetGold ());
 		Assert.Equal (GameConfig.GetGold () + "", mp.coins.text);
 		Assert.DoesNotContain (Debug.lines.ToArray (), l => l.StartsWith ("Exception"));
+	}
+
+	[Fact]
+	public void LinkingFacebookListsTheFriendsWhoPlay ()
+	{
+		Arrancar ();
+		// The Facebook account's friends are players of the game: the friends box is rebuilt.
+		Juego.Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
+		Esperar (() => mp.grid.GetComponentsInChildren<Friend> ().Length == 4, 30f);
+		Assert.Equal (new[] { "Lola", "Max", "Yuki", "Pablo" }, mp.grid.GetComponentsInChildren<Friend> ().Select (a => a.nombre.text));
 	}
 
 	[Fact]
@@ -219,7 +228,6 @@ public class MainMenuTest : IDisposable
 		Arrancar ();
 		ConectarFacebook ("fb-racha", "Ana");
 		Juego.Tocar (mp.mensajeInviteFriendsFacebook.transform.parent.gameObject);
-		FacebookManager.CompleteDialog ("fbconnect://success?request=1");
 		Esperar (() => GameConfig.invitadoAmigoToday);
 		Arrancar (true);
 		Host.Run (1);

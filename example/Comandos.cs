@@ -252,7 +252,7 @@ public static class Comandos
 	/// OnGUI drew in the last frame.</summary>
 	public static string[] Etiquetas ()
 	{
-		return Activos<UILabel> ().Where (l => !string.IsNullOrEmpty (l.text)).Select (l => Ruta (l.gameObject) + ": " + l.text)
+		return Activos<UILabel> ().Where (Muestra).Select (l => Ruta (l.gameObject) + ": " + l.text)
 			.Concat (Activos<UISprite> ().Where (Muestra).Select (s => Ruta (s.gameObject) + ": sprite " + s.spriteName))
 			.Concat (Activos<Animation> ().Where (a => a.isPlaying && a.played.Count > 0).Select (a => Ruta (a.gameObject) + ": plays " + a.played.Last ()))
 			.Concat (Activos<Collider> ().Where (c => c.enabled && Tocable (c.gameObject)).Select (c => Ruta (c.gameObject) + ": can be tapped"))

@@ -261,17 +261,21 @@ public static class Comandos
 
 	static T[] Activos<T> () where T : Component { return (T[])UnityEngine.Object.FindObjectsOfType (typeof(T)); }
 
-	static bool Muestra (UIWidget w)
+	// Shows a text or a sprite; faded out (alpha 0) it is not seen.
+	static bool Muestra (UIWidget w) { return Tiene (w) && w.alpha > 0f; }
+
+	static bool Tiene (UIWidget w)
 	{
 		return w is UILabel ? !string.IsNullOrEmpty (((UILabel)w).text) : w is UISprite && !string.IsNullOrEmpty (((UISprite)w).spriteName);
 	}
 
-	// Takes NGUI's tap (has OnClick or OnPress) and shows no text or sprite of its own or its children's.
+	// Takes NGUI's tap (has OnClick or OnPress) and has no text or sprite of its own or its children's,
+	// shown or faded out.
 	static bool Tocable (GameObject g)
 	{
 		const BindingFlags todos = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 		return g.GetComponents<MonoBehaviour> ().Any (mb => mb.GetType ().GetMethods (todos).Any (m => m.Name == "OnClick" || m.Name == "OnPress"))
-			&& !g.GetComponentsInChildren<UIWidget> ().Any (Muestra);
+			&& !g.GetComponentsInChildren<UIWidget> ().Any (Tiene);
 	}
 
 	static string[] Registro ()

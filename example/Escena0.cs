@@ -101,6 +101,9 @@ public static class Escena0
 		GameObject botonCheck = Hijo ("BotonCheckAmigos", mp.menuSelectMiniGames.transform, true);
 		botonCheck.AddComponent<BoxCollider> ();
 		mp.imagenCheckAmigos = Widget<UISprite> ("ImagenCheckAmigos", botonCheck.transform);
+		// The friends' check's text and each minigame's count of open games, on the minigames page.
+		mp.labelCheckAmigos = Widget<UILabel> ("labelCheckAmigos", mp.menuSelectMiniGames.transform);
+		mp.labelNumPartidasMiniJuego = Enumerable.Range (0, 8).Select (i => Widget<UILabel> ("labelNumPartidasMiniJuego" + i, mp.menuSelectMiniGames.transform)).ToArray ();
 		// The normal or friends' game check: two boxes, the second the friends' button.
 		mp.checkFriends = Widget<CheckboxBinario> ("CheckFriends", mp.menuSelectMiniGames.transform);
 		mp.checkFriends.checkBox1 = Hijo ("CheckNormal", mp.checkFriends.transform);
@@ -173,9 +176,13 @@ public static class Escena0
 		cross.flurry = flurry;
 		cross.crossPromoIMG = Widget<UITexture> ("CrossPromoIMG", cross.transform, false);
 
-		// Whatever else the inspector holds: blank objects, as the scene has them.
+		// Whatever else the inspector holds: blank objects, as the scene has them; a page's script keeps
+		// its blanks on its page, a pop-up's script in its pop-up (itself one of them).
 		foreach (Component c in new Component[] { inicializacion, menuStart, menuPrincipal, cross }.Concat (menus))
-			if (c != null) Rellenar (c, true, c is MenuTiendaNoItem ? IAPManager.GANANCIA_PACK_DIAMONDS.Length : 8);
+			if (c != null) Rellenar (c, true, c is MenuTiendaNoItem ? IAPManager.GANANCIA_PACK_DIAMONDS.Length : 8, () => c switch {
+				MenuTiendaNoItem => mp.menuTiendaNoItem, MenuTienda => mp.menuTienda, MenuJugarRanking => mp.menuPlayRanking,
+				MenuLogros => mp.menuLogros, MenuSetting => mp.menuSetting, MenuListadoRanking => mp.menuRanking,
+				MenuEmergenteMiniJuegos em => em.menuMiniJuegos, MenuEmergenteRanking er => er.menuRanking, _ => c.gameObject });
 		// The packs' price labels sit on their buy buttons: diamond packs 1-6 and 12, then coin packs.
 		MenuTiendaNoItem mn = menu.GetComponent<MenuTiendaNoItem> ();
 		for (int i = 0; i < mn.precio_pack_diamantes.Length; i++) {
@@ -215,9 +222,9 @@ public static class Escena0
 		// Play: the minigames, ranked play (from level 5) and the question that offers it.
 		MenuJugarRanking mj = menu.GetComponent<MenuJugarRanking> ();
 		Botones (mp.menuPlay.transform, mp, "NavigatorPlayMiniGameMenu");
-		mj.botonRankGame.transform.parent.parent = mp.menuPlay.transform;
+		// The ranked button, its image and its level notice are on the play page.
+		foreach (Component w in new Component[] { mj.botonRankGame.transform, mj.imagenBotonRankGame, mj.needsLevel5 }) w.transform.parent.parent = mp.menuPlay.transform;
 		Boton (mj.botonRankGame, mp, "PreguntarPlayRanking");
-		mj.botonEmpezarJugarRanked.transform.parent.parent = mp.menuPlayRanking.transform;
 		Boton (mj.botonEmpezarJugarRanked.gameObject, mj, "LanzarRankedGame");
 		Popup popup = mp.popup;
 		foreach (GameObject o in new[] { popup.ventana.transform.parent.gameObject, popup.degradado, popup.preguntarPlayRanking }) o.SetActive (false);
@@ -295,14 +302,16 @@ public static class Escena0
 	}
 
 	// Fills a component's unset references with blanks. Each blank gets its own parent (a button with
-	// a collider, as the scene's widgets sit on), a bare object gets a collider (it is a button), and
-	// blank scripts of the game get their own references filled too.
-	static void Rellenar (Component c, bool scripts, int largo = 8)
+	// a collider, as the scene's widgets sit on) on the given page (else on the component's object), a
+	// bare object gets a collider (it is a button), and blank scripts of the game get their own
+	// references filled too.
+	static void Rellenar (Component c, bool scripts, int largo = 8, Func<GameObject> pagina = null)
 	{
 		Transform[] antes = c.transform.Cast<Transform> ().ToArray ();
 		Host.FillReferences (c, largo);
+		Transform destino = pagina == null ? c.transform : pagina ().transform;
 		foreach (Transform t in c.transform.Cast<Transform> ().Except (antes).ToArray ()) {
-			GameObject caja = Hijo (t.name + "Boton", c.transform);
+			GameObject caja = Hijo (t.name + "Boton", t == destino ? c.transform : destino);
 			caja.AddComponent<BoxCollider> ();
 			t.parent = caja.transform;
 			if (t.GetComponents<Component> ().Length == 1) t.gameObject.AddComponent<BoxCollider> ();

@@ -36,7 +36,7 @@ public static class EscenaClassRoom
 	}
 
 	// A number of the board (slot i+1), hidden until the manager shows it: the circle and the
-	// number, each with its fade in and fade out.
+	// number, each with its fade in (0 to 1) and fade out (1 to 0).
 	static BotonPizarraClassRoom BotonPizarra (int i, Transform pizarra)
 	{
 		GameObject b = Escena.Hijo ("Boton" + i, pizarra, false);
@@ -45,8 +45,8 @@ public static class EscenaClassRoom
 		bp.circulo = Escena.Widget<UISprite> ("circulo", b.transform);
 		bp.numero = Escena.Widget<UISprite> ("numero", b.transform);
 		foreach (UISprite s in new[] { bp.circulo, bp.numero }) {
-			Escena.Tween<TweenAlpha> (s.gameObject);
-			Escena.Tween<TweenAlpha> (s.gameObject);
+			Escena.Tween<TweenAlpha> (s.gameObject).from = 0f;
+			Escena.Tween<TweenAlpha> (s.gameObject).to = 0f;
 		}
 		return bp;
 	}

@@ -44,7 +44,8 @@ public static class EscenaFactory
 		GameObject g = Host.Prefab ("Obstaculo" + tipo);
 		g.tag = "Obstaculos";
 		g.transform.rotation = Quaternion.Euler (0, 180, 0);
-		Escena.Hijo ("tapa", Escena.Hijo ("caja", g.transform).transform).AddComponent<Animation> ();
+		// The lid's default clip is its opening.
+		Escena.Hijo ("tapa", Escena.Hijo ("caja", g.transform).transform).AddComponent<Animation> ().clip = new AnimationClip { name = "anim_factory_caja_abrir" };
 		g.AddComponent<BoxCollider> ();
 		g.AddComponent<Animation> ();
 		ObstaculoFactory o = g.AddComponent<ObstaculoFactory> ();

@@ -118,6 +118,7 @@ public static class Escena
 		gui.cuentaAtrasAnimacion.clip = new AnimationClip { name = "321" };
 		GanarGui g = gui.ganarGui;
 		Host.FillReferences (g, 5);
+		g.colorRecordTexto = Color.yellow;
 		g.levelVerde.gameObject.AddComponent<TweenScale> ();
 		// The ranking shows in its own box, which the results screen hides outside ranked games.
 		g.textRanking.transform.parent = Hijo ("Ranking", g.transform).transform;
@@ -178,6 +179,7 @@ public static class Escena
 		chat.chatDelegate = Hijo ("ChatDelegate").AddComponent<ChatRoomDelegate> ();
 		chat.chatDelegate.gameObject.AddComponent<PhotonView> ().viewID = 2;
 		Host.FillReferences (chat);
+		chat.colorConMensajes = Color.yellow;
 		chat.textList.textLabel = Widget<UILabel> ("Lineas", chat.textList.transform);
 		chat.chatDelegate.chat = chat;
 		chat.chatDelegate.textList = chat.textList;

@@ -73,16 +73,16 @@ public class BotonLogro : MonoBehaviour {
             {
                 if (vectorTam.x > 550)
                 {
-                    titulo.transform.localScale = new Vector3(31, 31, titulo.transform.localPosition.z);
+                    titulo.transform.localScale = new Vector3(31, 31, titulo.transform.localScale.z);
                 }
                 else
                 {
-                    titulo.transform.localScale = new Vector3(35, 35, titulo.transform.localPosition.z);
+                    titulo.transform.localScale = new Vector3(35, 35, titulo.transform.localScale.z);
                 }
             }
             else
             {
-                titulo.transform.localScale = new Vector3(40, 40, titulo.transform.localPosition.z);
+                titulo.transform.localScale = new Vector3(40, 40, titulo.transform.localScale.z);
             }
         }
         if (log.GetMonedaOro())

@@ -18,9 +18,8 @@ public class Degradado {
 		
 		if (v != null) {
 			ini = true;
+			ventEmergente = v;
 		}
-		
-		ventEmergente = v;
 	}
 	
 	/// <summary>

@@ -1221,7 +1221,7 @@ public class MenuPrincipal : MonoBehaviour {
 		while (true) {
 
 			yield return new WaitForSeconds(1);
-			tiempoRespawnVidas.text =  string.Format("{0:00}:{1:00}", Mathf.FloorToInt(contadorAtras/60), contadorAtras%60);
+			tiempoRespawnVidas.text =  string.Format("{0:00}:{1:00}", Mathf.FloorToInt(contadorAtras/60), Mathf.FloorToInt(contadorAtras%60));
 			contador++;
 			contadorAtras--;
 			if(contador >= 3600f){

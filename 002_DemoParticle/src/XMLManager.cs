@@ -116,6 +116,11 @@ public class XMLManager
 			try {
 				xmlReader.Load (Path () + fi);
 			} catch (Exception e) {
+				if (fi.Equals ("/friends.xml")) {
+					ReiniciarXMLFriends ();
+					LoadXMLToMemory (fi);
+					return;
+				}
 				xmlCreadoPrimeraVez = true;
 				CrearXML ();
 				//Primero cargaremos el archivo que contiene los datos del usuario del juego
@@ -259,8 +264,9 @@ public class XMLManager
 		foreach (XmlNode node in elemList) {
 			foreach (XmlNode nodeChild in node.ChildNodes) {
 				if (nodeChild.ChildNodes.Item (0).InnerXml == id) {
-					nodeChild.ChildNodes.Item (1).InnerXml = nick;
+					nodeChild.ChildNodes.Item (1).InnerText = nick;
 					nodeChild.ChildNodes.Item (2).InnerXml = facebook;
+					SaveSwitchTipo ("/friends.xml", xmlWriter.InnerXml);
 					string dataWritedFriend = xmlWriter.ChildNodes.Item (0).InnerXml;
 					StreamWriter sw = new StreamWriter (Path () + "/friends.xml");
 					sw.Write ("<datos>" + Encrypt (dataWritedFriend) + "</datos>");
@@ -278,7 +284,7 @@ public class XMLManager
 		xmlId.InnerXml = id;
 		
 		XmlNode xmlNick = xmlWriter.CreateElement ("nick");
-		xmlNick.InnerXml = nick;
+		xmlNick.InnerText = nick;
 		
 		XmlNode xmlFacebook = xmlWriter.CreateElement ("facebook");
 		xmlFacebook.InnerXml = facebook;
@@ -317,10 +323,10 @@ public class XMLManager
 				if (nodeChild.ChildNodes.Item (2).InnerXml == facebook || facebook == "-1") {
 					if (friends.ContainsKey (nodeChild.ChildNodes.Item (0).InnerXml)) {
 						if (facebook == "-1" && nodeChild.ChildNodes.Item (2).InnerXml == "1") {
-							friends [nodeChild.ChildNodes.Item (0).InnerXml] = nodeChild.ChildNodes.Item (1).InnerXml;
+							friends [nodeChild.ChildNodes.Item (0).InnerXml] = nodeChild.ChildNodes.Item (1).InnerText;
 						}
 					} else {
-						friends.Add (nodeChild.ChildNodes.Item (0).InnerXml, nodeChild.ChildNodes.Item (1).InnerXml);
+						friends.Add (nodeChild.ChildNodes.Item (0).InnerXml, nodeChild.ChildNodes.Item (1).InnerText);
 					}
 				}
 				total++;

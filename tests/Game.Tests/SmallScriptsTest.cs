@@ -192,6 +192,10 @@ public class SmallScriptsTest
 		Assert.True (ranking.degradado.activeSelf && ranking.menuRanking.activeSelf);
 		ranking.HideMenuRanking ();
 		Assert.False (ranking.degradado.activeSelf || ranking.menuRanking.activeSelf);
+		Degradado.Ini (null);
+		Degradado.Mostrar ();
+		Assert.True (ranking.degradado.activeSelf);
+		Degradado.Ocultar ();
 
 		Assert.True (check.IsCheckBox (1));
 		check.gameObject.SendMessage ("SetCheckBox2");

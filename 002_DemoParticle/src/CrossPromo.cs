@@ -79,9 +79,10 @@ public class CrossPromo : MonoBehaviour
 
         WWW popupData = new WWW("http://crosspromo.example/crosspopup.php?game=" + tagJuego);
         yield return popupData;
-        // No popup on a failed request, if one was already shown this run, or before the session
-        // count reaches the number the server returned; non-numeric text makes int.Parse throw.
-        if (!string.IsNullOrEmpty(popupData.error) || mostradoPopup || numSesion < int.Parse(popupData.text))
+        // No popup on a failed request, without a link to download from, if one was already shown
+        // this run, or before the session count reaches the number the server returned;
+        // non-numeric text makes int.Parse throw.
+        if (!string.IsNullOrEmpty(popupData.error) || string.IsNullOrEmpty(urlCrossPromo) || mostradoPopup || numSesion < int.Parse(popupData.text))
             yield break;
 
         // Set before the image downloads so that a restart of this coroutine cannot show the popup
@@ -138,7 +139,7 @@ public class CrossPromo : MonoBehaviour
         botonPopupIMG.gameObject.SetActive(false);
         botonCancelPopupIMG.gameObject.SetActive(false);
         blackFondo.gameObject.SetActive(false);
-        // Opens whatever text the link request returned; it is null if that request failed.
+        // Opens whatever text the link request returned; the popup shows only once there is one.
         flurry.LanzarEventoCrossPromo(urlCrossPromo);
         Application.OpenURL(urlCrossPromo);
     }

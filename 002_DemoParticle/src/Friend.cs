@@ -109,7 +109,7 @@ public class Friend : MonoBehaviour {
 			
 			WWW www = new WWW(urlFace + valIdFace + urlFaceSuf);
 				contador = 0;
-				// Download gets about 8 seconds; on timeout the previous texture stays.
+				// Download gets about 8 seconds; on timeout or error the previous texture stays.
 				while (www.isDone == false) {
 					yield return new WaitForSeconds(1f);
 					contador++;
@@ -119,7 +119,7 @@ public class Friend : MonoBehaviour {
 				
 				momen = www.texture;
 				
-				if (momen != null) {
+				if (momen != null && string.IsNullOrEmpty(www.error)) {
 					texture.mainTexture = momen;
 				}
 		}

@@ -175,19 +175,18 @@ public class NetworkManager : MonoBehaviour {
                 Debug.Log("** EntrarRoom CONECTANDO, ESPERANDO");
             }
             
-            // The counter reaches 3 only when the wait above ran out; the method still carries on
-            // afterwards.
+            // The counter reaches 3 only when the wait above ran out; unless connected by then, the
+            // method ends there.
             if(contador==3 && !PhotonNetwork.connected){
                 Debug.Log("** EntrarRoom CONECTANDO, CANSADOS DE ESPERAR, LANZO DESCONECTARSE");
                 StartCoroutine(gameObject.GetComponent<MenuPrincipal>().Desconectarse());
+                yield break;
             }
 
             Debug.Log("** EntrarRoom 2 "+PhotonNetwork.connected); 
             if(PhotonNetwork.connectionState != ConnectionState.Connected && PhotonNetwork.connectionState != ConnectionState.Connecting){
                 
                 StartCoroutine(Conectar(GameConfig.GetNickUsuario()));
-                // contador is not reset here, so after a full timeout above this loop does not
-                // wait at all.
                 while(!PhotonNetwork.connected && contador< 3){
                     Debug.Log("** EntrarRoom MANDE CONECTAR; ESPERANDO CONNECTED TRUE"+PhotonNetwork.connected);                       
                     yield return new WaitForSeconds(1.0f);
@@ -267,6 +266,7 @@ public class NetworkManager : MonoBehaviour {
             if(contador==3 && !PhotonNetwork.connected){
                 Debug.Log("** EntrarRoom CONECTANDO, CANSADOS DE ESPERAR, LANZO DESCONECTARSE");
                 StartCoroutine(gameObject.GetComponent<MenuPrincipal>().Desconectarse());
+                yield break;
             }
 
             Debug.Log("** EntrarRoom AMIGO 2 "+PhotonNetwork.connected); 
@@ -481,15 +481,15 @@ public class NetworkManager : MonoBehaviour {
 
     /// <summary>
     /// Maps zero-based Map 0 to 7 to scenes 1 to 8; any other value gives scene 1. A missing Map is
-    /// set to 0 or 1 at random.
+    /// set to 0 or 1 at random. With no properties it loads the menu and gives its scene, 0.
     /// </summary>
     public static int SeleccionNivel(){
         
         //No estamoes viniendo del lobby...
         if(customGameProperties == null){
-            // Scene load is deferred to the end of the frame, so with null properties the next
-            // line still runs and throws.
+            // Scene load is deferred to the end of the frame, so the method returns at once.
             Application.LoadLevel(0);
+            return 0;
         }
 
         if(!customGameProperties.Contains("Map")){

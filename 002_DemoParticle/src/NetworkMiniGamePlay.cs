@@ -71,6 +71,11 @@ public class NetworkMiniGamePlay : MonoBehaviour
 			Application.LoadLevel (0);
 		}
 	}
+
+	// A failed connect leaves CheckConexion waiting: back to the menu, as a failed join does.
+	public void OnFailedToConnectToPhoton(){
+		Application.LoadLevel (0);
+	}
 	
 	public void OnPhotonCreateGameFailed()
 	{

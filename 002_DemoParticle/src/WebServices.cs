@@ -484,6 +484,7 @@ public class WebServices : MonoBehaviour
 		
 		if (datos ["r"].ToString () == "0") {
 			ultimaRespuesta = "Resultado FAST Checkin vacio";
+			cargando = false;
 		} else {
 			cargando = false;
 		}
@@ -1435,6 +1436,7 @@ public class WebServices : MonoBehaviour
 		
 		if (datos ["r"].ToString () == "0") {
 			ultimaRespuesta = "Face Graph : Resultado vacio";
+			cargando = false;
 		} else {
 			Dictionary<string, string> amigFaceId = new Dictionary<string, string> ();
 			
@@ -1667,6 +1669,7 @@ public class WebServices : MonoBehaviour
 		if (datos ["r"].ToString () == "0") {
 			ultimaRespuesta = "Resultado STATUS vacio";
 			error = true;
+			cargando = false;
 		} else {
 			if (datos ["r"].ToString () == "1" && (Encrypt (datos ["i"].ToString () + datos ["t"].ToString() ) == datos ["s"].ToString () )) {
 				Debug.Log ("Seguridad basica pasada ERROR");

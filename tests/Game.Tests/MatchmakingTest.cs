@@ -204,6 +204,18 @@ public class MatchmakingTest : IDisposable
 	}
 
 	[Fact]
+	public void PlayAgainWhenTheConnectionCannotBeMadeAgainGoesBackToTheMenu ()
+	{
+		EnCuerda ();
+		gui.mostradoMenuGanar = true; // on the results screen
+		// The connection drops as the player taps replay, and the cloud is out of reach.
+		PhotonCloud.reachable = false;
+		gui.RepetirPartidaBoton ();
+		PhotonCloud.DropConnection (DisconnectCause.TimeoutDisconnect);
+		Assert.True (Host.Run (5f, () => Application.loadedLevel == 0));
+	}
+
+	[Fact]
 	public void ConnectionLostWhileJoiningShowsTheMessageAndReloadsTheMenu ()
 	{
 		Menu ();

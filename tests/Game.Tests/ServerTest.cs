@@ -20,6 +20,22 @@ public class ServerTest
 	}
 
 	[Fact]
+	public void ARefusedFastCheckInFriendsGraphOrErrorReportEndsTheLoading ()
+	{
+		Juego.Nuevo ();
+		GameServerStandIn.Stop ();
+		WWW.standIn = "http://127.0.0.1:" + GameServerStandIn.Start (0, "OTHER_KEY");
+		WebServices web = new GameObject ("web").AddComponent<WebServices> ();
+		web.StartCoroutine (WebServices.FastCheckin ("device-test"));
+		Assert.True (Host.Run (10f, () => !WebServices.GetCargando ()));
+		web.StartCoroutine (WebServices.ImageFacebookFriends ("device-test"));
+		Assert.True (Host.Run (10f, () => !WebServices.GetCargando ()));
+		web.StartCoroutine (WebServices.RepError ("device-test", "Exception", "output", "stack"));
+		Assert.True (Host.Run (10f, () => !WebServices.GetCargando ()));
+		GameServerStandIn.Stop ();
+	}
+
+	[Fact]
 	public void AnAnswerSignedWithAnotherKeyLeavesTheSaveAsItWas ()
 	{
 		Registrar ("OTHER_KEY");

@@ -81,7 +81,7 @@ public class GameManager : Photon.MonoBehaviour
 	IEnumerator ActivarJugadores (int numJugador)
 	{
 		if (numJugador == 2)
-			yield return new WaitForSeconds ((float)(PhotonNetwork.GetPing () / 350));
+			yield return new WaitForSeconds ((float)PhotonNetwork.GetPing () / 350);
 		for (int i=0; i<2; i++) {
 			jugadores [i].GetComponent<PlayerRunner> ().enabled = true;
 			

@@ -338,7 +338,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
 
             // Freshly made objects get a name too. GameObject.Find in the Destroy methods needs a
             // name to look them up.
-            ultimoSpawneado.name = numJugador + "_" + numObstaculo + "_" + RunnerManager.instance.colaObjetos[numJugador - 1].GetIndice(numObstaculo);
+            ultimoSpawneado.name = (numJugador - 1) + "_" + numObstaculo + "_" + RunnerManager.instance.colaObjetos[numJugador - 1].GetIndice(numObstaculo);
         }
         else
         {
@@ -566,7 +566,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
         {
             // The finish line is not pooled and is created fresh each time.
             ultimoSpawneado = Instantiate(prefabMeta, respawnPositions[RunnerManager.instance.conversorPosiciones[NetworkManager.numJugadorRoom - 1]].transform.position, prefabMeta.transform.rotation) as GameObject;
-            prefabMeta.name = NetworkManager.numJugadorRoom + "_meta";
+            ultimoSpawneado.name = NetworkManager.numJugadorRoom + "_meta";
             
             ultimoSpawneado.transform.position = respawnPositions[RunnerManager.instance.conversorPosiciones[NetworkManager.numJugadorRoom - 1]].transform.position;
             ultimoSpawneado.transform.position = new Vector3(ultimoSpawneado.transform.position.x, 0, ultimoSpawneado.transform.position.z);

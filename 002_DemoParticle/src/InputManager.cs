@@ -36,8 +36,8 @@ public class InputManager : MonoBehaviour {
 		aceleracionX = -Input.acceleration.x;
 
 		
-		// A new touch resets both positions and bumps the counter, so MismoGesto can tell whether
-		// a stored index still refers to this touch.
+		// A new touch resets both positions and the gesture and bumps the counter, so MismoGesto
+		// can tell whether a stored index still refers to this touch.
 		if (Input.touchCount>0 && Input.touches [0].phase == TouchPhase.Began) { // Began
 			tiempoInicioPulsado = Time.time;
 			contadorPulsadosGeneral++;
@@ -48,6 +48,9 @@ public class InputManager : MonoBehaviour {
 			
 			pulsado = true;
 			fase = InputPhase.Began;
+			gestoHaciaArriba = false;
+			gestoHaciaAbajo = false;
+			gestoDefinido = false;
 		} else if (Input.touchCount>0) {// Stationary Moved Ended
 			// This must run before the read below, because deltaPosition and the swipe direction
 			// compare the previous frame with this one.

@@ -273,8 +273,7 @@ public class PlayerConfigurador : MonoBehaviour {
 		Destroy (cucharonChico);
 		Destroy (cucharonChica);
 		
-		// This is an all-zero quaternion, not the identity (0,0,0,1).
-		player.transform.rotation = new Quaternion(0,0,0,0);
+		player.transform.rotation = Quaternion.identity;
 		playerRig.transform.eulerAngles = new Vector3(0,90,0);
 		// This reads the CharacterController component on player, so the Runner and Rope setups
 		// must not destroy characterController before this line.

@@ -334,7 +334,7 @@ public class PlayerRunner : MonoBehaviour {
 		if (muerteInterna)
 			yield break;
 
-		if (agachado || animationTarget.IsPlaying("anim_runner_chico_saltar"))
+		if (agachado || animationTarget.IsPlaying("anim_runner_" +tagAnimacionesGenero+ "_saltar"))
 			animationTarget.Play("anim_runner_" +tagAnimacionesGenero+ "_agachar_idle");
 		else
 			animationTarget.CrossFade("anim_runner_" +tagAnimacionesGenero+ "_agachar_idle");
@@ -509,7 +509,7 @@ public class PlayerRunner : MonoBehaviour {
 	GameObject lastHit;
 	void OnTriggerEnter(Collider hit) {
 		// lastHit stops one coin from counting twice when it fires repeated enters.
-		if (hit.gameObject.tag == "Moneda" && lastHit != hit.gameObject){
+		if (owner && hit.gameObject.tag == "Moneda" && lastHit != hit.gameObject){
 			lastHit = hit.gameObject;
 			AudioManager.instance.PlayOneShot(RunnerManager.instance.efectos[5]);
 			RunnerManager.instance.BonusExtra();

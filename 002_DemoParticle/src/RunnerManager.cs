@@ -392,6 +392,7 @@ public class RunnerManager : Photon.MonoBehaviour
             {
                 AudioManager.instance.StopAudio(1);
                 Application.LoadLevel(0);
+                yield break;
             }
 
             Debug.Log("ESPERANDO RECIBIR READYS " + PhotonNetwork.room.playerCount + " " + contadorUsuariosRecibidos);
@@ -602,7 +603,7 @@ public class RunnerManager : Photon.MonoBehaviour
     IEnumerator ActivarJugadores(int numJugador)
     {
         if (numJugador == 4)
-            yield return ((int)PhotonNetwork.GetPing() / 1000);
+            yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
         tiempoInicio = Time.time;
         
         for (int i = 0; i < 4; ++i)

@@ -122,10 +122,14 @@ public class TutorialRunner : MonoBehaviour
             tutoHecho.gameObject.SetActive(true);
             tutoHecho.text = Language.Get("TUTO_ALONE");
             RunnerManager.instance.pausar = true;
+            tiempoInicioPausa = Time.time;
+            GamePlayGui.instance.pausar = true;
             AudioManager.instance.PlayOneShot(RunnerManager.instance.efectosLocuciones[0]);
             yield return new WaitForSeconds(3f);
             tutoHecho.gameObject.SetActive(false);
             RunnerManager.instance.pausar = false;
+            GamePlayGui.instance.pausar = false;
+            GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time - tiempoInicioPausa);
             GameConfig.SetTutorialHecho(1, "1");
         }
         comprobandoMovimiento = false;

@@ -128,6 +128,14 @@ public class RunnerRopeTest : IDisposable
 		GameObject yo = rm.jugadores [0], otro = rm.jugadores [1], corona = rm.coronaAsignada;
 		Assert.Same (yo.transform, corona.transform.parent);
 		if (nivel == 1 && rivalCaeAntes) {
+			// The rival's copy takes a coin of its lane: neither the bonus nor the pickup is the player's.
+			int monedas = rm.bonusExtraMoneda;
+			PhotonCloud.DeliverRpc (rival, GeneracionObstaculosRunner.instance.photonView.viewID, "SpawnMoneda", 2);
+			GameObject moneda = null;
+			Assert.True (Correr (1, () => (moneda = GameObject.Find ("1_14_0")) != null));
+			otro.SendMessage ("OnTriggerEnter", moneda.collider);
+			Assert.Equal (monedas, rm.bonusExtraMoneda);
+			Assert.DoesNotContain (PhotonCloud.sent, r => r.method == "SendMoneda");
 			// The rival's obstacle runs on its own lane, beside the local runner, and passes it.
 			PhotonCloud.DeliverRpc (rival, GeneracionObstaculosRunner.instance.photonView.viewID, "SpawnObstacle", 2, 0);
 			GameObject suyo = null;

@@ -14,11 +14,12 @@ public class AtlasImageRuntime : MonoBehaviour {
 	/// </summary>
 	public static void Ini(int size) {
 		atlasTextures = new Texture2D[size];
+		indiceAtlasAdd = 0;
 	}
 
 	public static void AddTexture2D(Texture2D text) {
 		Debug.Log(" Size :"+text.width+" "+text.height);
-		// Textures fill slots in call order, and the index is not reset by Ini.
+		// Textures fill slots in call order, from the first slot after each Ini.
 		atlasTextures[indiceAtlasAdd] = text;
 		indiceAtlasAdd ++;
 	}

@@ -95,7 +95,7 @@ public class AudioManager : MonoBehaviour
 			
 			StartCoroutine (EndInterrupt ());
 		} else {
-			source2.audio.Pause ();
+			source2.Pause ();
 			if (waitfor > 0)
 				yield return new WaitForSeconds (waitfor);
 			
@@ -126,13 +126,14 @@ public class AudioManager : MonoBehaviour
 	public IEnumerator FadeUpDown (AudioSource up, AudioSource down, float duration)
 	{
 		float myVolume = 0f;
+		bool interruptedAtStart = interrupted;
 		while (myVolume < 1f) {
 			myVolume += Time.deltaTime / duration;
 			up.volume = myVolume;
 			down.volume = 1 - myVolume;
 			yield return 0;
 			
-			if (interrupted)
+			if (interrupted != interruptedAtStart)
 				yield break;
 		}
 		up.volume = 1;
@@ -329,7 +330,7 @@ public class AudioManager : MonoBehaviour
 		
 		oneShotCicloIniciado = true;
 		
-		StartCoroutine (CicloOneShot ());
+		StartCoroutine ("CicloOneShot");
 	}
 	
 	
@@ -338,6 +339,7 @@ public class AudioManager : MonoBehaviour
 	{
 		pararOneShotCiclo = true;
 		oneShotCicloIniciado = false;
+		StopCoroutine ("CicloOneShot");
 	}
 	
 	
@@ -389,10 +391,10 @@ public class AudioManager : MonoBehaviour
 	public static void SetMuteMusica (bool st)
 	{
 		
-		if(st && source1.loop) { source1.Pause();}
+		if(st) { if(source1.loop) source1.Pause();}
 		else {source1.Play();}
 		
-		if(st && source2.loop) { source2.Pause();}
+		if(st) { if(source2.loop) source2.Pause();}
 		else {source2.Play();}
 		
 		muteMusic = st;

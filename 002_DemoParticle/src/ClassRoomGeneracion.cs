@@ -390,12 +390,12 @@ public class ClassRoomGeneracion : MonoBehaviour
     
     /// <summary>
     /// Marks the next step for a coin by replacing its last character with "0". Skipped before
-    /// tutorial 5 is done, or when that step ends in a negative, seen as "-" in the second-to-last
-    /// place. With a one-digit last entry, "1_2_3" becomes "1_2_0".
+    /// tutorial 5 is done, on the last step, or when the next step ends in a negative, seen as "-"
+    /// in the second-to-last place. With a one-digit last entry, "1_2_3" becomes "1_2_0".
     /// </summary>
     public void MostrarMoneda()
     {
-        if (!GameConfig.GetTutorialHecho(5)||secuenciaMovimientos[indiceSecuencia + 1][secuenciaMovimientos[indiceSecuencia + 1].Length-2] =='-')
+        if (!GameConfig.GetTutorialHecho(5)||indiceSecuencia + 1 >= SECUENCIAMAX||secuenciaMovimientos[indiceSecuencia + 1][secuenciaMovimientos[indiceSecuencia + 1].Length-2] =='-')
             return;
 
         secuenciaMovimientos[indiceSecuencia + 1] = secuenciaMovimientos[indiceSecuencia + 1].Remove(secuenciaMovimientos[indiceSecuencia + 1].Length -1);
@@ -423,7 +423,7 @@ public class ClassRoomGeneracion : MonoBehaviour
 
         efecto.SetActive(false);
 
-        foreach (ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>())
+        foreach (ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>(true))
             pe.emit = false;
             
     }

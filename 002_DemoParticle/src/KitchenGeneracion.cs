@@ -373,7 +373,7 @@ public class KitchenGeneracion : MonoBehaviour
 		
 		efecto.SetActive(false);
 		
-		foreach(ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>())
+		foreach(ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>(true))
 		{
 			pe.emit = false;
 		}

@@ -161,6 +161,7 @@ public class PlayerKitchen : MonoBehaviour {
 	/// </summary>
 	public IEnumerator MovimientoFruta()
 	{
+		GameObject fruta = ultimaFruta;
 		ultimaFruta.SetActive (true);
 		ultimaFruta.transform.parent = refManoKitchen.transform;
 		ultimaFruta.transform.localPosition = Vector3.zero;
@@ -169,7 +170,7 @@ public class PlayerKitchen : MonoBehaviour {
 		AudioManager.instance.PlayOneShot (KitchenManager.instance.efectos [2]);
 		yield return new WaitForSeconds (0.3f);
 		
-		ultimaFruta.SetActive (false);
+		fruta.SetActive (false);
 	}
 
 

@@ -129,7 +129,7 @@ public class RopeGeneracion : MonoBehaviour {
 		}
 		yield return new WaitForSeconds(0.75f);
 		efecto.SetActive (false);
-		foreach(ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>()){
+		foreach(ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>(true)){
 			pe.emit = false;
 		}
 	}

@@ -52,10 +52,15 @@ public class SkinnedMeshCombiner : MonoBehaviour
             {
                 list4.Add(renderer2.renderer.material.mainTexture as Texture2D);
             }
+            else
+            {
+                // A renderer with no texture gets a white one, so the rects stay one per renderer.
+                list4.Add(Texture2D.whiteTexture);
+            }
             CombineInstance instance = new CombineInstance();
             instance.mesh = renderer2.sharedMesh;
             numArray[i] = instance.mesh.vertexCount;
-            instance.transform = renderer2.transform.localToWorldMatrix;
+            instance.transform = base.transform.worldToLocalMatrix * renderer2.transform.localToWorldMatrix;
             list3.Add(instance);
             Object.Destroy(renderer2.gameObject);
         }
@@ -63,7 +68,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
         for (int j = 0; j < list.Count; j++)
         {
             // One bind pose per bone, in the same order as the bone list.
-            list5.Add(list[j].worldToLocalMatrix * base.transform.worldToLocalMatrix);
+            list5.Add(list[j].worldToLocalMatrix * base.transform.localToWorldMatrix);
         }
         SkinnedMeshRenderer renderer3 = base.gameObject.AddComponent<SkinnedMeshRenderer>();
         renderer3.sharedMesh = new Mesh();
@@ -83,7 +88,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
             // 0.25.
             vectorArray2[k].x = Mathf.Lerp(rectArray2[num5].xMin, rectArray2[num5].xMax, uv[k].x);
             vectorArray2[k].y = Mathf.Lerp(rectArray2[num5].yMin, rectArray2[num5].yMax, uv[k].y);
-            if (k >= (numArray[num5] + num6))
+            if (k + 1 >= (numArray[num5] + num6))
             {
                 num6 += numArray[num5];
                 num5++;

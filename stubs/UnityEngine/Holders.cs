@@ -35,6 +35,7 @@ namespace UnityEngine
 		/// <summary>A 1x1 blank PNG.</summary>
 		public static readonly byte[] BlankPng = Convert.FromBase64String (
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
+		public static readonly Texture2D whiteTexture = new Texture2D (4, 4);
 		public Texture2D (int w, int h) { width = w; height = h; name = "Texture2D"; }
 		public Texture2D (int w, int h, TextureFormat f, bool mipmap) : this (w, h) { }
 		// Packs the textures at their sizes in rows, tallest first, into the smallest power-of-two

@@ -102,6 +102,58 @@ public class SmallScriptsTest
 				Assert.False (r [i].xMin < r [j].xMax && r [j].xMin < r [i].xMax && r [i].yMin < r [j].yMax && r [j].yMin < r [i].yMax);
 		}
 		Assert.Null (AtlasImageRuntime.GenerateAtlas ());
+		// A second atlas starts from its first slot.
+		AtlasImageRuntime.Ini (1);
+		AtlasImageRuntime.AddTexture2D (texturas [1]);
+		Assert.Equal (16, AtlasImageRuntime.GenerateAtlas ().width);
+	}
+
+	[Fact]
+	public void MutingTheMusicPausesTheThemeAndPlaysNothingElse ()
+	{
+		Juego.Nuevo ();
+		AudioSource[] fuentes = null;
+		Host.Build (() => fuentes = new GameObject ("Audio", typeof(AudioSource), typeof(AudioSource), typeof(AudioManager)).GetComponents<AudioSource> ());
+		AudioManager.instance.PlayUpComparerLoop (1, true, new AudioClip (), 1f);
+		// The second source holds a theme played once, now over.
+		fuentes [1].clip = new AudioClip ();
+		AudioManager.SetMuteMusica (true);
+		Assert.False (fuentes [0].isPlaying);
+		Assert.Empty (fuentes [1].played);
+	}
+
+	[Fact]
+	public void MergedSkinKeepsEachPartOnItsTextureAndInItsPlace ()
+	{
+		Juego.Nuevo ();
+		SkinnedMeshCombiner merge = null;
+		Host.Build (() => {
+			merge = Objeto<SkinnedMeshCombiner> ("Personaje");
+			merge.transform.position = new Vector3 (5, 0, 0);
+			Transform hueso = new GameObject ("Hueso").transform;
+			hueso.parent = merge.transform;
+			hueso.localPosition = new Vector3 (0, 1, 0);
+			// Two parts on the bone, each a segment with UVs from 0,0 to 1,1: the first has no
+			// texture, the second a 16x16 one.
+			for (int i = 0; i < 2; i++) {
+				SkinnedMeshRenderer r = new GameObject ("Parte" + i, typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer> ();
+				r.transform.parent = merge.transform;
+				r.transform.localPosition = Vector3.zero;
+				r.sharedMesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3 (i + 1, 0, 0) }, uv = new[] { Vector2.zero, Vector2.one } };
+				r.sharedMesh.boneWeights = new[] { new BoneWeight { weight0 = 1 }, new BoneWeight { weight0 = 1 } };
+				r.bones = new[] { hueso };
+				if (i == 1) r.material.mainTexture = new Texture2D (16, 16);
+			}
+		});
+		merge.Ini ();
+		SkinnedMeshRenderer s = merge.GetComponent<SkinnedMeshRenderer> ();
+		Mesh m = s.sharedMesh;
+		Texture atlas = s.sharedMaterial.mainTexture;
+		// The second part's UVs span its texture's 16 pixels of the atlas.
+		Assert.Equal (new Vector2 (16f / atlas.width, 16f / atlas.height), m.uv [3] - m.uv [2]);
+		// Skinned at the bind pose, each vertex is where its part put it.
+		Vector3[] donde = Enumerable.Range (0, 4).Select (k => (s.bones [m.boneWeights [k].boneIndex0].localToWorldMatrix * m.bindposes [m.boneWeights [k].boneIndex0]).MultiplyPoint (m.vertices [k])).ToArray ();
+		Assert.Equal (new[] { new Vector3 (5, 0, 0), new Vector3 (6, 0, 0), new Vector3 (5, 0, 0), new Vector3 (7, 0, 0) }, donde);
 	}
 
 	[Fact]

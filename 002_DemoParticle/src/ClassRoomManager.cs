@@ -253,7 +253,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		float tiempoIni=Time.time;
 		while(PhotonNetwork.room.playerCount!=contadorUsuariosRecibidos){
 			yield return 0;
-			if(Time.time-tiempoIni>PhotonNetwork.player.ID/6){
+			if(Time.time-tiempoIni>PhotonNetwork.player.ID/6f){
 				int contadorEncontradosPrevios=0;
 				int tienenPosicionAsignada=0;
 				for(int i=1;i<PhotonNetwork.player.ID;i++){
@@ -476,7 +476,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 
 	IEnumerator ActivarJugadores(int numJugador){
 		if(numJugador==MAXPLAYERS)
-			yield return PhotonNetwork.GetPing()/1000;
+			yield return new WaitForSeconds((float)PhotonNetwork.GetPing()/1000);
 		tiempoInicio=Time.time;
 		for(int i=0;i<MAXPLAYERS;i++){
 			if(jugadores[i]!=null && jugadores[i].GetComponent<PlayerClassRoom>()!=null)

@@ -296,7 +296,7 @@ public class KitchenManager : Photon.MonoBehaviour
 		{
 			yield return 0;
 
-			if (Time.time - tiempoEspera > ((PhotonNetwork.player.ID) / 6))
+			if (Time.time - tiempoEspera > ((PhotonNetwork.player.ID) / 6f))
 			{
 				int contadorEncontradosPrevios = 0;
 				int tienenPosicionAsignada = 0;

@@ -183,7 +183,7 @@ public class LumberJackGeneracion : MonoBehaviour {
         }
         yield return new WaitForSeconds(0.75f);
         efecto.SetActive(false);
-        foreach (ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>()) {
+        foreach (ParticleEmitter pe in efecto.GetComponentsInChildren<ParticleEmitter>(true)) {
             pe.emit = false;
         }
     }

@@ -245,7 +245,7 @@ public class LumberJackManager : Photon.MonoBehaviour
 			yield return 0;
 			// Each player waits its ID / 6 seconds, then takes a slot if every earlier ID still
 			// present already has one.
-			if (Time.time - tiempoEspera > (PhotonNetwork.player.ID / 6)) {
+			if (Time.time - tiempoEspera > (PhotonNetwork.player.ID / 6f)) {
 				int previos = 0;
 				int conPosicion = 0;
 				for (int i = 1; i < PhotonNetwork.player.ID; i++) {

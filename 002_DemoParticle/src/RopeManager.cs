@@ -239,7 +239,7 @@ public class RopeManager : Photon.MonoBehaviour {
 		float tiempoEspera = Time.time;
 		while (PhotonNetwork.room.playerCount != contadorUsuariosRecibidos) {
 			yield return 0;
-			if (Time.time - tiempoEspera > (PhotonNetwork.player.ID / 6)) {
+			if (Time.time - tiempoEspera > (PhotonNetwork.player.ID / 6f)) {
 				int contadorEncontradosPrevios = 0;
 				int tienenPosicionAsignada = 0;
 				for (int i = 1; i < PhotonNetwork.player.ID; i++) {
@@ -341,7 +341,7 @@ public class RopeManager : Photon.MonoBehaviour {
 	private IEnumerator Empezar (int numJugador) {
 		yield return StartCoroutine(GamePlayGui.instance.StartGame());
 		if (numJugador == 4) {
-			yield return PhotonNetwork.GetPing() / 1000;
+			yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
 		}
 		tiempoInicio = Time.time;
 		for (int i = 0; i < MAXPLAYERS; i++) {

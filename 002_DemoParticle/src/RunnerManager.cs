@@ -349,7 +349,7 @@ public class RunnerManager : Photon.MonoBehaviour
                 break;
             }
             
-            if (Time.time - tiempoInicio > (PhotonNetwork.player.ID / 6))
+            if (Time.time - tiempoInicio > (PhotonNetwork.player.ID / 6f))
             {
 
                

@@ -381,7 +381,7 @@ public class BalanceManager : Photon.MonoBehaviour
         {
             yield return 0;
             // ANTI BLOQUEO DE ID 1 NO EXISTE
-            if ((Time.time - tiempoInicio) > (PhotonNetwork.player.ID/6))
+            if ((Time.time - tiempoInicio) > (PhotonNetwork.player.ID/6f))
             {   
                 // id previos a este jugador que hayan encontrado
                 int contadorEncontradosPrevios = 0;
@@ -420,6 +420,7 @@ public class BalanceManager : Photon.MonoBehaviour
             {
                 AudioManager.instance.StopAudio(1);
                 Application.LoadLevel(0);
+                yield break;
             }
             Debug.Log("ESPERANDO RECIBIR READYS "+PhotonNetwork.room.playerCount+" "+contadorUsuariosRecibidos);
         }
@@ -839,8 +840,8 @@ public class BalanceManager : Photon.MonoBehaviour
     {
         if (numJugador == MAXPLAYERS)
         {
-            int tfake = PhotonNetwork.GetPing()/1000;
-            yield return tfake;
+            float tfake = (float)PhotonNetwork.GetPing()/1000;
+            yield return new WaitForSeconds(tfake);
         }
 
         tiempoInicio = Time.time;
@@ -857,7 +858,8 @@ public class BalanceManager : Photon.MonoBehaviour
         // Instanciar Personaje
         jugadores[numJugador - 1] = GameObject.Instantiate(jugadorPrefab,jugadoresPosiciones[conversorPosiciones[(numJugador-1)]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
         jugadores[numJugador - 1].transform.parent = jugadoresPosiciones[conversorPosiciones[(numJugador-1)]].transform;
-        waitinOpponents[conversorPosiciones[(numJugador-1)]].SetActive(false);
+        if (waitinOpponents[conversorPosiciones[(numJugador-1)]] != null)
+            waitinOpponents[conversorPosiciones[(numJugador-1)]].SetActive(false);
 
         if (numJugador == NetworkManager.numJugadorRoom)
         {
@@ -1190,7 +1192,7 @@ public class BalanceManager : Photon.MonoBehaviour
                 ixJugador = 4;
             }
 
-            if (jugadoresVivos[ixJugador-1] == false) return;
+            if (ixJugador == 0 || jugadoresVivos[ixJugador-1] == false) return;
 
             jugadoresVivos[ixJugador-1] = false;
             jugadoresTiempoFinal[ixJugador-1]=-1f;

@@ -326,7 +326,7 @@ public class FactoryManager : Photon.MonoBehaviour {
                 Debug.Log("** Desbloquea por PlayerConnected ");
                 break;
             }
-            if (Time.time - tiempoInicio > PhotonNetwork.player.ID / 6)
+            if (Time.time - tiempoInicio > PhotonNetwork.player.ID / 6f)
             {
                 int contadorEncontradosPrevios=0;
                 int tienenPosicionAsignada=0;
@@ -361,6 +361,7 @@ public class FactoryManager : Photon.MonoBehaviour {
             {
                 AudioManager.instance.StopAudio(1);
                 Application.LoadLevel(0);
+                yield break;
             }
         }
 
@@ -540,7 +541,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 	//CORRUTINAS/ *******************************************//
 	IEnumerator ActivarJugadores(int numJugador){
 		if(numJugador==4){
-			yield return PhotonNetwork.GetPing()/1000;
+			yield return new WaitForSeconds((float)PhotonNetwork.GetPing()/1000);
 		}
 		tiempoInicio=Time.time;
 		for(int i=0;i<MAXPLAYERS;i++){
@@ -556,6 +557,7 @@ public class FactoryManager : Photon.MonoBehaviour {
         
 		jugadores[numJugador-1] = Instantiate(jugadorPrefab,jugadoresPosiciones[conversorPosiciones[numJugador-1]].transform.position,jugadorPrefab.transform.rotation) as GameObject;
 		jugadores[numJugador - 1].transform.position = new Vector3(jugadores[numJugador - 1].transform.position.x, 0.1f, jugadores[numJugador - 1].transform.position.z);
+		if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
 		   waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 		
 		// si el numJugador es mi numOwner la vestimenta es la mia la paso aqui arriba.
@@ -887,7 +889,7 @@ public class FactoryManager : Photon.MonoBehaviour {
             {
                 num = 4;
             }
-            if (!jugadoresVivos[num - 1]) {
+            if (num == 0 || !jugadoresVivos[num - 1]) {
                 return;
             }
             jugadoresVivos[num-1]=false;
@@ -971,8 +973,9 @@ public class FactoryManager : Photon.MonoBehaviour {
 		}
 		if(!www.isDone || !string.IsNullOrEmpty(www.error)){
 			desconectado=true;
+		}else{
+			desconectado=false;
 		}
-		desconectado=false;
 		
 		Debug.Log(desconectado+" Tiempo conn to Google "+tiempo);
 	}

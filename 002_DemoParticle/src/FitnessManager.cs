@@ -409,7 +409,7 @@ public class FitnessManager : Photon.MonoBehaviour
                 Debug.Log("** Desbloquea por PlayerConnected ");
                 break;
             }
-            if (Time.time - tiempoInicio > ((PhotonNetwork.player.ID) / 6))
+            if (Time.time - tiempoInicio > ((PhotonNetwork.player.ID) / 6f))
             {
                 int contadorEncontradosPrevios = 0;
                 int tienenPosicionAsignada = 0;
@@ -443,6 +443,7 @@ public class FitnessManager : Photon.MonoBehaviour
             if (PhotonNetwork.room == null){
 				AudioManager.instance.StopAudio(1);
 				Application.LoadLevel(0);
+				yield break;
             }
             Debug.Log("ESPERANDO RECIBIR READYS "+PhotonNetwork.room.playerCount+" "+contadorUsuariosRecibidos);
         }
@@ -750,7 +751,7 @@ public class FitnessManager : Photon.MonoBehaviour
     {
 
         if (numJugador == 4)
-            yield return PhotonNetwork.GetPing() / 1000;
+            yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
 
         tiempoInicio = Time.time;
 
@@ -765,7 +766,8 @@ public class FitnessManager : Photon.MonoBehaviour
     {
         jugadores[numJugador -1] =Instantiate(jugadorPrefab, jugadoresPosiciones[conversorPosiciones[numJugador - 1]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
         jugadores[numJugador - 1].transform.position = new Vector3(jugadores[numJugador - 1].transform.position.x, .1f, jugadores[numJugador - 1].transform.position.z);
-        waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
+        if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
+            waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 
         if (numJugador == NetworkManager.numJugadorRoom)
         {
@@ -1148,7 +1150,7 @@ public class FitnessManager : Photon.MonoBehaviour
                 numPosiFound = 4;
             }
 
-            if (!jugadoresVivos[numPosiFound - 1])
+            if (numPosiFound == 0 || !jugadoresVivos[numPosiFound - 1])
             {
                 return;
             }

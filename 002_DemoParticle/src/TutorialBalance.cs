@@ -82,10 +82,6 @@ public class TutorialBalance : MonoBehaviour
         if (!BalanceManager.instance.iniciado||!permisoRotaciones)
             return;
 
-        // Acts only once per new sequence step, not every frame.
-        if (indice == BalanceGeneracion.instance.indiceSecuencia)
-            return;
-
         // After a death or the end of the round the guide arrow is destroyed, and rot is cleared
         // so later code does not touch it.
         if (BalanceManager.instance.muerto || BalanceManager.instance.finalizada)
@@ -100,6 +96,10 @@ public class TutorialBalance : MonoBehaviour
             }
             return;
         }
+
+        // Acts only once per new sequence step, not every frame.
+        if (indice == BalanceGeneracion.instance.indiceSecuencia)
+            return;
 
         indice = BalanceGeneracion.instance.indiceSecuencia;
         // A positive move asks for a left lean (arrow to +20 degrees), zero or negative asks for

@@ -103,10 +103,14 @@ public class TutorialFactory : MonoBehaviour
             tutoHecho.gameObject.SetActive(true);
             tutoHecho.text = Language.Get("TUTO_ALONE");
             FactoryManager.instance.pausar = true;
+            GamePlayGui.instance.pausar = true;
+            tiempoInicioPausa = Time.time;
             AudioManager.instance.PlayOneShot(FactoryManager.instance.efectosLocuciones[0]);
             yield return new WaitForSeconds(3f);
             tutoHecho.gameObject.SetActive(false);
             FactoryManager.instance.pausar = false;
+            GamePlayGui.instance.pausar = false;
+            GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time - tiempoInicioPausa);
             GameConfig.SetTutorialHecho(6, "1");
         }
         comprobandoMovimiento = false;

@@ -214,9 +214,9 @@ public class TutorialFitness : MonoBehaviour {
         // subtracted from the GUI start time so the match clock skips it.
         GamePlayGui.instance.pausar = true;
         FitnessManager.instance.pausar = true;
+        tiempoInicioPausa = Time.time;
         yield return new WaitForSeconds(1.2f);
         GamePlayGui.instance.pausar = true;
-        tiempoInicioPausa = Time.time;
         tutoHecho.gameObject.SetActive(true);
         tutoHecho.text = Language.Get("TUTO_ALONE");
         AudioManager.instance.PlayOneShot(FitnessManager.instance.efectosLocuciones[0]);

@@ -228,6 +228,17 @@ public class FactoryClassRoomTest : IDisposable
 		Assert.Matches ("NEW_RECORD TIME 00:0[1-9]", Gui.ganarGui.tiempoActual.text);
 	}
 
+	// A connectivity check whose request ends in an error reports the disconnection.
+	[Fact]
+	public void FactoryConexionFallida ()
+	{
+		Juego.Sala (5, true);
+		FactoryManager fm = EscenaFactory ();
+		fm.StartCoroutine (fm.CheckConnection ());
+		Host.Run (3);
+		Assert.True (fm.desconectado);
+	}
+
 	// The player taps away its own bombs as they come near.
 	static void Despejar ()
 	{

@@ -269,6 +269,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 			if(PhotonNetwork.room==null){
 				AudioManager.instance.StopAudio(1);
 				Application.LoadLevel(0);
+				yield break;
 			}
 		}
 
@@ -486,7 +487,8 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 
 	void InstanciarPlayerLocal(int numJugador,int numOwner,string[] datosVestimenta){
 		jugadores[numJugador-1]=Instantiate(jugadorPrefab,jugadoresPosiciones[conversorPosiciones[numJugador-1]].transform.position,jugadorPrefab.transform.rotation) as GameObject;
-		waitinOpponents[conversorPosiciones[numJugador-1]].SetActive(false);
+		if (waitinOpponents[conversorPosiciones[numJugador-1]] != null)
+			waitinOpponents[conversorPosiciones[numJugador-1]].SetActive(false);
 
 		if(numJugador==numOwner){
 			jugadores[numJugador-1].GetComponent<PlayerClassRoom>().ConfigGeneral(true,numJugador,PlayerConfig.GetChico());

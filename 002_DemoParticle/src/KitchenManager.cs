@@ -316,6 +316,7 @@ public class KitchenManager : Photon.MonoBehaviour
 			{
 				AudioManager.instance.StopAudio(1);
 				Application.LoadLevel(0);
+				yield break;
 			}
 		}
 
@@ -555,7 +556,8 @@ public class KitchenManager : Photon.MonoBehaviour
 	private void InstanciarPlayerLocal(int numJugador, string[] datosVestimenta)
 	{
 		jugadores[numJugador - 1] = Instantiate(jugadorPrefab, jugadoresPosiciones[conversorPosiciones[numJugador - 1]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
-		waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
+		if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
+			waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 
 		if (numJugador == NetworkManager.numJugadorRoom)
 		{

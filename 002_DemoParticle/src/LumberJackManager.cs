@@ -432,7 +432,8 @@ public class LumberJackManager : Photon.MonoBehaviour
 
 	private void InstanciarPlayerLocal (int numJugador, string[] datosVestimenta) {
 		jugadores[numJugador - 1] = Instantiate(jugadorPrefab, jugadoresPosiciones[conversorPosiciones[numJugador - 1]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
-		waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
+		if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
+			waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 
 		bool propio = numJugador == NetworkManager.numJugadorRoom;
 		jugadores[numJugador - 1].GetComponent<PlayerLumberJack>().ConfigGeneral(propio, numJugador, propio ? PlayerConfig.GetChico() : datosVestimenta[8] == "1");

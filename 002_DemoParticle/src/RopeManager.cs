@@ -257,6 +257,7 @@ public class RopeManager : Photon.MonoBehaviour {
 			if (PhotonNetwork.room == null) {
 				AudioManager.instance.StopAudio(1);
 				Application.LoadLevel(0);
+				yield break;
 			}
 		}
 
@@ -400,7 +401,8 @@ public class RopeManager : Photon.MonoBehaviour {
 		GameObject jugador = Instantiate(jugadorPrefab, jugadoresPosiciones[conversorPosiciones[numJugador - 1]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
 		jugador.transform.position = new Vector3(jugador.transform.position.x, 0.1f, jugador.transform.position.z);
 		jugadores[numJugador - 1] = jugador;
-		waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
+		if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
+			waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 		if (numJugador == NetworkManager.numJugadorRoom) {
 			jugador.GetComponent<PlayerRope>().ConfigGeneral(true, numJugador, PlayerConfig.GetChico());
 			jugador.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 4, null);

@@ -622,7 +622,8 @@ public class RunnerManager : Photon.MonoBehaviour
 
         jugadores[numJugador - 1] = Instantiate(jugadorPrefab, jugadoresPosiciones[conversorPosiciones[numJugador - 1]].transform.position, jugadorPrefab.transform.rotation) as GameObject;
         jugadores[numJugador - 1].transform.position = new Vector3(jugadores[numJugador - 1].transform.position.x, 0.1f, jugadores[numJugador - 1].transform.position.z);
-        waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
+        if (waitinOpponents[conversorPosiciones[numJugador - 1]] != null)
+            waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
         //Comprobar si el que se ha dado ready eres tu
         if(numJugador == numOwner)
         {

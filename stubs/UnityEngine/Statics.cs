@@ -171,7 +171,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> cargados = new Dictionary<string, Object> ();
 		static string raiz;
-		/// <summary>The placeholder folder: the setting GAME_RESOURCES_PATH, else 002_DemoParticle/Resources
+		/// <summary>The placeholder folder: the setting GAME_RESOURCES_PATH, else Resources
 		/// found upward from the working folder or the program's folder.</summary>
 		public static string rootPath {
 			get {
@@ -183,7 +183,7 @@ namespace UnityEngine
 		static string Buscar (string d)
 		{
 			for (DirectoryInfo i = new DirectoryInfo (d); i != null; i = i.Parent) {
-				string p = Path.Combine (i.FullName, "002_DemoParticle", "Resources");
+				string p = Path.Combine (i.FullName, "Resources");
 				if (Directory.Exists (p)) return p;
 			}
 			return null;

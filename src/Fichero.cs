@@ -6,8 +6,4 @@ public class Fichero
     public const string ESTADISTICAS = "/estadisticas.xml";
     public const string FRIENDS = "/friends.xml";
     public const string GAME = "/game.xml";
-
-    public Fichero()
-    {
-    }
 }

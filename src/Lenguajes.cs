@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds no state, and the constructor does nothing.
+/// Holds no state.
 /// </summary>
 public class Lenguajes {
-	
-	public Lenguajes() {}
 }

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class MovimientoCamara : MonoBehaviour
 {
-    public MovimientoCamara()
-    {
-    }
-
     private void Start()
     {
     }

@@ -21,51 +21,47 @@ public class ObstaculoFactory : MonoBehaviour
     public int tipo;
     public float velocidad;
 
-    public ObstaculoFactory()
-    {
-    }
-
     private IEnumerator AnimacionSalir()
     {
-        while (!this.renderer.isVisible)
+        while (!renderer.isVisible)
         {
             yield return new WaitForSeconds(0.05f);
         }
         // Faster objects start the animation sooner once visible; at 3 or more there is no extra
         // wait.
-        if (this.velocidad < 1.8f)
+        if (velocidad < 1.8f)
         {
             yield return new WaitForSeconds(0.25f);
         }
-        else if (this.velocidad < 2.4f)
+        else if (velocidad < 2.4f)
         {
             yield return new WaitForSeconds(0.18f);
         }
-        else if (this.velocidad < 3f)
+        else if (velocidad < 3f)
         {
             yield return new WaitForSeconds(0.12f);
         }
-        base.animation.Play();
+        animation.Play();
     }
 
     private IEnumerator AutoDestruir()
     {
         yield return new WaitForSeconds(1.4f);
         // Polls every frame until the object reaches x = 6.
-        while (base.transform.position.x < 6f)
+        while (transform.position.x < 6f)
         {
             yield return 0.2f;
         }
         // A tapped object is already being removed by its own DestroyDelay.
-        if (!this.objetoPulsado)
+        if (!objetoPulsado)
         {
-            base.StartCoroutine(this.DestroyDelay(0.01f, base.gameObject.name));
+            StartCoroutine(DestroyDelay(0.01f, gameObject.name));
         }
     }
 
     public bool AsesinaObjeto()
     {
-        if ((this.tipo == 0) || ((this.tipo == 2) && this.sorpresaAbierta))
+        if ((tipo == 0) || ((tipo == 2) && sorpresaAbierta))
         {
             return true;
         }
@@ -75,33 +71,33 @@ public class ObstaculoFactory : MonoBehaviour
     private IEnumerator DestroyDelay(float time, string nameObjeto)
     {
         // Hidden at once; the reset below waits so the tap effect can play for time seconds.
-        this.renderer.enabled = false;
+        renderer.enabled = false;
         yield return new WaitForSeconds(time);
         // Puts child animation, effects and idle pose back to their start state.
-        if (this.animationHijo != null)
+        if (animationHijo != null)
         {
-            this.animationHijo.Stop();
+            animationHijo.Stop();
         }
-        this.PararEfecto(1);
-        this.efecto.SetActive(false);
-        if (this.efecto2 != null)
+        PararEfecto(1);
+        efecto.SetActive(false);
+        if (efecto2 != null)
         {
-            this.PararEfecto(2);
-            this.efecto2.SetActive(false);
+            PararEfecto(2);
+            efecto2.SetActive(false);
         }
-        if (this.animationHijo != null)
+        if (animationHijo != null)
         {
-            this.animationHijo.Play((this.tipo == 2) ? "anim_factory_cajabomba_idle" : "anim_factory_cajamoneda_idle");
+            animationHijo.Play((tipo == 2) ? "anim_factory_cajabomba_idle" : "anim_factory_cajamoneda_idle");
         }
-        base.animation.Play("anim_factory_objetos_idle");
+        animation.Play("anim_factory_objetos_idle");
         // Owner and remote copies are released through different FactoryGeneracion calls.
-        if (this.owner)
+        if (owner)
         {
             FactoryGeneracion.instance.DestroyObjeto(nameObjeto);
         }
         else
         {
-            FactoryGeneracion.instance.DerstroyObjetoNoComunicar(nameObjeto, base.gameObject);
+            FactoryGeneracion.instance.DerstroyObjetoNoComunicar(nameObjeto, gameObject);
         }
     }
 
@@ -110,19 +106,19 @@ public class ObstaculoFactory : MonoBehaviour
         // The box opens once visible, sooner for faster objects: 1.4 s below speed 1.8, then 1 s,
         // 0.75 s, and 0.5 s at 3 or more.
         yield return new WaitForSeconds(0.1f);
-        while (!this.renderer.isVisible)
+        while (!renderer.isVisible)
         {
             yield return new WaitForSeconds(0.05f);
         }
-        if (this.velocidad < 1.8f)
+        if (velocidad < 1.8f)
         {
             yield return new WaitForSeconds(1.4f);
         }
-        else if (this.velocidad < 2.4f)
+        else if (velocidad < 2.4f)
         {
             yield return new WaitForSeconds(1f);
         }
-        else if (this.velocidad < 3f)
+        else if (velocidad < 3f)
         {
             yield return new WaitForSeconds(0.75f);
         }
@@ -131,9 +127,9 @@ public class ObstaculoFactory : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
         }
         AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[7]);
-        this.animationHijo.Play();
+        animationHijo.Play();
         // From here tipo 2 counts as a bomb and a tipo 3 tap gives a bonus.
-        this.sorpresaAbierta = true;
+        sorpresaAbierta = true;
     }
 
     /// <summary>
@@ -142,29 +138,29 @@ public class ObstaculoFactory : MonoBehaviour
     /// </summary>
     public void EjecutarAnimacion()
     {
-        if ((this.tipo == 0) || ((this.tipo == 2) && this.sorpresaAbierta))
+        if ((tipo == 0) || ((tipo == 2) && sorpresaAbierta))
         {
-            if (!this.owner)
+            if (!owner)
             {
                 return;
             }
-            this.objetoPulsado = true;
-            if ((this.tipo == 2) && this.sorpresaAbierta)
+            objetoPulsado = true;
+            if ((tipo == 2) && sorpresaAbierta)
             {
-                this.efecto2.SetActive(true);
+                efecto2.SetActive(true);
             }
             else
             {
-                this.efecto.SetActive(true);
+                efecto.SetActive(true);
             }
             AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[2]);
-            base.StartCoroutine(this.DestroyDelay(0.5f, base.gameObject.name));
+            StartCoroutine(DestroyDelay(0.5f, gameObject.name));
         }
         else
         {
-            base.animation.Play("anim_factory_objetos_caer");
+            animation.Play("anim_factory_objetos_caer");
             // velocidad 4 gives playback speed 1.2.
-            base.animation["anim_factory_objetos_caer"].speed = 1f + (this.velocidad / 20f);
+            animation["anim_factory_objetos_caer"].speed = 1f + (velocidad / 20f);
             AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[0]);
         }
     }
@@ -175,37 +171,37 @@ public class ObstaculoFactory : MonoBehaviour
     /// </summary>
     public void Iniciar(bool own, float vel, int tip)
     {
-        this.tipo = tip;
-        this.velocidad = vel;
-        this.owner = own;
-        this.objetoPulsado = false;
-        this.sorpresaAbierta = false;
-        this.renderer.enabled = true;
-        if (this.owner)
+        tipo = tip;
+        velocidad = vel;
+        owner = own;
+        objetoPulsado = false;
+        sorpresaAbierta = false;
+        renderer.enabled = true;
+        if (owner)
         {
-            foreach (Collider collider in this.colliders)
+            foreach (Collider colliderHijo in colliders)
             {
-                collider.enabled = true;
+                colliderHijo.enabled = true;
             }
-            base.collider.enabled = true;
+            collider.enabled = true;
         }
-        base.StartCoroutine(this.Movimiento());
-        base.StartCoroutine(this.AutoDestruir());
-        base.StartCoroutine(this.AnimacionSalir());
-        if ((this.tipo == 2) || (this.tipo == 3))
+        StartCoroutine(Movimiento());
+        StartCoroutine(AutoDestruir());
+        StartCoroutine(AnimacionSalir());
+        if ((tipo == 2) || (tipo == 3))
         {
-            this.bombaSorpresa = true;
+            bombaSorpresa = true;
             // The box Animation must sit on the first child of the first child.
-            this.animationHijo = base.transform.GetChild(0).GetChild(0).gameObject.GetComponent<Animation>();
-            this.animationHijo.Play((this.tipo == 2) ? "anim_factory_cajabomba_idle" : "anim_factory_cajamoneda_idle");
-            base.StartCoroutine(this.EjecutarAnimacionAbrirCaja());
+            animationHijo = transform.GetChild(0).GetChild(0).gameObject.GetComponent<Animation>();
+            animationHijo.Play((tipo == 2) ? "anim_factory_cajabomba_idle" : "anim_factory_cajamoneda_idle");
+            StartCoroutine(EjecutarAnimacionAbrirCaja());
         }
-        base.animation.Play("anim_factory_objetos_idle");
+        animation.Play("anim_factory_objetos_idle");
     }
 
     public bool IsBomba()
     {
-        return ((this.tipo == 0) || ((this.tipo == 2) && this.sorpresaAbierta));
+        return ((tipo == 0) || ((tipo == 2) && sorpresaAbierta));
     }
 
     private IEnumerator Movimiento()
@@ -218,12 +214,12 @@ public class ObstaculoFactory : MonoBehaviour
                 yield return 0;
             }
             // Moves left by velocidad units per second.
-            base.transform.Translate((Vector3) ((Vector3.right * -this.velocidad) * Time.smoothDeltaTime));
+            transform.Translate((Vector3.right * -velocidad) * Time.smoothDeltaTime);
             yield return 0;
             // On the owner, death stops movement and turns off the collider so no more taps land.
-            if (this.owner && FactoryManager.instance.muerto)
+            if (owner && FactoryManager.instance.muerto)
             {
-                base.collider.enabled = false;
+                collider.enabled = false;
                 break;
             }
         }
@@ -231,46 +227,45 @@ public class ObstaculoFactory : MonoBehaviour
 
     private void OnPress()
     {
-        // Ignored on remote copies and after death. Until tutorial 6 is done, a tap counts only
-        // while paused and only on tipo 0.
-        if ((!this.owner || FactoryManager.instance.muerto) ||
-            (((!GameConfig.GetTutorialHecho(6) && !FactoryManager.instance.pausar) ||
-              (!GameConfig.GetTutorialHecho(6) && (this.tipo != 0)))))
+        // Ignored on remote copies and after death. Until the factory tutorial is done, a tap counts
+        // only while paused and only on tipo 0.
+        if ((!owner || FactoryManager.instance.muerto) ||
+            (((!GameConfig.GetTutorialHecho((int)Game.Factory) && !FactoryManager.instance.pausar) ||
+              (!GameConfig.GetTutorialHecho((int)Game.Factory) && (tipo != 0)))))
         {
             return;
         }
         // objetoPulsado makes any later press on the same object do nothing.
-        if (!this.objetoPulsado)
+        if (!objetoPulsado)
         {
-            this.collider.enabled = false;
-            this.objetoPulsado = true;
-            if ((this.tipo == 0) || ((this.tipo == 2) && this.sorpresaAbierta)) {
-                if ((this.tipo == 2) && this.sorpresaAbierta) {
-                    this.efecto2.SetActive(true);
+            collider.enabled = false;
+            objetoPulsado = true;
+            if ((tipo == 0) || ((tipo == 2) && sorpresaAbierta)) {
+                if ((tipo == 2) && sorpresaAbierta) {
+                    efecto2.SetActive(true);
                 } else {
-                    this.efecto.SetActive(true);
+                    efecto.SetActive(true);
                 }
                 AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[2]);
-                base.StartCoroutine(this.DestroyDelay(0.5f, base.gameObject.name));
+                StartCoroutine(DestroyDelay(0.5f, gameObject.name));
             }
             else
             {   
                 // An opened tipo 3 gives a bonus instead of a death and returns early.
-                if ((this.tipo == 3) && this.sorpresaAbierta) {
+                if ((tipo == 3) && sorpresaAbierta) {
                     AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[5]);
                     FactoryManager.instance.bonusExtraMoneda++;
 
-                    this.efecto2.SetActive(true);
-                    base.StartCoroutine(this.DestroyDelay(0.5f, base.gameObject.name));
-                    Debug.Log("WEOLA " + this.tipo);
+                    efecto2.SetActive(true);
+                    StartCoroutine(DestroyDelay(0.5f, gameObject.name));
+                    Debug.Log("WEOLA " + tipo);
                     return;
                 } else {
-                    this.efecto.SetActive(true);
+                    efecto.SetActive(true);
                 }
                 AudioManager.instance.PlayOneShot(FactoryManager.instance.efectos[1]);
                 // numJugadorRoom is 1-based: player 1 uses jugadores[0].
-                FactoryManager.instance.jugadores[NetworkManager.numJugadorRoom -
-                                                  1].GetComponent<PlayerFactory>().MorirPorError();
+                FactoryManager.instance.jugadores[NetworkManager.numJugadorRoom - 1].GetComponent<PlayerFactory>().MorirPorError();
             }
         }
     }
@@ -283,20 +278,20 @@ public class ObstaculoFactory : MonoBehaviour
     {
         if (num == 1)
         {
-            this.pe = this.efecto.GetComponentsInChildren<ParticleSystem>();
-            for (int i = 0; i < this.pe.Length; i++)
+            pe = efecto.GetComponentsInChildren<ParticleSystem>();
+            for (int i = 0; i < pe.Length; i++)
             {
-                this.pe[i].Clear();
-                this.pe[i].Stop();
+                pe[i].Clear();
+                pe[i].Stop();
             }
         }
         else
         {
-            this.pe = this.efecto2.GetComponentsInChildren<ParticleSystem>();
-            for (int i = 0; i < this.pe.Length; i++)
+            pe = efecto2.GetComponentsInChildren<ParticleSystem>();
+            for (int i = 0; i < pe.Length; i++)
             {
-                this.pe[i].Clear();
-                this.pe[i].Stop();
+                pe[i].Clear();
+                pe[i].Stop();
             }
         }
     }

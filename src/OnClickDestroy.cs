@@ -5,28 +5,24 @@ public class OnClickDestroy : Photon.MonoBehaviour
 {
     public bool DestroyByRpc;
 
-    public OnClickDestroy()
-    {
-    }
-
     private void OnClick()
     {
         // Objects spawned by ManualPhotonViewAllocator set DestroyByRpc and are removed through a
         // buffered RPC instead.
-        if (!this.DestroyByRpc)
+        if (!DestroyByRpc)
         {
-            PhotonNetwork.Destroy(base.gameObject);
+            PhotonNetwork.Destroy(gameObject);
         }
         else
         {
-            base.photonView.RPC("DestroyRpc", PhotonTargets.AllBuffered, new object[0]);
+            photonView.RPC("DestroyRpc", PhotonTargets.AllBuffered);
         }
     }
 
     [RPC]
     public void DestroyRpc()
     {
-        Object.Destroy(base.gameObject);
-        PhotonNetwork.UnAllocateViewID(base.photonView.viewID);
+        Destroy(gameObject);
+        PhotonNetwork.UnAllocateViewID(photonView.viewID);
     }
 }

@@ -5,21 +5,17 @@ public class OnClickLoadSomething : MonoBehaviour
     public ResourceTypeOption ResourceTypeToLoad;
     public string ResourceToLoad;
 
-    public OnClickLoadSomething()
-    {
-    }
-
     public void OnClick()
     {
         // Only Scene and Web are handled; ResourceToLoad is a scene name for Scene and a URL for
         // Web.
-        if (this.ResourceTypeToLoad == ResourceTypeOption.Scene)
+        if (ResourceTypeToLoad == ResourceTypeOption.Scene)
         {
-            Application.LoadLevel(this.ResourceToLoad);
+            Application.LoadLevel(ResourceToLoad);
         }
-        else if (this.ResourceTypeToLoad == ResourceTypeOption.Web)
+        else if (ResourceTypeToLoad == ResourceTypeOption.Web)
         {
-            Application.OpenURL(this.ResourceToLoad);
+            Application.OpenURL(ResourceToLoad);
         }
     }
 

@@ -3,10 +3,6 @@ using UnityEngine;
 [RequireComponent(typeof(InputToEvent))]
 public class PointedAtGameObjectInfo : MonoBehaviour
 {
-    public PointedAtGameObjectInfo()
-    {
-    }
-
     private void OnGUI()
     {
         if (InputToEvent.goPointedAt != null)
@@ -16,7 +12,7 @@ public class PointedAtGameObjectInfo : MonoBehaviour
             {
                 // GUI y grows downward and mouse y grows upward, so the label goes at
                 // Screen.height minus mouse y, 15 pixels above the cursor.
-                GUI.Label(new Rect(Input.mousePosition.x + 5f, (Screen.height - Input.mousePosition.y) - 15f, 300f, 30f), string.Format("ViewID {0} InstID {1} Lvl {2} {3}", new object[] { photonView.viewID, photonView.instantiationId, photonView.prefix, photonView.isSceneView ? "scene" : (photonView.isMine ? "mine" : "remote") }));
+                GUI.Label(new Rect(Input.mousePosition.x + 5f, (Screen.height - Input.mousePosition.y) - 15f, 300f, 30f), string.Format("ViewID {0} InstID {1} Lvl {2} {3}", photonView.viewID, photonView.instantiationId, photonView.prefix, photonView.isSceneView ? "scene" : (photonView.isMine ? "mine" : "remote")));
             }
         }
     }

@@ -16,10 +16,6 @@ public class Tag
     public const string GAME_RANKING = "ranking";
     public const string GAME_VERSION = "version";
 
-    public Tag()
-    {
-    }
-
     /// <summary>
     /// Numbering is explicit from GOLD on: INVITADO is 6, RANKING 7, GOLD 8, GOLDPREMIUM 9,
     /// EXPERIENCIA 10, then NIVEL 11 through TUTORIAL 15.

@@ -6,10 +6,6 @@ public class TestBase : Photon.MonoBehaviour
     public int GuiSpace;
     private bool ConnectInUpdate = true;
 
-    public TestBase()
-    {
-    }
-
     public virtual void Start()
     {
         PhotonNetwork.autoJoinLobby = false;

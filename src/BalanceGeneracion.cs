@@ -36,7 +36,7 @@ public class BalanceGeneracion : MonoBehaviour {
 	}
 
 	void Update () {
-		if (BalanceManager.instance == null || !BalanceManager.instance.iniciado || BalanceManager.instance.muerto || !PhotonNetwork.connected || !GameConfig.GetTutorialHecho(3)) {
+		if (BalanceManager.instance == null || !BalanceManager.instance.iniciado || BalanceManager.instance.muerto || !PhotonNetwork.connected || !GameConfig.GetTutorialHecho((int)Game.Balance)) {
 			return;
 		}
 		// Times are measured from Start: the first coin after 10.5 s, then every 5.5 to 8.5 s.
@@ -72,7 +72,7 @@ public class BalanceGeneracion : MonoBehaviour {
 				secuenciaMovimientos[i] = -secuenciaMovimientos[i];
 			}
 		}
-		if (NetworkManager.retoGame && GameConfig.GetTutorialHecho(3)) {
+		if (NetworkManager.retoGame && GameConfig.GetTutorialHecho((int)Game.Balance)) {
 			int pasos = GameConfig.RETO_ESCENARIO_INFO[NetworkManager.numReto - 1];
 			secuenciaMovimientos[pasos > 2 && pasos < SECUENCIAMAX ? pasos : PASOSRETO] = -99;
 		}

@@ -10,8 +10,8 @@ public class BalanceManager : Photon.MonoBehaviour
     public  int                                              bonusExtraMoneda          = 0;
     public  GameObject[]                                     prefabsCorona             = null;
 
-    public  int[]                                            experienciaUsuarios       = new int[4];
-    public  int[]                                            rankPointsUsuarios        = new int[4];
+    public  int[]                                            experienciaUsuarios       = new int[MAXPLAYERS];
+    public  int[]                                            rankPointsUsuarios        = new int[MAXPLAYERS];
             bool                                             eventoApplicationPaused   = false;
     public  ArrayList                                        jugadoresReportados       = new ArrayList();
 
@@ -162,13 +162,13 @@ public class BalanceManager : Photon.MonoBehaviour
         indiceConversionPosicionesLibres.Add(3,-1);
 
         // RESET MAP POSITION
-        for (int i=0; i<4; i++) 
+        for (int i=0; i<MAXPLAYERS; i++) 
         {
             jugadoresPosiciones[i].transform.position = new Vector3(palosCorrectores[i].transform.position.x,palosCorrectores[i].transform.position.y+1.35f,palosCorrectores[i].transform.position.z);            
         }
         
         // DESTRUIR WAITING EN TUTO
-        if (GameConfig.GetTutorialHecho(3))
+        if (GameConfig.GetTutorialHecho((int)Game.Balance))
         {
             if (((int)NetworkManager.customGameProperties["Tipo"] == 3))
             {
@@ -193,7 +193,7 @@ public class BalanceManager : Photon.MonoBehaviour
         }
 
         // ACTIVAR WAITING
-        for (int i=0; i<4; i++) 
+        for (int i=0; i<MAXPLAYERS; i++) 
         {
             waitinOpponents[i].SetActive(true);
             StartCoroutine(PostActivarParticulaWait(waitinOpponents[i].transform.GetChild(0).gameObject));
@@ -212,9 +212,9 @@ public class BalanceManager : Photon.MonoBehaviour
 
     void Start()
     {
-        GamePlayGui.instance.numMiniJuego = 3;
+        GamePlayGui.instance.numMiniJuego = (int)Game.Balance;
 
-        if (!GameConfig.GetTutorialHecho(3))
+        if (!GameConfig.GetTutorialHecho((int)Game.Balance))
             GamePlayGui.instance.tutorialActivado = true;
         
         GamePlayGui.instance.nombreMinijuego = "Balance";
@@ -282,7 +282,7 @@ public class BalanceManager : Photon.MonoBehaviour
             return;
         }
 
-        for (int i=0; i<4; i++)
+        for (int i=0; i<MAXPLAYERS; i++)
             jugadoresVotosForze[i] = false;
 
         testMode = true;
@@ -341,7 +341,7 @@ public class BalanceManager : Photon.MonoBehaviour
         flechaViento.gameObject.SetActive(true);
         StartCoroutine(EnviarInfoPlayer());
         
-        if (GameConfig.GetTutorialHecho(3))
+        if (GameConfig.GetTutorialHecho((int)Game.Balance))
         {
             alphaLabelViento.enabled = true;
         }
@@ -522,7 +522,7 @@ public class BalanceManager : Photon.MonoBehaviour
                 {
                     if ((360 - jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.z) > 30f)
                     {
-                        if (GameConfig.GetTutorialHecho(3))
+                        if (GameConfig.GetTutorialHecho((int)Game.Balance))
                             NotificarMorir();
                         else 
                             jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles = new Vector3(jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.x,jugadoresPosiciones[conversorPosiciones[(NetworkManager.numJugadorRoom-1)]].transform.eulerAngles.y,-30f);
@@ -542,7 +542,7 @@ public class BalanceManager : Photon.MonoBehaviour
                 }
                 else
                 {
-                    if (GameConfig.GetTutorialHecho(3))
+                    if (GameConfig.GetTutorialHecho((int)Game.Balance))
                         NotificarMorir();
                     else 
                     {
@@ -574,7 +574,7 @@ public class BalanceManager : Photon.MonoBehaviour
             realizandoMovimiento = true;
             
             // STOPPER PARA POR SI HUBIERA MÁS VALORES DE LOS QUE SE GENERARON EN EL ARRAY DE GENERACION
-            if (BalanceGeneracion.instance.indiceSecuencia == 100)
+            if (BalanceGeneracion.instance.indiceSecuencia == BalanceGeneracion.SECUENCIAMAX)
                 BalanceGeneracion.instance.indiceSecuencia = 70;
 
             if (BalanceGeneracion.instance.secuenciaMovimientos[BalanceGeneracion.instance.indiceSecuencia] > 0)    // ENTRA A QUE LA FLECHA DE VIENTO SE INVIERTA
@@ -645,7 +645,7 @@ public class BalanceManager : Photon.MonoBehaviour
             AudioManager.instance.PlayOneShot(efectos[5]);  
           
             // YIELD MARCA INICIO CAMBIO VIENTO - FIN RECUPERACION
-            if (!GameConfig.GetTutorialHecho(3))
+            if (!GameConfig.GetTutorialHecho((int)Game.Balance))
             {
                 yield return new WaitForSeconds(0.35f);
 
@@ -734,7 +734,7 @@ public class BalanceManager : Photon.MonoBehaviour
         {
             fastCheckIn = true;
             yield return new WaitForSeconds(6f);
-            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
             fastCheckIn = false;
         }
     }
@@ -768,7 +768,7 @@ public class BalanceManager : Photon.MonoBehaviour
     IEnumerator CheckAllReady(int numJugador)
     {
         // COMPRUEBO SI TODOS ESTAN READY
-        GamePlayGui.instance.PreStartGame(4);
+        GamePlayGui.instance.PreStartGame(MAXPLAYERS);
 
         for (int i=0; i<MAXPLAYERS; i++)
         {   if (!jugadoresReady[i]) { Debug.Log("TODOS NO! READY"); yield break;} }
@@ -865,14 +865,14 @@ public class BalanceManager : Photon.MonoBehaviour
         {
             // Configuraciones Generales Player
             jugadores[numJugador - 1].GetComponent<PlayerBalance>().ConfigGeneral((numJugador== numOwner),numJugador,PlayerConfig.GetChico());
-            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,3,null);
+            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Balance,null);
             playerPrincipal = jugadores[numJugador - 1].GetComponent<PlayerBalance>();
         }
         else
         {
             // Configuraciones Generales Player
             jugadores[numJugador - 1].GetComponent<PlayerBalance>().ConfigGeneral((numJugador== numOwner),numJugador, (datosVestimenta[8]=="1"));
-            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,3,datosVestimenta);
+            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Balance,datosVestimenta);
         }
 
         // EFECTO DE LUZ DE CONECTAR
@@ -891,7 +891,7 @@ public class BalanceManager : Photon.MonoBehaviour
     public void AsignarPosicion()
     {
         int playersVivos=0;
-        for (int i=0; i<4; i++)
+        for (int i=0; i<MAXPLAYERS; i++)
         {
             if(jugadoresVivos[i]) playersVivos++;
         }
@@ -1446,7 +1446,7 @@ public class BalanceManager : Photon.MonoBehaviour
     private int ContadorQuierenEmpezar()
     {
         int contador = 0;
-        for (int k=0; k<4; k++)
+        for (int k=0; k<MAXPLAYERS; k++)
         {   
             if (jugadoresVotosForze[k]) contador++;
         }

@@ -56,7 +56,7 @@ public class BalanceoJuego
 		} else {
 			min = Mathf.FloorToInt ((nivel + nivel) * 6 + nivel * (nivel / 2f) * (nivel / 3f)) * 10;
 		}
-		return ((exp - min) / (max - min)) * 1f;
+		return (exp - min) / (max - min);
 	}
 	
 	

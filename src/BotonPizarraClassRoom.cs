@@ -70,7 +70,7 @@ public class BotonPizarraClassRoom : MonoBehaviour
         {
             if (!ClassRoomManager.instance.GetBotonPulsado(valor - 1))
             {
-                if (!GameConfig.GetTutorialHecho(5)) return;
+                if (!GameConfig.GetTutorialHecho(TF.CLASSROOM)) return;
                 ClassRoomManager.instance.ErrorPulsado();
                 StartCoroutine(ActivarEfectoWrong());
                 AudioManager.instance.PlayOneShot(ClassRoomManager.instance.efectos[1]);

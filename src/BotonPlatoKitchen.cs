@@ -24,14 +24,14 @@ public class BotonPlatoKitchen : MonoBehaviour
     {
         if (KitchenManager.instance.finalizada || KitchenManager.instance.muerto) return;
         pulsado = true;
-        if ((int)KitchenManager.instance.botonesSecuencia[KitchenManager.instance.indiceSecuenciaSecuencia] == fruta)
+        if (KitchenManager.instance.botonesSecuencia[KitchenManager.instance.indiceSecuenciaSecuencia] == fruta)
         {
             KitchenManager.instance.AddFrutaPulsada(fruta);
             StartCoroutine(ActivarEfectoOk());
         }
         else
         {
-			if(GameConfig.GetTutorialHecho(7)) {
+			if(GameConfig.GetTutorialHecho(TF.KITCHEN)) {
 				StartCoroutine(ActivarEfectoWrong());
 				KitchenManager.instance.AddFailFruta();
 			}

@@ -24,28 +24,28 @@ public class ChatRoomDelegate : MonoBehaviour {
 		int numConversor = 0;
 		// An unknown mini-game number leaves the slot at 0.
 		switch(GamePlayGui.instance.numMiniJuego) {
-		case 1:
+		case (int)Game.Runner:
 			numConversor = RunnerManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 2:
+		case (int)Game.Fitness:
 			numConversor = FitnessManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 3:
+		case (int)Game.Balance:
 			numConversor = BalanceManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 4:
+		case (int)Game.Rope:
 			numConversor = RopeManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 5:
+		case (int)Game.Classroom:
 			numConversor = ClassRoomManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 6:
+		case (int)Game.Factory:
 			numConversor = FactoryManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 7:
+		case (int)Game.Kitchen:
 			numConversor = KitchenManager.instance.conversorPosiciones[numJugador];
 			break;
-		case 8:
+		case (int)Game.LumberJack:
 			numConversor = LumberJackManager.instance.conversorPosiciones[numJugador];
 			break;
 		}

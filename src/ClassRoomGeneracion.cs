@@ -395,7 +395,7 @@ public class ClassRoomGeneracion : MonoBehaviour
     /// </summary>
     public void MostrarMoneda()
     {
-        if (!GameConfig.GetTutorialHecho(5)||indiceSecuencia + 1 >= SECUENCIAMAX||secuenciaMovimientos[indiceSecuencia + 1][secuenciaMovimientos[indiceSecuencia + 1].Length-2] =='-')
+        if (!GameConfig.GetTutorialHecho(TF.CLASSROOM)||indiceSecuencia + 1 >= SECUENCIAMAX||secuenciaMovimientos[indiceSecuencia + 1][secuenciaMovimientos[indiceSecuencia + 1].Length-2] =='-')
             return;
 
         secuenciaMovimientos[indiceSecuencia + 1] = secuenciaMovimientos[indiceSecuencia + 1].Remove(secuenciaMovimientos[indiceSecuencia + 1].Length -1);

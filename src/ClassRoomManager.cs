@@ -117,7 +117,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		indiceConversionPosicionesLibres.Add(2,-1);
 		indiceConversionPosicionesLibres.Add(3,-1);
 
-		if(GameConfig.GetTutorialHecho(5)){
+		if(GameConfig.GetTutorialHecho(TF.CLASSROOM)){
 			StartCoroutine(MostrarBotonTestMode());
 		}else{
 			Destroy(waitinOpponents[0]);
@@ -138,8 +138,8 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 	}
 
 	void Start(){
-		GamePlayGui.instance.numMiniJuego=5;
-		if(!GameConfig.GetTutorialHecho(5)){
+		GamePlayGui.instance.numMiniJuego=(int)Game.Classroom;
+		if(!GameConfig.GetTutorialHecho(TF.CLASSROOM)){
 			GamePlayGui.instance.tutorialActivado=true;
 		}
 		GamePlayGui.instance.nombreMinijuego="ClassRoom";
@@ -324,7 +324,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		if(!fastCheckIn){
 			fastCheckIn=true;
 			yield return new WaitForSeconds(6f);
-			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			fastCheckIn=false;
 		}
 	}
@@ -351,7 +351,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		}
 
 		//En los 4 pasos del tutorial se espera a que acierte; si no, el tiempo del paso
-		if(!GameConfig.GetTutorialHecho(5) && indice<4){
+		if(!GameConfig.GetTutorialHecho(TF.CLASSROOM) && indice<4){
 			while(!acertado && !muerto && !finalizada)
 				yield return 0;
 		}else{
@@ -492,10 +492,10 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 
 		if(numJugador==numOwner){
 			jugadores[numJugador-1].GetComponent<PlayerClassRoom>().ConfigGeneral(true,numJugador,PlayerConfig.GetChico());
-			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,5,null);
+			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Classroom,null);
 		}else{
 			jugadores[numJugador-1].GetComponent<PlayerClassRoom>().ConfigGeneral(false,numJugador,datosVestimenta[8]=="1");
-			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,5,datosVestimenta);
+			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Classroom,datosVestimenta);
 		}
 		StartCoroutine(EfectoConectarse(conversorPosiciones[numJugador-1]));
 	}

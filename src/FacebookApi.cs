@@ -3,7 +3,7 @@
 /// </summary>
 public static class FacebookApi {
 	public static void SetIntegradoFacebook (bool integrado) {
-		GameConfig.SetValue(12, integrado ? "1" : "0");
+		GameConfig.SetValue((int)Tag.GameConfigType.GAME_FACEBOOK, integrado ? "1" : "0");
 	}
 
 	public static bool GetIntegradoFacebook () {

@@ -23,13 +23,13 @@ public class FactoryGeneracion : Photon.MonoBehaviour {
 	public static FactoryGeneracion instance;
 	private float tiempoIniPausado;
 	private float tiempoAddPausado;
-	private bool[] spawneandoConDelay= new bool[4];
+	private bool[] spawneandoConDelay= new bool[FactoryManager.MAXPLAYERS];
 	private string [] datos;//para eliminar objetos complejos
 	// Use this for initialization
 	void Awake(){
 		instance= this;
 		//pregeneramos todos los obstaculos en los respawns y esperamos a que se activen
-		for (int k=0;k<4;k++){
+		for (int k=0;k<FactoryManager.MAXPLAYERS;k++){
 			for (int i=0;i<5;i++){
 				// The prefab index means the same type everywhere: 0 is a bomb, 1 a normal box, 2
 				// a bomb box and 3 a coin box. InstanciarObstaculo and DerstroyObjetoNoComunicar

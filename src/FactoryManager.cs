@@ -93,7 +93,7 @@ public class FactoryManager : Photon.MonoBehaviour {
     public GameObject[] prefabEscenario;
     public Camera camaraGP;
 
-    private int contadorPosicionActual = 4;
+    private int contadorPosicionActual = MAXPLAYERS;
     public GameObject botonTestMode;
 
     public GameObject textoTestModeReady;
@@ -147,7 +147,7 @@ public class FactoryManager : Photon.MonoBehaviour {
         indiceConversionPosicionesLibres.Add(2, -1);
         indiceConversionPosicionesLibres.Add(3, -1);
 
-        if (GameConfig.GetTutorialHecho(6))
+        if (GameConfig.GetTutorialHecho((int)Game.Factory))
         {
             tutorialDetector.SetActive(false);
             StartCoroutine(MostrarBotonTestMode());
@@ -176,8 +176,8 @@ public class FactoryManager : Photon.MonoBehaviour {
     }
     
 	void Start(){
-		GamePlayGui.instance.numMiniJuego = 6;
-		if (!GameConfig.GetTutorialHecho (6)) {
+		GamePlayGui.instance.numMiniJuego = (int)Game.Factory;
+		if (!GameConfig.GetTutorialHecho((int)Game.Factory)) {
 			GamePlayGui.instance.tutorialActivado=true;
 		}
 
@@ -224,7 +224,7 @@ public class FactoryManager : Photon.MonoBehaviour {
             GamePlayGui.instance.botonVotaEmpezar.SetActive(false);
             return;
 		}
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
             jugadoresVotosForze[i] = false;
 		
 		testMode=true;
@@ -255,7 +255,7 @@ public class FactoryManager : Photon.MonoBehaviour {
             Destroy(waitinOpponents[2]);
             Destroy(waitinOpponents[3]);
         }
-        for (int i= 0;i<4;i++){	
+        for (int i= 0;i<MAXPLAYERS;i++){	
 			if(jugadores[i]!=null && i+1 != NetworkManager.numJugadorRoom && !jugadoresVotosForze[i]){
 				
 				jugadoresNicks[i]=string.Empty;
@@ -281,7 +281,7 @@ public class FactoryManager : Photon.MonoBehaviour {
     	yield return StartCoroutine(GamePlayGui.instance.StartGame());
 		StartCoroutine(ActivarJugadores(numJugador));
 		
-		for(int i=0;i<4;i++){
+		for(int i=0;i<MAXPLAYERS;i++){
 			jugadoresTiempoConectado[i]=Time.time;
 		}
 		ultimoCheckeoConectados = Time.time;
@@ -454,7 +454,7 @@ public class FactoryManager : Photon.MonoBehaviour {
         {
             fastCheckIn = true;
             yield return new WaitForSeconds(6.0f);
-            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
             fastCheckIn = false;
         }
     }
@@ -540,7 +540,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 	
 	//CORRUTINAS/ *******************************************//
 	IEnumerator ActivarJugadores(int numJugador){
-		if(numJugador==4){
+		if(numJugador==MAXPLAYERS){
 			yield return new WaitForSeconds((float)PhotonNetwork.GetPing()/1000);
 		}
 		tiempoInicio=Time.time;
@@ -563,11 +563,11 @@ public class FactoryManager : Photon.MonoBehaviour {
 		// si el numJugador es mi numOwner la vestimenta es la mia la paso aqui arriba.
 		if(numJugador==numOwner){
 			jugadores[numJugador-1].GetComponent<PlayerFactory>().ConfigGeneral((numJugador==numOwner),numJugador,PlayerConfig.GetChico());
-			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,6,null);	
+			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Factory,null);	
 			jugadores[numJugador-1].tag="PlayerMine";
 		}else{
 			jugadores[numJugador-1].GetComponent<PlayerFactory>().ConfigGeneral((numJugador==numOwner),numJugador,datosVestimenta[8]=="1");
-			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,6,datosVestimenta);
+			jugadores[numJugador-1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico,animacionesChica,(int)Game.Factory,datosVestimenta);
 		}
 		
 		StartCoroutine(EfectoConectarse(conversorPosiciones[numJugador-1]));
@@ -587,7 +587,7 @@ public class FactoryManager : Photon.MonoBehaviour {
     public void AsignarCamaraToVivo(){
 		if (testMode)
 			return;
-        for (int i = 0; i < 4; i++ )
+        for (int i = 0; i < MAXPLAYERS; i++ )
         {
             if (jugadoresVivos[i])
             {
@@ -601,7 +601,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 	public void AsignarPosicion()
     {
         int posicion=0;
-		for(int i=0;i<4;i++){
+		for(int i=0;i<MAXPLAYERS;i++){
 			if(jugadoresVivos[i]){
 				posicion++;
 			}

@@ -34,7 +34,7 @@ public class FitnessGeneracion : MonoBehaviour {
 	}
 
 	void Update () {
-		if (FitnessManager.instance == null || !FitnessManager.instance.iniciado || FitnessManager.instance.muerto || !PhotonNetwork.connected || !GameConfig.GetTutorialHecho(2)) {
+		if (FitnessManager.instance == null || !FitnessManager.instance.iniciado || FitnessManager.instance.muerto || !PhotonNetwork.connected || !GameConfig.GetTutorialHecho(TF.FITNESS)) {
 			return;
 		}
 		// Times are measured from Start: the first coin after 10.5 s, then every 5.5 to 8.5 s.
@@ -57,7 +57,7 @@ public class FitnessGeneracion : MonoBehaviour {
 				secuenciaMovimientos[i] = Random.Range(0, 4);
 			}
 		}
-		if (NetworkManager.retoGame && GameConfig.GetTutorialHecho(2)) {
+		if (NetworkManager.retoGame && GameConfig.GetTutorialHecho(TF.FITNESS)) {
 			int pasos = GameConfig.RETO_ESCENARIO_INFO[NetworkManager.numReto - 1];
 			secuenciaMovimientos[pasos > 2 && pasos < SECUENCIAMAX ? pasos : PASOSRETO] = -1;
 		}

@@ -71,7 +71,7 @@ public class FitnessManager : Photon.MonoBehaviour
     const int indicePos3 = 2;
     const int indicePos4 = 3;
 
-    private int contadorPosicionActual = 4;
+    private int contadorPosicionActual = MAXPLAYERS;
     private int jugadorMasValiosoActual = 1;
     private Dictionary<int, int> playersPositionId = new Dictionary<int, int>();
     private Dictionary<int, int> indiceConversionPosicionesLibres = new Dictionary<int, int>();
@@ -161,7 +161,7 @@ public class FitnessManager : Photon.MonoBehaviour
         indiceConversionPosicionesLibres.Add(indicePos4, -1);
 
 
-        if (GameConfig.GetTutorialHecho(2))
+        if (GameConfig.GetTutorialHecho(TF.FITNESS))
         {
             if ((int)NetworkManager.customGameProperties["Tipo"] == 3)
             {
@@ -213,9 +213,9 @@ public class FitnessManager : Photon.MonoBehaviour
 
 
         
-        GamePlayGui.instance.numMiniJuego = 2;
+        GamePlayGui.instance.numMiniJuego = (int)Game.Fitness;
 
-		if (!GameConfig.GetTutorialHecho(2)){
+		if (!GameConfig.GetTutorialHecho(TF.FITNESS)){
 			GamePlayGui.instance.tutorialActivado = true;
 		}
 		GamePlayGui.instance.nombreMinijuego = "Fitness";
@@ -282,7 +282,7 @@ public class FitnessManager : Photon.MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             jugadoresVotosForze[i] = false;
         }
@@ -333,7 +333,7 @@ public class FitnessManager : Photon.MonoBehaviour
 
         yield return StartCoroutine(GamePlayGui.instance.StartGame()) ;
         StartCoroutine(ActivarJugadores(numJugador));
-        for(int i=0;i<4;i++){
+        for(int i=0;i<MAXPLAYERS;i++){
 			jugadoresTiempoConectado[i]=Time.time;
 		}
 
@@ -384,7 +384,7 @@ public class FitnessManager : Photon.MonoBehaviour
 
         if (!PhotonNetwork.connected)
         {
-            PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue(1) + string.Empty);
+            PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue((int)Tag.GameConfigType.GAME_VERSION) + string.Empty);
         }
 
         while (PhotonNetwork.connectionState == ConnectionState.Connecting || !PhotonNetwork.connected)
@@ -532,7 +532,7 @@ public class FitnessManager : Photon.MonoBehaviour
 		if(!fastCheckIn){
 			fastCheckIn=true;
 			yield return new WaitForSeconds(6);
-			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			fastCheckIn=false;
 		}
 	}
@@ -553,32 +553,32 @@ public class FitnessManager : Photon.MonoBehaviour
             realizandoMovimiento = true;
 
             
-            if (FitnessGeneracion.instance.indiceSecuencia == 100)
+            if (FitnessGeneracion.instance.indiceSecuencia == FitnessGeneracion.SECUENCIAMAX)
                 FitnessGeneracion.instance.indiceSecuencia = 70;    
             switch (FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia])
             {
                	//SACA BRAZO IZQUIERDO
-                case 0:
+                case (int)FitnessGeneracion.movimientos.BRAZOIZQ:
                   
 					masterAnimation.CrossFade("anim_fitness_coloso_levantar_r");
                     animacionSeleccionada = "anim_fitness_coloso_levantar_r";
 					AudioManager.instance.PlayOneShot( efectos[UnityEngine.Random.Range(4,8)]);
                     break;
 				//SACA BRAZO DERECHO
-				case 1:
+				case (int)FitnessGeneracion.movimientos.BRAZODER:
 					
 					masterAnimation.CrossFade("anim_fitness_coloso_levantar_l");
                     animacionSeleccionada = "anim_fitness_coloso_levantar_l";
 					AudioManager.instance.PlayOneShot(  efectos[UnityEngine.Random.Range(4,8)]);
                     break;
                 //AMAGO BRAZO IZQUIERDO     
-                case 2:
+                case (int)FitnessGeneracion.movimientos.TRONCOIZQ:
                 	masterAnimation.CrossFade("anim_fitness_coloso_amago_r");
                     animacionSeleccionada = "anim_fitness_coloso_amago_r";
 					AudioManager.instance.PlayOneShot(  efectos[UnityEngine.Random.Range(4,8)]);
                     break;
                 //AMAGO BRAZO DERECHO
-                case 3:
+                case (int)FitnessGeneracion.movimientos.TRONCODER:
                     
 					masterAnimation.CrossFade("anim_fitness_coloso_amago_l");
                     animacionSeleccionada = "anim_fitness_coloso_amago_l";
@@ -593,7 +593,7 @@ public class FitnessManager : Photon.MonoBehaviour
             StartCoroutine(AgujaReloj(timeConversion));
             //tiempo para aciertos
 
-            if (!GameConfig.GetTutorialHecho(2))
+            if (!GameConfig.GetTutorialHecho(TF.FITNESS))
             {
                 yield return new WaitForSeconds(.35f);
                 masterAnimation[animacionSeleccionada].speed = 0f;
@@ -646,7 +646,7 @@ public class FitnessManager : Photon.MonoBehaviour
 			}
 
 			if(iniciado){
-				for(int i=0;i<4;i++){
+				for(int i=0;i<MAXPLAYERS;i++){
 					if(i != NetworkManager.numJugadorRoom-1)
                         if (Time.time - jugadoresTiempoConectado[i] > LIMITCHECKCONECTED)
                         {
@@ -662,9 +662,9 @@ public class FitnessManager : Photon.MonoBehaviour
 	public bool AcertoMovimiento(){
 		if(playerPrincipal.movimientoElegido == FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia])
 			return true;
-		else if(playerPrincipal.movimientoElegido == 0 && FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia] == 2)
+		else if(playerPrincipal.movimientoElegido == (int)FitnessGeneracion.movimientos.BRAZOIZQ && FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia] == (int)FitnessGeneracion.movimientos.TRONCOIZQ)
 			return true;
-		else if(playerPrincipal.movimientoElegido == 1 && FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia] == 3)
+		else if(playerPrincipal.movimientoElegido == (int)FitnessGeneracion.movimientos.BRAZODER && FitnessGeneracion.instance.secuenciaMovimientos[FitnessGeneracion.instance.indiceSecuencia] == (int)FitnessGeneracion.movimientos.TRONCODER)
 			return true;
 		return false;
 	}
@@ -672,7 +672,7 @@ public class FitnessManager : Photon.MonoBehaviour
     private IEnumerator CheckAllReady(int numJugador)
     {
         GamePlayGui.instance.PreStartGame(MAXPLAYERS);
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if (!jugadoresReady[i]){
                 Debug.Log("TODOS NO! READY");
@@ -705,7 +705,7 @@ public class FitnessManager : Photon.MonoBehaviour
 
         yield return StartCoroutine(GamePlayGui.instance.StartGame());
         StartCoroutine(ActivarJugadores(numJugador));
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             jugadoresTiempoConectado[i] = Time.time;
         }
@@ -726,7 +726,7 @@ public class FitnessManager : Photon.MonoBehaviour
     {
 
         contadorVivos = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if (jugadoresVivos[i])
             {
@@ -750,12 +750,12 @@ public class FitnessManager : Photon.MonoBehaviour
     private IEnumerator ActivarJugadores(int numJugador)
     {
 
-        if (numJugador == 4)
+        if (numJugador == MAXPLAYERS)
             yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
 
         tiempoInicio = Time.time;
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if(jugadores[i] != null && jugadores[i].GetComponent<PlayerFitness>() != null)
                 jugadores[i].GetComponent<PlayerFitness>().enabled = true;
@@ -804,7 +804,7 @@ public class FitnessManager : Photon.MonoBehaviour
 
 		int indiceContadorPosVivo = 0;
 
-		for(int i=0;i<4;i++){
+		for(int i=0;i<MAXPLAYERS;i++){
 			if(jugadoresVivos[i]) {
 
                indiceContadorPosVivo++;
@@ -1443,7 +1443,7 @@ public class FitnessManager : Photon.MonoBehaviour
     int ContadorQuierenEmpezar()
     {
         int contador = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if (jugadoresVotosForze[i])
                 contador++;
@@ -1456,7 +1456,7 @@ public class FitnessManager : Photon.MonoBehaviour
     {
         int jugadoresDentro = 0;
         int contador = 0;
-        for(int j=0;j<4;j++){
+        for(int j=0;j<MAXPLAYERS;j++){
         	if(playersPositionId[j+1] != -1){
         		jugadoresDentro++;
         	}

@@ -102,7 +102,7 @@ public class Friend : MonoBehaviour {
 				yield return null;
 			}
 			
-			StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			StartCoroutine(CheckImagenFaceReady(id));
 		} else {
 			string valIdFace = SocialApi.GetFriendsFacebookIds()[id];

@@ -88,104 +88,104 @@ public class GameConfig {
     
 
     public static void SetUsuario(string id, string nick) {
-        info[2] = id;
-        info[3] = nick;
-        info[6] = "0";
+        info[(int)Tag.GameConfigType.GAME_IDUSUARIO] = id;
+        info[(int)Tag.GameConfigType.GAME_NICKUSUARIO] = nick;
+        info[(int)Tag.GameConfigType.GAME_INVITADO] = "0";
         XMLManager.EscribirFichero("/game.xml", "idUsuario", id);
         XMLManager.EscribirFichero("/game.xml", "nickUsuario", nick);
         XMLManager.EscribirFichero("/game.xml", "invitado", "0");
     }
 
     public static void SetUsuario(string id, string nick, int invitado) {
-        info[2] = id;
-        info[3] = nick;
-        info[6] = invitado + string.Empty;
+        info[(int)Tag.GameConfigType.GAME_IDUSUARIO] = id;
+        info[(int)Tag.GameConfigType.GAME_NICKUSUARIO] = nick;
+        info[(int)Tag.GameConfigType.GAME_INVITADO] = invitado + string.Empty;
         XMLManager.EscribirFichero("/game.xml", "idUsuario", id);
         XMLManager.EscribirFichero("/game.xml", "nickUsuario", nick);
         XMLManager.EscribirFichero("/game.xml", "invitado", invitado + string.Empty);
     }
 
     public static void SetInvitado(string id, string nick) {
-        info[2] = id;
-        info[3] = nick;
+        info[(int)Tag.GameConfigType.GAME_IDUSUARIO] = id;
+        info[(int)Tag.GameConfigType.GAME_NICKUSUARIO] = nick;
         XMLManager.EscribirFichero("/game.xml", "idUsuario", id);
         XMLManager.EscribirFichero("/game.xml", "nickUsuario", nick);
     }
 
 
     public static void SetGold(int gold) {
-        info[8] = gold + string.Empty;
+        info[(int)Tag.GameConfigType.GAME_GOLD] = gold + string.Empty;
         XMLManager.EscribirFichero("/game.xml", "gold", gold + string.Empty);
     }
 
     public static void SetGoldPremium(int gold) {
-        info[9] = gold + string.Empty;
+        info[(int)Tag.GameConfigType.GAME_GOLDPREMIUM] = gold + string.Empty;
         XMLManager.EscribirFichero("/game.xml", "goldpremium", gold + string.Empty);
     }
 
     public static int GetGold() {
-        return int.Parse(info[8]);
+        return int.Parse(info[(int)Tag.GameConfigType.GAME_GOLD]);
     }
 
     public static int GetGoldPremium() {
-        return int.Parse(info[9]);
+        return int.Parse(info[(int)Tag.GameConfigType.GAME_GOLDPREMIUM]);
     }
 
     public static string GetIdUsuario() {
-        return info[2];
+        return info[(int)Tag.GameConfigType.GAME_IDUSUARIO];
     }
 
     public static string GetNickUsuario() {
-        return info[3];
+        return info[(int)Tag.GameConfigType.GAME_NICKUSUARIO];
     }
 
     public static string GetNickFacebook() {
-        return info[13];
+        return info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK];
     }
 
     public static bool IsInvitado() {
-        return info[6].Equals("1");
+        return info[(int)Tag.GameConfigType.GAME_INVITADO].Equals("1");
     }
 
     public static bool IsIntegradoFacebook() {
-        return info[12].Equals("1");
+        return info[(int)Tag.GameConfigType.GAME_FACEBOOK].Equals("1");
     }
 
     public static int GetLevel() {
-        if (info[11] == null || info[11].Equals(string.Empty))
+        if (info[(int)Tag.GameConfigType.GAME_NIVEL] == null || info[(int)Tag.GameConfigType.GAME_NIVEL].Equals(string.Empty))
             return 1;
-        return int.Parse(info[11]);
+        return int.Parse(info[(int)Tag.GameConfigType.GAME_NIVEL]);
     }
 
     public static int GetExperiencia() {
         
-        return int.Parse(info[10]); ;
+        return int.Parse(info[(int)Tag.GameConfigType.GAME_EXPERIENCIA]); ;
     }
 
     public static string GetNickUsuarioLimited()
     {
-        if (info[13] != null && !info[13].Equals(string.Empty))
+        if (info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK] != null && !info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK].Equals(string.Empty))
         {
-            if (info[13].Length > 10)
-                return info[13].Substring(0, 10);
+            if (info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK].Length > 10)
+                return info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK].Substring(0, 10);
             else
-                return info[13];
+                return info[(int)Tag.GameConfigType.GAME_NICKFACEBOOK];
         }
         else
         {
-            if (info[3].Length > 10)
-                return info[3].Substring(0, 10);
+            if (info[(int)Tag.GameConfigType.GAME_NICKUSUARIO].Length > 10)
+                return info[(int)Tag.GameConfigType.GAME_NICKUSUARIO].Substring(0, 10);
             else
-                return info[3];
+                return info[(int)Tag.GameConfigType.GAME_NICKUSUARIO];
         }
     }
 
     public static bool GetTutorialHecho(int num) {
-        return info[15 + (num - 1)].Equals("1");
+        return info[(int)Tag.GameConfigType.GAME_TUTORIAL + (num - 1)].Equals("1");
     }
 
     public static void SetTutorialHecho(int num, string val) {
-        info[15 + (num - 1)] = val;
+        info[(int)Tag.GameConfigType.GAME_TUTORIAL + (num - 1)] = val;
         XMLManager.EscribirFichero("/game.xml", 15 + (num - 1), val);
     }
 
@@ -194,23 +194,23 @@ public class GameConfig {
     }
 
     public static void SetContinente(string str) {
-        info[4] = str;
+        info[(int)Tag.GameConfigType.GAME_CONTINENTE] = str;
     }
 
     public static void SetPais(string str) {
-        info[5] = str;
+        info[(int)Tag.GameConfigType.GAME_PAIS] = str;
     }
 
     public static string GetContinente() {
-        return info[4];
+        return info[(int)Tag.GameConfigType.GAME_CONTINENTE];
     }
 
     public static string GetPais() {
-        return info[5];
+        return info[(int)Tag.GameConfigType.GAME_PAIS];
     }
 
     public static string GetContinenteServidorCercano() {
-        string continenteServidor = info[4];
+        string continenteServidor = info[(int)Tag.GameConfigType.GAME_CONTINENTE];
         if (continenteServidor.Equals("AF"))
             continenteServidor = "EU";
 
@@ -220,7 +220,7 @@ public class GameConfig {
         if (continenteServidor.Equals("SA"))
             continenteServidor = "US";
 
-        if (continenteServidor.Equals("AS") && info[5].Equals("JP"))
+        if (continenteServidor.Equals("AS") && info[(int)Tag.GameConfigType.GAME_PAIS].Equals("JP"))
             continenteServidor = "JP";
 
         if (continenteServidor.Equals("AS"))
@@ -242,22 +242,22 @@ public class GameConfig {
     }
 
     public static string GetRanking() {
-        if (info[7] == null || info[7].Equals(string.Empty))
+        if (info[(int)Tag.GameConfigType.GAME_RANKING] == null || info[(int)Tag.GameConfigType.GAME_RANKING].Equals(string.Empty))
             return "0";
-        return info[7];
+        return info[(int)Tag.GameConfigType.GAME_RANKING];
     }
 
     public static void SetRanking(int valor) {
-        info[7] = valor + string.Empty;
+        info[(int)Tag.GameConfigType.GAME_RANKING] = valor + string.Empty;
         XMLManager.EscribirFichero("/game.xml", "ranking", valor + string.Empty);
     }
 
     public static bool GetPrimeraVez() {
-        return info[0].Equals("1");
+        return info[(int)Tag.GameConfigType.GAME_PRIMERAVEZ].Equals("1");
     }
 
     public static void SetPrimeraVez(int valor) {
-        info[0] = valor + string.Empty;
+        info[(int)Tag.GameConfigType.GAME_PRIMERAVEZ] = valor + string.Empty;
         XMLManager.EscribirFichero("/game.xml", "primeravez", valor + string.Empty);
     }
 

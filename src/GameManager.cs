@@ -8,12 +8,12 @@ public class GameManager : Photon.MonoBehaviour
 	public bool pause = false;
 	
 	public GameObject jugadorPrefab;
-	public GameObject[] jugadores = new GameObject[2];
+	public GameObject[] jugadores = new GameObject[MAXPLAYERS];
 	public GameObject[] jugadoresPosiciones;
 
 	
 	private const int MAXPLAYERS = 2;
-	public bool[] jugadoresReady = new bool[2];
+	public bool[] jugadoresReady = new bool[MAXPLAYERS];
 
 
 	public GameManager(){
@@ -82,7 +82,7 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		if (numJugador == 2)
 			yield return new WaitForSeconds ((float)PhotonNetwork.GetPing () / 350);
-		for (int i=0; i<2; i++) {
+		for (int i=0; i<MAXPLAYERS; i++) {
 			jugadores [i].GetComponent<PlayerRunner> ().enabled = true;
 			
 		}

@@ -129,7 +129,7 @@ public class GamePlayGui : MonoBehaviour
 				}else{
 					timeF = (int)(Time.time-tiempoInicio);
 				}
-				time.text = Language.Get("TIME")+" "+string.Format("{0:00}:{1:00}", (int)timeF / 60, (int)timeF % 60);
+				time.text = Language.Get("TIME")+" "+string.Format("{0:00}:{1:00}", timeF / 60, timeF % 60);
 			}
 			
 			if(Input.GetKeyDown(KeyCode.Escape)){
@@ -321,7 +321,7 @@ public class GamePlayGui : MonoBehaviour
 
             float desplazamientoX = 0;
             float separacionEntreNicks = 50;
-            for (int i = 0; i < 4;i++)
+            for (int i = 0; i < GameConfig.MAX_PLAYERS;i++)
             {
                 Vector3 nickSize = nicksLabels[i].font.CalculatePrintedSize(nicksLabels[i].text, false, UIFont.SymbolStyle.None) * nicksLabels[i].transform.localScale.x;
                 if (i != 0){

@@ -96,7 +96,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
 
         // Pre-fills one pool per lane: 4 lanes, 2 copies of each kind, and kinds 0 to 13 plus the
         // coin as key 14. That makes 30 inactive objects per lane.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < RunnerManager.MAXPLAYERS; i++)
         {
             // The 0_k_j style names matter. DestroyMoneda and DestroyPajaro locate objects by name
             // with GameObject.Find.
@@ -229,7 +229,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
         // Challenge mode is used only with a positive retoMode, a non-survival challenge, and
         // tutorial 1 done. Everything else, survival challenges included, falls through to the
         // random spawner.
-        if (GanarGui.retoMode > 0 && !retoCronometro && GameConfig.GetTutorialHecho(1))
+        if (GanarGui.retoMode > 0 && !retoCronometro && GameConfig.GetTutorialHecho((int)Game.Runner))
         {
             // Each step waits the current timeRespawn. The first entry therefore comes after the
             // initial 4 seconds, and each later entry after the time stored with the previous one.
@@ -266,7 +266,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
             // is still reset when no coin is sent.
             if ((Time.time - timeIni) - timeUltimoRespawnMoneda > timeRespawnMoneda)
             {
-                if (PhotonNetwork.room != null && GameConfig.GetTutorialHecho(1))
+                if (PhotonNetwork.room != null && GameConfig.GetTutorialHecho((int)Game.Runner))
                 {
                     StartCoroutine(RandomDelayCoin());
                 }
@@ -601,7 +601,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
     /// </summary>
     public void DefinirRetos()
     {
-        if (!NetworkManager.retoGame || !GameConfig.GetTutorialHecho(1))
+        if (!NetworkManager.retoGame || !GameConfig.GetTutorialHecho((int)Game.Runner))
         {
             return;
         }

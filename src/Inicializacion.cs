@@ -257,13 +257,13 @@ public class Inicializacion : MonoBehaviour
 		if(GameConfig.GetIdUsuario() == null || GameConfig.GetIdUsuario() == string.Empty)
 		{
 			GameConfig.SetUsuario (SystemInfo.deviceUniqueIdentifier, SocialApi.GetNickInvitado());
-			GameConfig.SetValue(6, "1");
+			GameConfig.SetValue((int)Tag.GameConfigType.GAME_INVITADO, "1");
 		}
 		
 		
 
 		//Comprobación del nº de version, comprobando si el usuario esta baneado
-		StartCoroutine(WebServices.CheckStatus(GameConfig.GetValue(2)));
+		StartCoroutine(WebServices.CheckStatus(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 		while(WebServices.GetCargando()) yield return null;
 		
 		if(WebServices.GetError() == true)
@@ -290,7 +290,7 @@ public class Inicializacion : MonoBehaviour
 		while(GameConfig.multiCuenta == true)
 		{	
 			menuStart.textoLoading = Language.Get("MULTICUENTA");
-			StartCoroutine(WebServices.CheckStatus(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.CheckStatus(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			while(WebServices.GetCargando()) yield return null;
 			yield return new WaitForSeconds(3f);
 		}
@@ -328,7 +328,7 @@ public class Inicializacion : MonoBehaviour
 			}
 			else
 			{
-				StartCoroutine(WebServices.Refresco(GameConfig.GetValue(2), GameConfig.GetValue(3), false));
+				StartCoroutine(WebServices.Refresco(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO), GameConfig.GetValue((int)Tag.GameConfigType.GAME_NICKUSUARIO), false));
 			}
 		}
 		
@@ -344,7 +344,7 @@ public class Inicializacion : MonoBehaviour
 
 		if(GameConfig.IsIntegradoFacebook()==true)
 		{
-			StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 		}
 		
 		// Waits for the friend images only on mobile data; on other connections the menu opens

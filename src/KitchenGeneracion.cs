@@ -77,7 +77,7 @@ public class KitchenGeneracion : MonoBehaviour
 		{
 			if (i < 2)
 			{
-				if (!GameConfig.GetTutorialHecho(7))
+				if (!GameConfig.GetTutorialHecho(TF.KITCHEN))
 				{
 					// The integer Random.Range excludes its upper bound, so this picks 2 or 3
 					// moves. The same holds for every size range below.
@@ -347,7 +347,7 @@ public class KitchenGeneracion : MonoBehaviour
 		moneda.GetComponent<TouchMoneda> ().Mostrar (6);
 		monedaFrigo.Play ();
 		
-		if (!GameConfig.GetTutorialHecho(7))
+		if (!GameConfig.GetTutorialHecho(TF.KITCHEN))
 			return;
 		
 	}

@@ -126,7 +126,7 @@ public class KitchenManager : Photon.MonoBehaviour
 		}
 
 		// The tutorial (TutorialKitchen) plays alone: no opponents to wait for.
-		if (GameConfig.GetTutorialHecho(7))
+		if (GameConfig.GetTutorialHecho(TF.KITCHEN))
 		{
 			StartCoroutine(MostrarBotonTestMode());
 		}
@@ -156,8 +156,8 @@ public class KitchenManager : Photon.MonoBehaviour
 
 	void Start ()
 	{
-		GamePlayGui.instance.numMiniJuego = 7;
-		if (!GameConfig.GetTutorialHecho(7))
+		GamePlayGui.instance.numMiniJuego = (int)Game.Kitchen;
+		if (!GameConfig.GetTutorialHecho(TF.KITCHEN))
 			GamePlayGui.instance.tutorialActivado = true;
 		GamePlayGui.instance.nombreMinijuego = "Kitchen";
 		NetworkManager.numJugadorRoom = 0;
@@ -374,7 +374,7 @@ public class KitchenManager : Photon.MonoBehaviour
 		{
 			fastCheckIn = true;
 			yield return new WaitForSeconds(6);
-			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			fastCheckIn = false;
 		}
 	}
@@ -562,12 +562,12 @@ public class KitchenManager : Photon.MonoBehaviour
 		if (numJugador == NetworkManager.numJugadorRoom)
 		{
 			jugadores[numJugador - 1].GetComponent<PlayerKitchen>().ConfigGeneral(true, numJugador, PlayerConfig.GetChico());
-			jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 7, null);
+			jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Kitchen, null);
 		}
 		else
 		{
 			jugadores[numJugador - 1].GetComponent<PlayerKitchen>().ConfigGeneral(false, numJugador, datosVestimenta[8] == "1");
-			jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 7, datosVestimenta);
+			jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Kitchen, datosVestimenta);
 		}
 
 		StartCoroutine(EfectoConectarse(conversorPosiciones[numJugador - 1]));

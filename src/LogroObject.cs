@@ -78,8 +78,8 @@ public class LogroObject {
         switch (tipo) {
             case 1: //RACHA
                 // A tier past the end of the table is shown as the last one and flagged bloqueado.
-                if(nivel > 5) {
-                    nivel = 5;
+                if(nivel > MAX_TIPO_1) {
+                    nivel = MAX_TIPO_1;
                     bloqueado = true; //bloquea el logro, mostrandolo de manera diferente
                 }
                 titulo = Language.Get("LOGRO_RACHA_" + nivel);
@@ -89,8 +89,8 @@ public class LogroObject {
             break;
 
             case 2: //NIVEL
-                if(nivel > 11) {
-                    nivel = 11;
+                if(nivel > MAX_TIPO_2) {
+                    nivel = MAX_TIPO_2;
                     bloqueado = true; //bloquea el logro, mostrandolo de manera diferente
                 }
                 titulo = Language.Get("LOGRO_NIVEL_" + nivel);
@@ -100,8 +100,8 @@ public class LogroObject {
             break;
 
             case 3: //TIENDA
-                if(nivel > 7) {
-                    nivel = 7;
+                if(nivel > MAX_TIPO_3) {
+                    nivel = MAX_TIPO_3;
                     bloqueado = true; //bloquea el logro, mostrandolo de manera diferente
                 }
                 titulo = Language.Get("LOGRO_TIENDA_" + nivel);
@@ -113,8 +113,8 @@ public class LogroObject {
                 break;
 
             case 4: //NORMAL
-                if(nivel > 11) {
-                    nivel = 11;
+                if(nivel > MAX_TIPO_4) {
+                    nivel = MAX_TIPO_4;
                     bloqueado = true; //bloquea el logro, mostrandolo de manera diferente
                 }
                 titulo = Language.Get("LOGRO_NORMAL_" + nivel);
@@ -124,8 +124,8 @@ public class LogroObject {
                 break;
 
             case 5: //RANKING
-                if(nivel > 9) {
-                    nivel = 9;
+                if(nivel > MAX_TIPO_5) {
+                    nivel = MAX_TIPO_5;
                     bloqueado = true; //bloquea el logro, mostrandolo de manera diferente
                 }
                 titulo = Language.Get("LOGRO_RANKING_" + nivel);

@@ -133,7 +133,7 @@ public class LumberJackManager : Photon.MonoBehaviour
 	}
 
 	void Start () {
-		GamePlayGui.instance.numMiniJuego = 8;
+		GamePlayGui.instance.numMiniJuego = (int)Game.LumberJack;
 		if (!GameConfig.GetTutorialHecho(TF.LUMBERJACK))
 			GamePlayGui.instance.tutorialActivado = true;
 		GamePlayGui.instance.nombreMinijuego = "LumberJack";
@@ -313,7 +313,7 @@ public class LumberJackManager : Photon.MonoBehaviour
 		if (!fastCheckIn) {
 			fastCheckIn = true;
 			yield return new WaitForSeconds(6);
-			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			fastCheckIn = false;
 		}
 	}

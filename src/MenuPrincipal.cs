@@ -348,14 +348,14 @@ public class MenuPrincipal : MonoBehaviour {
 	// Resgistra al usuario cada x segundos
 	public IEnumerator CheckIn(int tiempoEsperaCheckIn){
 		while( !pararCheckIn ){
-			if( GameConfig.GetValue(6) == "1" ){
+			if( GameConfig.GetValue((int)Tag.GameConfigType.GAME_INVITADO) == "1" ){
 				yield return null;
 			}else{
 				// Miramos si otras llamadas tiene preferencia
 				while( WebServices.GetCargando() ){
 					yield return 0;
 				}
-				StartCoroutine(WebServices.Checkin(GameConfig.GetValue(2),GameConfig.GetValue(3)));
+				StartCoroutine(WebServices.Checkin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO),GameConfig.GetValue((int)Tag.GameConfigType.GAME_NICKUSUARIO)));
 
 				while( WebServices.GetCargando() ){
 					yield return 0;
@@ -377,7 +377,7 @@ public class MenuPrincipal : MonoBehaviour {
 
 			Debug.Log("No tenemos los mismos amigos, recreamos la gui de amigos");
 			SocialApi.SetRefrescarListadoAmigos(false);
-			StartCoroutine( WebServices.Refresco(GameConfig.GetValue(2), GameConfig.GetValue(3), false));
+			StartCoroutine( WebServices.Refresco(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO), GameConfig.GetValue((int)Tag.GameConfigType.GAME_NICKUSUARIO), false));
 
 			while( WebServices.GetCargando() ){
 				yield return null;
@@ -469,7 +469,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(1);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Runner);
 
 	}
 
@@ -491,7 +491,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(2);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Fitness);
 		
 	}
 
@@ -513,7 +513,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(3);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Balance);
 		
 	}
 
@@ -535,7 +535,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(4);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Rope);
 		
 	}
 
@@ -557,7 +557,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(5);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Classroom);
 		
 	}
 
@@ -579,7 +579,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(6);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Factory);
 		
 	}
 
@@ -602,7 +602,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(7);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.Kitchen);
 		
 	}
 
@@ -625,7 +625,7 @@ public class MenuPrincipal : MonoBehaviour {
 		}
 		MostrarLoading();
 		StartCoroutine( NetworkManager.instance.EntrarRoom(data) );
-		instance.flurry.LanzarEventoMiniJuego(8);
+		instance.flurry.LanzarEventoMiniJuego((int)Game.LumberJack);
 		
 	}
 	
@@ -1067,10 +1067,10 @@ public class MenuPrincipal : MonoBehaviour {
 	}
 	
 	public void RefrescarStatusBar(){
-		ranking.text =  GameConfig.GetValue(7);
+		ranking.text =  GameConfig.GetValue((int)Tag.GameConfigType.GAME_RANKING);
 		levelLabel.text =  Language.Get("LEVEL");
-		levelNum.text =  GameConfig.GetValue(11);
-		coins.text = GameConfig.GetValue(8);
+		levelNum.text =  GameConfig.GetValue((int)Tag.GameConfigType.GAME_NIVEL);
+		coins.text = GameConfig.GetValue((int)Tag.GameConfigType.GAME_GOLD);
 		Vector3 tamaniPerText = coins.font.CalculatePrintedSize(coins.text, false, UIFont.SymbolStyle.None) * coins.transform.localScale.x;
 		tamaniPerText.y = 0;
 		tamaniPerText.x += margenIconos;
@@ -1078,7 +1078,7 @@ public class MenuPrincipal : MonoBehaviour {
 		coinIco.transform.localPosition = coins.transform.localPosition;
 		coinIco.transform.localPosition += tamaniPerText;
 
-		coinsPremium.text = GameConfig.GetValue(9);
+		coinsPremium.text = GameConfig.GetValue((int)Tag.GameConfigType.GAME_GOLDPREMIUM);
 		tamaniPerText = coinsPremium.font.CalculatePrintedSize(coinsPremium.text, false, UIFont.SymbolStyle.None) * coinsPremium.transform.localScale.x;
 		tamaniPerText.y = 5; 
 		tamaniPerText.x += margenIconos - 10;
@@ -1126,7 +1126,7 @@ public class MenuPrincipal : MonoBehaviour {
 	//************** LOGICA DE JUGADORES CONECTADOS a todo
 	public IEnumerator RefrescarJugadoresOnline() {
 		//Miminos escapecifico de minijuegos;
-		int[] contadoresMiniJuegos = new int[8];
+		int[] contadoresMiniJuegos = new int[GameConfig.NUM_MINIJUEGOS];
 		int i = 0;
 		for(i = 0; i < contadoresMiniJuegos.Length; i++)
 			contadoresMiniJuegos[i] = 0;

@@ -144,23 +144,23 @@ public class MenuTienda : MonoBehaviour
         // Pages are 800 units wide, so a panel at x = -1650 gives page index 2.
         indicePagina = Mathf.FloorToInt(Mathf.Abs(Mathf.Round(this.ultimaPosicionPanel.x))/800);
 
-        // Ceiling of Count/6, so 13 items give 3 pages.
-        int numPaginas = listaElegida.Count/6;
-        if(listaElegida.Count%6 != 0)
+        // Ceiling of Count/MAX_ELE_PAG, so 13 items give 3 pages.
+        int numPaginas = listaElegida.Count/MAX_ELE_PAG;
+        if(listaElegida.Count%MAX_ELE_PAG != 0)
             numPaginas++;
 
-        int num = 6;
+        int num = MAX_ELE_PAG;
         for(int i = 0; i < numPaginas;  i++)
         {
             paginas.Add(Instantiate(prefabPagina));
 
             // Only the last page can hold fewer than six, so 13 items take 1 on page 2 and
             // GetRange stays in range.
-            if (i * 6 + 6 > listaElegida.Count)
-                num = listaElegida.Count - i * 6;
+            if (i * MAX_ELE_PAG + MAX_ELE_PAG > listaElegida.Count)
+                num = listaElegida.Count - i * MAX_ELE_PAG;
 
             ((GameObject)paginas[i]).GetComponent<PaginaItemGUI>().Ini(
-                    ((GameObject)paginas[i]), i, (ArrayList)listaElegida.GetRange(i * 6, num), referenciaPaginas, ultimoItemSelec, (indicePagina == i) ? false : true);
+                    ((GameObject)paginas[i]), i, listaElegida.GetRange(i * MAX_ELE_PAG, num), referenciaPaginas, ultimoItemSelec, (indicePagina == i) ? false : true);
         }
 
         StartCoroutine(RefrescarGridPanel());
@@ -182,8 +182,8 @@ public class MenuTienda : MonoBehaviour
         int indicePagina = 0;
         indicePagina = Mathf.FloorToInt(Mathf.Abs(Mathf.Round(referenciaPaginas.transform.parent.localPosition.x)) / 800);
 
-        int numPaginas = listaElegida.Count / 6;
-        if (listaElegida.Count % 6 != 0)
+        int numPaginas = listaElegida.Count / MAX_ELE_PAG;
+        if (listaElegida.Count % MAX_ELE_PAG != 0)
             numPaginas++;
 
         RefrescarLabelPaginacion(indicePagina, numPaginas);
@@ -251,20 +251,20 @@ public class MenuTienda : MonoBehaviour
         // Categories 1 to 4 are head, torso, legs and feet; any other value changes no part.
         switch (it.GetCategoria())
         {
-            case 1:
+            case (int)Parte.Cabeza:
                 // int.Parse throws if the mesh or texture is not numeric.
                 PlayerConfig.numMallaCabeza = int.Parse(it.GetMalla());
                 PlayerConfig.numTexturaCabeza = int.Parse(it.GetTextura());
                 break;
-            case 2:
+            case (int)Parte.Torso:
                 PlayerConfig.numMallaTorso = int.Parse(it.GetMalla());
                 PlayerConfig.numTexturaTorso = int.Parse(it.GetTextura());
                 break;
-            case 3:
+            case (int)Parte.Piernas:
                 PlayerConfig.numMallaPiernas = int.Parse(it.GetMalla());
                 PlayerConfig.numTexturaPiernas = int.Parse(it.GetTextura());
                 break;
-            case 4:
+            case (int)Parte.Pies:
                 PlayerConfig.numMallaPies = int.Parse(it.GetMalla());
                 PlayerConfig.numTexturaPies = int.Parse(it.GetTextura());
                 break;

@@ -97,7 +97,7 @@ public class NetworkManager : MonoBehaviour {
             PhotonNetwork.playerName = nick;
 
             PhotonNetwork.PhotonServerSettings.ServerAddress = PingPhoton.regionElegida;
-            PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue(1)+"");
+            PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue((int)Tag.GameConfigType.GAME_VERSION)+"");
 
         }
     }
@@ -210,7 +210,7 @@ public class NetworkManager : MonoBehaviour {
 
             }else{
                 
-                PhotonNetwork.JoinRandomRoom(customGameProperties, (byte)4);
+                PhotonNetwork.JoinRandomRoom(customGameProperties, GameConfig.MAX_PLAYERS);
 
             }
 
@@ -310,7 +310,7 @@ public class NetworkManager : MonoBehaviour {
     public void OnPhotonCreateGameFailed(){
         uniqueRoomId = string.Empty;
         Debug.Log("OnPhotonCreateGameFailed "+PhotonNetwork.connected);
-        PhotonNetwork.JoinRandomRoom(customGameProperties, (byte)4);
+        PhotonNetwork.JoinRandomRoom(customGameProperties, GameConfig.MAX_PLAYERS);
     }
 
     public void OnJoinedRoom()
@@ -375,7 +375,7 @@ public class NetworkManager : MonoBehaviour {
         
         // Room id is a config value followed by the current time in seconds, so two creations in
         // the same tick get the same name.
-        uniqueRoomId = GameConfig.GetValue(2) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
+        uniqueRoomId = GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
 
         string [] array;
         // The array lists which room properties are shown in the lobby for matchmaking; a key
@@ -396,7 +396,7 @@ public class NetworkManager : MonoBehaviour {
 
             StartCoroutine(WebServices.ReportGame(uniqueRoomId, SeleccionNivel()+"", "1", 0 , "1", false, GameConfig.GetIdUsuario(),false,0));
 
-            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, 4, customGameProperties, array);
+            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, array);
         }else{
             //RANKED
             array[0]="Ranked";
@@ -410,7 +410,7 @@ public class NetworkManager : MonoBehaviour {
             // The web report uses the map zero-based, so map 3 is reported as "2".
             StartCoroutine(WebServices.ReportGameRanking(1, uniqueRoomId, mapaElegido-1+"", "1", 0, GameConfig.GetIdUsuario()));
 
-            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, 4, customGameProperties, array);
+            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, array);
         }
         
     }
@@ -436,7 +436,7 @@ public class NetworkManager : MonoBehaviour {
 
             Debug.Log("**Conecta Delay 2");
             if(!PhotonNetwork.connected)
-                PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue(1)+"");
+                PhotonNetwork.ConnectUsingSettings(GameConfig.GetValue((int)Tag.GameConfigType.GAME_VERSION)+"");
             
             if(entrandoRoom){               
                 Debug.Log("Conecta Delay 3 Corrige una Desconexion tratando de crear una Room");
@@ -519,7 +519,7 @@ public class NetworkManager : MonoBehaviour {
 
     public static void CreatePrivateTestRoom(){
 
-        uniqueRoomId = "test_" + GameConfig.GetValue(2) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
+        uniqueRoomId = "test_" + GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
         string [] array;
         
         customGameProperties["Ranked"]=0;
@@ -537,7 +537,7 @@ public class NetworkManager : MonoBehaviour {
 
     public static void CreatePrivateRetoRoom(){
 
-        uniqueRoomId = "reto_" + GameConfig.GetValue(2) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
+        uniqueRoomId = "reto_" + GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
         string [] array;
         customGameProperties["Ranked"]=0;
         array = new string[3]{"Map","Tipo","RetoNum"};
@@ -557,7 +557,7 @@ public class NetworkManager : MonoBehaviour {
 
         bool visible = true;
         bool open = true;
-        uniqueRoomId = GameConfig.GetValue(2) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
+        uniqueRoomId = GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
         
         string [] array;
         if((int)customGameProperties["Tipo"]==0){
@@ -570,7 +570,7 @@ public class NetworkManager : MonoBehaviour {
             array = new string[4]{"Map","Tipo","Own","Nick"};
 
         }
-        PhotonNetwork.CreateRoom(uniqueRoomId,open, visible, 4, customGameProperties, array);
+        PhotonNetwork.CreateRoom(uniqueRoomId,open, visible, GameConfig.MAX_PLAYERS, customGameProperties, array);
         
         Debug.Log("REPETIR PARTIDA");
     }

@@ -31,7 +31,7 @@ public class NetworkMiniGamePlay : MonoBehaviour
 	{
 		// Only set here; the join callbacks act only while it is true.
 		repetirPartida = true;
-		PhotonNetwork.JoinRandomRoom(NetworkManager.customGameProperties, 4);
+		PhotonNetwork.JoinRandomRoom(NetworkManager.customGameProperties, GameConfig.MAX_PLAYERS);
 		//JOIN RANDOM ROOM
 	}
 
@@ -49,7 +49,7 @@ public class NetworkMiniGamePlay : MonoBehaviour
 		}
 
 		if (!PhotonNetwork.connected && PhotonNetwork.connectionState != ConnectionState.Connecting) {
-			PhotonNetwork.ConnectUsingSettings (GameConfig.GetValue (1) + string.Empty);
+			PhotonNetwork.ConnectUsingSettings (GameConfig.GetValue ((int)Tag.GameConfigType.GAME_VERSION) + string.Empty);
 		}
 
 		while (PhotonNetwork.connectionState == ConnectionState.Connecting || !PhotonNetwork.connected) {
@@ -83,7 +83,7 @@ public class NetworkMiniGamePlay : MonoBehaviour
 			Debug.Log("OnPhotonCreateGameFailed "+ PhotonNetwork.connected);
 			// A failed create retries the random join, which can alternate with creating
 			// indefinitely.
-			PhotonNetwork.JoinRandomRoom(NetworkManager.customGameProperties, 4);
+			PhotonNetwork.JoinRandomRoom(NetworkManager.customGameProperties, GameConfig.MAX_PLAYERS);
 		}
 
 	}

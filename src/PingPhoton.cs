@@ -76,20 +76,20 @@ public class PingPhoton : MonoBehaviour{
             }
         }
 
-        switch((int)region){
-            case 0:
+        switch(region){
+            case Region.EU:
                 if(pong.time!=-1)
                     contadorExitosEuropa++;
             break;
-            case 1:
+            case Region.US:
                 if(pong.time!=-1)
                     contadorExitosAmerica++;
             break;
-            case 2:
+            case Region.JP:
                 if(pong.time!=-1)
                     contadorExitosJapon++;
             break;
-            case 3:
+            case Region.ASIA:
                 if(pong.time!=-1)
                     contadorExitosAsia++;
             break;

@@ -103,7 +103,7 @@ public class PlayerRope : MonoBehaviour {
 
 		// Only the local owner reads input, and only once tutorial 4 is done or the tutorial
 		// forces a move.
-		if (owner && !RopeManager.instance.muerto && (GameConfig.GetTutorialHecho(4) || RopeManager.instance.forzarMovimientoTutorial)) {
+		if (owner && !RopeManager.instance.muerto && (GameConfig.GetTutorialHecho(TF.ROPE) || RopeManager.instance.forzarMovimientoTutorial)) {
 			if (characterController.isGrounded) {
 				if (callendo && !sonidoCallendoHecho) {
 					AudioManager.instance.PlayOneShot (RopeManager.instance.efectos[3]);
@@ -269,7 +269,7 @@ public class PlayerRope : MonoBehaviour {
 	/// shorter.
 	/// </summary>
 	void OnControllerColliderHit (ControllerColliderHit hit) {
-		if (owner && !muerteInterna && hit.gameObject.tag == "Obstaculos" && GameConfig.GetTutorialHecho(4)) {
+		if (owner && !muerteInterna && hit.gameObject.tag == "Obstaculos" && GameConfig.GetTutorialHecho(TF.ROPE)) {
 			RopeManager.instance.NotificarMorir();
 			characterController.height = 0.5f;
 			characterController.center = new Vector3(-0.09f, 0.26f, 0f);

@@ -153,7 +153,7 @@ public class PlayerRunner : MonoBehaviour {
 
 		if (owner && !RunnerManager.instance.muerto){
 			// During the tutorial a forced gesture is injected as if the player had swiped.
-			if (GameConfig.GetTutorialHecho(1) || RunnerManager.instance.forzarMovimientoTutorial){
+			if (GameConfig.GetTutorialHecho((int)Game.Runner) || RunnerManager.instance.forzarMovimientoTutorial){
 				if (RunnerManager.instance.forzarMovimientoTutorial){
 					Debug.Log("**** Forzando Movimiento Runner x TUTO ");
 
@@ -492,7 +492,7 @@ public class PlayerRunner : MonoBehaviour {
 
 			// Obstacles only kill once the first tutorial is done; the capsule then shrinks to lie
 			// on the ground.
-			if (hit.gameObject.tag == "Obstaculos" && GameConfig.GetTutorialHecho(1)){
+			if (hit.gameObject.tag == "Obstaculos" && GameConfig.GetTutorialHecho((int)Game.Runner)){
 				RunnerManager.instance.NotificarMorir();
 				characterController.height = 0.5f;
 				characterController.center = new Vector3(-0.09f, 0.25f, 0);

@@ -99,7 +99,7 @@ public class RopeGeneracion : MonoBehaviour {
 	}
 
 	public void MostrarMoneda (float timeProxMoneda) {
-		if (!GameConfig.GetTutorialHecho(4)) {
+		if (!GameConfig.GetTutorialHecho(TF.ROPE)) {
 			return;
 		}
 		moneda.SetActive(true);

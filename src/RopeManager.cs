@@ -101,7 +101,7 @@ public class RopeManager : Photon.MonoBehaviour {
 		}
 
 		// The tutorial forces the start itself, alone; otherwise the test-mode button may show.
-		if (GameConfig.GetTutorialHecho(4)) {
+		if (GameConfig.GetTutorialHecho(TF.ROPE)) {
 			StartCoroutine(MostrarBotonTestMode());
 		} else {
 			for (int i = 0; i < MAXPLAYERS; i++) {
@@ -122,8 +122,8 @@ public class RopeManager : Photon.MonoBehaviour {
 	}
 
 	void Start () {
-		GamePlayGui.instance.numMiniJuego = 4;
-		if (!GameConfig.GetTutorialHecho(4)) {
+		GamePlayGui.instance.numMiniJuego = (int)Game.Rope;
+		if (!GameConfig.GetTutorialHecho(TF.ROPE)) {
 			GamePlayGui.instance.tutorialActivado = true;
 		}
 		GamePlayGui.instance.nombreMinijuego = "Rope";
@@ -156,7 +156,7 @@ public class RopeManager : Photon.MonoBehaviour {
 		if (!fastCheckIn) {
 			fastCheckIn = true;
 			yield return new WaitForSeconds(6f);
-			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+			StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
 			fastCheckIn = false;
 		}
 	}
@@ -341,7 +341,7 @@ public class RopeManager : Photon.MonoBehaviour {
 	/// </summary>
 	private IEnumerator Empezar (int numJugador) {
 		yield return StartCoroutine(GamePlayGui.instance.StartGame());
-		if (numJugador == 4) {
+		if (numJugador == MAXPLAYERS) {
 			yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
 		}
 		tiempoInicio = Time.time;
@@ -387,7 +387,7 @@ public class RopeManager : Photon.MonoBehaviour {
 				}
 				if (!juzgado && girado >= 180f) {
 					juzgado = true;
-					if (!muerto && !finalizada && GameConfig.GetTutorialHecho(4) && jugadores[NetworkManager.numJugadorRoom - 1].transform.position.y < 0.1f) {
+					if (!muerto && !finalizada && GameConfig.GetTutorialHecho(TF.ROPE) && jugadores[NetworkManager.numJugadorRoom - 1].transform.position.y < 0.1f) {
 						NotificarMorir();
 					}
 				}
@@ -405,11 +405,11 @@ public class RopeManager : Photon.MonoBehaviour {
 			waitinOpponents[conversorPosiciones[numJugador - 1]].SetActive(false);
 		if (numJugador == NetworkManager.numJugadorRoom) {
 			jugador.GetComponent<PlayerRope>().ConfigGeneral(true, numJugador, PlayerConfig.GetChico());
-			jugador.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 4, null);
+			jugador.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Rope, null);
 			jugador.tag = "PlayerMine";
 		} else {
 			jugador.GetComponent<PlayerRope>().ConfigGeneral(false, numJugador, datosVestimenta[8] == "1");
-			jugador.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 4, datosVestimenta);
+			jugador.GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Rope, datosVestimenta);
 		}
 		StartCoroutine(EfectoConectarse(conversorPosiciones[numJugador - 1]));
 	}

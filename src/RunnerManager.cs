@@ -9,8 +9,8 @@ public class RunnerManager : Photon.MonoBehaviour
     public const float LIMITCHECKCONECTED = 3.5f;
     public const int MAXPLAYERS = 4;
 
-    public int[] experienciaUsuarios= new int[4];
-    public int[] rankPointsUsuarios = new int[4];
+    public int[] experienciaUsuarios= new int[MAXPLAYERS];
+    public int[] rankPointsUsuarios = new int[MAXPLAYERS];
 
     public System.Collections.ArrayList jugadoresReportados = new System.Collections.ArrayList();
 
@@ -19,7 +19,7 @@ public class RunnerManager : Photon.MonoBehaviour
 
 
 
-    int contadorPosicionActual = 4;
+    int contadorPosicionActual = MAXPLAYERS;
 
 
     public GameObject coronaAsignada;
@@ -105,8 +105,8 @@ public class RunnerManager : Photon.MonoBehaviour
     public bool[] jugadoresReady;
     public bool[] jugadoresVivos;
     public bool muerto;
-    public GestorObjetosRunner[] colaObjetos = new GestorObjetosRunner[4];
-    public bool[] jugadoresVotosForze = new bool[4];
+    public GestorObjetosRunner[] colaObjetos = new GestorObjetosRunner[MAXPLAYERS];
+    public bool[] jugadoresVotosForze = new bool[MAXPLAYERS];
     bool fastCheckIn = false;
     float tiempoEspera;
     bool voteStart;
@@ -152,7 +152,7 @@ public class RunnerManager : Photon.MonoBehaviour
 		indiceConversionPosicionesLibres.Add(2,-1);
 		indiceConversionPosicionesLibres.Add(3,-1);
 		
-		if(GameConfig.GetTutorialHecho(1))
+		if(GameConfig.GetTutorialHecho((int)Game.Runner))
 		{
 			tutorialDetector.SetActive(false);
 
@@ -196,9 +196,9 @@ public class RunnerManager : Photon.MonoBehaviour
     void Start()
     {
         GamePlayGui.instance.nombreMinijuego = "Skate Runner";
-		GamePlayGui.instance.numMiniJuego = 1;
+		GamePlayGui.instance.numMiniJuego = (int)Game.Runner;
 		
-		if(!GameConfig.GetTutorialHecho(1))
+		if(!GameConfig.GetTutorialHecho((int)Game.Runner))
 		{
 			GamePlayGui.instance.tutorialActivado = true;
 		}
@@ -246,7 +246,7 @@ public class RunnerManager : Photon.MonoBehaviour
             GamePlayGui.instance.botonVotaEmpezar.SetActive(false);
             return;
         }
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
             jugadoresVotosForze[i] = false;
         testMode = true;
         GanarGui.testMode = true;
@@ -307,7 +307,7 @@ public class RunnerManager : Photon.MonoBehaviour
         }
         yield return StartCoroutine(GamePlayGui.instance.StartGame());
         StartCoroutine(ActivarJugadores(numJugador));
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             jugadoresTiempoConectado[i] = Time.time;
         }
@@ -489,7 +489,7 @@ public class RunnerManager : Photon.MonoBehaviour
         {
             fastCheckIn = true;
             yield return new WaitForSeconds(6f);
-            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue(2)));
+            StartCoroutine(WebServices.FastCheckin(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
             fastCheckIn = false;
         }
     }
@@ -511,7 +511,7 @@ public class RunnerManager : Photon.MonoBehaviour
                 photonView.RPC("SendConnected", PhotonTargets.All, NetworkManager.numJugadorRoom);
             }
             if (iniciado)
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < MAXPLAYERS; ++i)
                 {
                 if (i != (NetworkManager.numJugadorRoom - 1))
                 {
@@ -531,7 +531,7 @@ public class RunnerManager : Photon.MonoBehaviour
     IEnumerator CheckAllReady(int numJugador)
     {
         GamePlayGui.instance.PreStartGame(MAXPLAYERS);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             
             if (!jugadoresReady[i])
@@ -561,7 +561,7 @@ public class RunnerManager : Photon.MonoBehaviour
 
         yield return StartCoroutine(GamePlayGui.instance.StartGame());
         StartCoroutine(ActivarJugadores(numJugador));
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             jugadoresTiempoConectado[i] = Time.time;
         }
@@ -582,7 +582,7 @@ public class RunnerManager : Photon.MonoBehaviour
     bool CheckVivos()
     {
         contadorVivos = 0;
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             if (jugadoresVivos[i])
             {
@@ -602,11 +602,11 @@ public class RunnerManager : Photon.MonoBehaviour
     #region Inciar Player
     IEnumerator ActivarJugadores(int numJugador)
     {
-        if (numJugador == 4)
+        if (numJugador == MAXPLAYERS)
             yield return new WaitForSeconds((float)PhotonNetwork.GetPing() / 1000);
         tiempoInicio = Time.time;
         
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             if(jugadores[i]!=null)
             if (jugadores[i].GetComponent<PlayerRunner>() != null)
@@ -629,7 +629,7 @@ public class RunnerManager : Photon.MonoBehaviour
         {
             
                 jugadores[numJugador - 1].GetComponent<PlayerRunner>().ConfigGeneral(numJugador == numOwner, numJugador, PlayerConfig.GetChico());
-                jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 1, null);
+                jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Runner, null);
             
             jugadores[numJugador - 1].tag = "PlayerMine";
             Camera.main.transform.parent.transform.GetComponent<SmoothFollow2D>().target = jugadores[numJugador - 1].transform;
@@ -638,7 +638,7 @@ public class RunnerManager : Photon.MonoBehaviour
 		{
 			
             jugadores[numJugador - 1].GetComponent<PlayerRunner>().ConfigGeneral(numJugador == numOwner, numJugador, (datosVestimenta[8] == "1"));
-            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, 1, datosVestimenta);
+            jugadores[numJugador - 1].GetComponent<PlayerConfigurador>().VestirPersonaje(animacionesChico, animacionesChica, (int)Game.Runner, datosVestimenta);
             
 
 		}
@@ -669,7 +669,7 @@ public class RunnerManager : Photon.MonoBehaviour
     {
         if (testMode)
             return;
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < MAXPLAYERS; ++i)
         {
             if (jugadoresVivos[i])
             {
@@ -687,7 +687,7 @@ public class RunnerManager : Photon.MonoBehaviour
         public void AsignarPosicion()
         {
             int vivos = 0;
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MAXPLAYERS; ++i)
             {
                 if (jugadoresVivos[i])
                 {
@@ -1257,7 +1257,7 @@ public class RunnerManager : Photon.MonoBehaviour
     {
         int contadorJugadoresQuierenEmpezar = 0;
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
             if (jugadoresVotosForze[i])
             {
                 contadorJugadoresQuierenEmpezar++;
@@ -1271,7 +1271,7 @@ public class RunnerManager : Photon.MonoBehaviour
 
         int contadorJugadoresVivos = 0;
         int contadorJugadoresQuierenEmpezar = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if (playersPositionId[i + 1] != -1)
             {
@@ -1325,7 +1325,7 @@ public class RunnerManager : Photon.MonoBehaviour
 
         enviadoForzeReadyCentinela = true;
         Debug.Log("Forzar ready!");
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < MAXPLAYERS; i++)
         {
             if (!jugadoresVotosForze[i])
             {

@@ -78,7 +78,7 @@ public class SocialApi : MonoBehaviour
 
             // Config value 6 equal to "1" marks a guest account: the device identifier and the
             // GUEST nick are used instead of the stored id and nick.
-            if (GameConfig.GetValue(6) == "1")
+            if (GameConfig.GetValue((int)Tag.GameConfigType.GAME_INVITADO) == "1")
             {
                 GameConfig.SetUsuario(
                                         SystemInfo.deviceUniqueIdentifier,
@@ -90,8 +90,8 @@ public class SocialApi : MonoBehaviour
             }
             else
             {
-                GameConfig.SetUsuario(GameConfig.GetValue(2), GameConfig.GetNickUsuario());
-                idSocial = GameConfig.GetValue(2);
+                GameConfig.SetUsuario(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO), GameConfig.GetNickUsuario());
+                idSocial = GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO);
                 nickSocial = GameConfig.GetNickUsuario();
             }
         }

@@ -39,7 +39,7 @@ public class Starter : MonoBehaviour
         // Fetches friends' pictures only for a returning player who is not a guest.
         if (!XMLManager.GetXMLCreadoPrimeraVez() && !GameConfig.IsInvitado())
         {
-            StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue(2)));
+            StartCoroutine(WebServices.ImageFacebookFriends(GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO)));
         }
     }
 }

@@ -49,16 +49,16 @@ public static class TiendaConfig
              // name and would make GetStringCategoria throw.
              switch (item.GetCategoria())
              {
-                 case 1:
+                 case (int)Parte.Cabeza:
                      item.SetStringCategoria("Cabeza");
                      break;
-                 case 2:
+                 case (int)Parte.Torso:
                      item.SetStringCategoria("Torso");
                      break;
-                 case 3:
+                 case (int)Parte.Piernas:
                      item.SetStringCategoria("Piernas");
                      break;
-                 case 4:
+                 case (int)Parte.Pies:
                      item.SetStringCategoria("pies");
                      break;
                  default:
@@ -88,19 +88,19 @@ public static class TiendaConfig
 
 			 switch (item.GetCategoria())
              {
-                 case 1:
+                 case (int)Parte.Cabeza:
                      item.SetStringCategoria("Cabeza");
                      listaCabeza.Add(item);
                      break;
-                 case 2:
+                 case (int)Parte.Torso:
                      item.SetStringCategoria("Torso");
                      listaTorso.Add(item);
                      break;
-                 case 3:
+                 case (int)Parte.Piernas:
                      item.SetStringCategoria("Piernas");
                      listaPiernas.Add(item);
                      break;
-                 case 4:
+                 case (int)Parte.Pies:
                      item.SetStringCategoria("pies");
                      listaPies.Add(item);
                      break;
@@ -241,19 +241,19 @@ public static class TiendaConfig
             {
                 listaPremium.Add(listaCompradosEstaSesion[i]);
             }
-            if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == 1)
+            if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == (int)Parte.Cabeza)
             {
                 listaCabeza.Add(listaCompradosEstaSesion[i]);
             }
-            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == 2)
+            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == (int)Parte.Torso)
             {
                 listaTorso.Add(listaCompradosEstaSesion[i]);
             }
-            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == 3)
+            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == (int)Parte.Piernas)
             {
                 listaPiernas.Add(listaCompradosEstaSesion[i]);
             }
-            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == 4)
+            else if (((ItemTienda)listaCompradosEstaSesion[i]).GetCategoria() == (int)Parte.Pies)
             {
                 listaPies.Add(listaCompradosEstaSesion[i]);
             }

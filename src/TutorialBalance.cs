@@ -33,7 +33,7 @@ public class TutorialBalance : MonoBehaviour
 
     IEnumerator Iniciar()
     {
-        if (GameConfig.GetTutorialHecho(3))
+        if (GameConfig.GetTutorialHecho((int)Game.Balance))
         {
             rot.gameObject.SetActive(false);
             this.enabled = false;
@@ -172,7 +172,7 @@ public class TutorialBalance : MonoBehaviour
 
         tutoHecho.gameObject.SetActive(false);
 
-        GameConfig.SetTutorialHecho(3, "1");
+        GameConfig.SetTutorialHecho((int)Game.Balance, "1");
 
         BalanceManager.instance.alphaLabelViento.enabled = true;
         this.enabled = false;

@@ -37,7 +37,7 @@ public class TutorialFactory : MonoBehaviour
     {
         // Tutorial id 6 marks this tutorial as done; once set, the script disables itself and no
         // pauses ever happen.
-        if (GameConfig.GetTutorialHecho(6))
+        if (GameConfig.GetTutorialHecho((int)Game.Factory))
         {
             enabled = false;
             yield break;
@@ -111,7 +111,7 @@ public class TutorialFactory : MonoBehaviour
             FactoryManager.instance.pausar = false;
             GamePlayGui.instance.pausar = false;
             GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time - tiempoInicioPausa);
-            GameConfig.SetTutorialHecho(6, "1");
+            GameConfig.SetTutorialHecho((int)Game.Factory, "1");
         }
         comprobandoMovimiento = false;
     }

@@ -44,7 +44,7 @@ public class TutorialRunner : MonoBehaviour
     private IEnumerator Iniciar()
     {
         // Tutorial id 1 marks this tutorial as done; once set, the script disables itself.
-        if (GameConfig.GetTutorialHecho(1))
+        if (GameConfig.GetTutorialHecho((int)Game.Runner))
         {
             enabled = false;
             yield break;
@@ -130,7 +130,7 @@ public class TutorialRunner : MonoBehaviour
             RunnerManager.instance.pausar = false;
             GamePlayGui.instance.pausar = false;
             GamePlayGui.instance.CorregirTiempoIniPorPausa(Time.time - tiempoInicioPausa);
-            GameConfig.SetTutorialHecho(1, "1");
+            GameConfig.SetTutorialHecho((int)Game.Runner, "1");
         }
         comprobandoMovimiento = false;
     }
@@ -173,7 +173,7 @@ public class TutorialRunner : MonoBehaviour
             AudioManager.instance.SetVolume(1, 0f);
             indice++;
             // Only hides this object if the tutorial was already marked done before this point.
-            if (indice == 5 && GameConfig.GetTutorialHecho(1))
+            if (indice == 5 && GameConfig.GetTutorialHecho((int)Game.Runner))
                 gameObject.SetActive(false);
         }
 

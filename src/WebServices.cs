@@ -1277,7 +1277,7 @@ public class WebServices : MonoBehaviour
 			if (datos ["r"].ToString () == "1" && ((Encrypt (datos ["i"].ToString () + datos ["t"].ToString()) == datos ["s"].ToString ()))) {
 				Debug.Log ("Face  : Seguridad basica pasada");
 				FacebookApi.SetIntegradoFacebook (true);
-				GameConfig.SetValue (12, "1");
+				GameConfig.SetValue ((int)Tag.GameConfigType.GAME_FACEBOOK, "1");
 				if (datos ["f"] != null && datos ["f"] is IDictionary && ((IDictionary)datos ["f"]).Values.Count != 0) {
 					foreach (DictionaryEntry friend in (IDictionary)datos ["f"]) {
 						

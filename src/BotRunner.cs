@@ -5,11 +5,6 @@ using UnityEngine;
 /// </summary>
 public class BotRunner : MonoBehaviour {
 
-    public BotRunner()
-    {
-        
-    }
-
     void Start () 
     {
         

@@ -109,7 +109,7 @@ public class BotonLogro : MonoBehaviour {
         StartCoroutine(BarraPunieta());
         if (log.GetCompletado())
         {
-            fondoBoton.color = new Color32((byte)182, (byte)255, (byte)49, (byte)255);
+            fondoBoton.color = new Color32(182, 255, 49, 255);
             if (!log.GetBloqueado())
             {
                 cobrar.SetActive(true);
@@ -144,7 +144,7 @@ public class BotonLogro : MonoBehaviour {
                 recompensa.gameObject.SetActive(true);
                 cobrar.SetActive(false);
                 collider.enabled = false;
-                fondoBoton.color = new Color32((byte)137, (byte)255, (byte)255, (byte)255);
+                fondoBoton.color = new Color32(137, 255, 255, 255);
 
             }
         }
@@ -173,7 +173,7 @@ public class BotonLogro : MonoBehaviour {
             // SendCambio swaps in the next one.
             if (logroAsociado.GetUltimo())
             {
-                fondoBoton.color = new Color32((byte)182, (byte)255, (byte)49, (byte)255);
+                fondoBoton.color = new Color32(182, 255, 49, 255);
                 if (!logroAsociado.GetBloqueado())
                 {
                     if (logroAsociado.GetTipo() == 1)

@@ -62,10 +62,10 @@ public class ClassRoomGeneracion : MonoBehaviour
     /// </summary>
     public string[] GenerarSecuencia()
     {
-        string balanceString = string.Empty;
-        string numBalancesString = string.Empty;
+        string secuenciaString = string.Empty;
+        string posicionesString = string.Empty;
 
-        int numPals = 0;
+        int cantidadNumeros = 0;
         int numAleatorioPos = 0;
 
         // Holds the slots used in the current step so no slot repeats; cleared at each step.
@@ -76,13 +76,13 @@ public class ClassRoomGeneracion : MonoBehaviour
             if (i < 4)//Facil
             {
                 // Random.Range with ints excludes the top, so steps 0..3 get 2 to 4 numbers.
-                numPals = Random.Range(2, 5);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(2, 5);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
 
                 posicionesPizarraSeleccionadasActualmente.Clear();
 
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     // Draws slots 1..8 until an unused one turns up; the Count < 8 guard keeps
                     // this from spinning once all eight are taken, which at most 8 numbers never
@@ -100,26 +100,26 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                secuenciaMovimientos[i] = balanceString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                secuenciaMovimientos[i] = secuenciaString;
             }
             else if (i < 9)
             {
-                numPals = Random.Range(3, 6);
-                balanceString = string.Empty;
+                cantidadNumeros = Random.Range(3, 6);
+                secuenciaString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
-                numBalancesString = string.Empty;
+                posicionesString = string.Empty;
 
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -134,30 +134,30 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                secuenciaMovimientos[i] = balanceString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                secuenciaMovimientos[i] = secuenciaString;
 
                 // From step 4 on, a step may get an extra negative entry on a free slot, with a
                 // chance that rises from 35% to 75% across the bands.
-                SeleccionarNumNegativo(i, numPals, 35, posicionesPizarraSeleccionadasActualmente);
+                SeleccionarNumNegativo(i, cantidadNumeros, 35, posicionesPizarraSeleccionadasActualmente);
             }
             else if (i<18)
             {
-                numPals = Random.Range(4, 6);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(4, 6);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -172,28 +172,28 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientos[i] = balanceString;
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                SeleccionarNumNegativo(i, numPals, 45, posicionesPizarraSeleccionadasActualmente);
+                secuenciaMovimientos[i] = secuenciaString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                SeleccionarNumNegativo(i, cantidadNumeros, 45, posicionesPizarraSeleccionadasActualmente);
             }
             else if (i < 25)
             {
-                numPals = Random.Range(4, 7);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(4, 7);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
 
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -208,27 +208,27 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientos[i] = balanceString;
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                SeleccionarNumNegativo(i, numPals, 55, posicionesPizarraSeleccionadasActualmente);
+                secuenciaMovimientos[i] = secuenciaString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                SeleccionarNumNegativo(i, cantidadNumeros, 55, posicionesPizarraSeleccionadasActualmente);
             }
             else if (i < 45)
             {
-                numPals = Random.Range(4, 8);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(4, 8);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -243,27 +243,27 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientos[i] = balanceString;
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                SeleccionarNumNegativo(i, numPals, 60, posicionesPizarraSeleccionadasActualmente);
+                secuenciaMovimientos[i] = secuenciaString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                SeleccionarNumNegativo(i, cantidadNumeros, 60, posicionesPizarraSeleccionadasActualmente);
             }
             else if (i < 65)
             {
-                numPals = Random.Range(5, 8);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(5, 8);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -278,27 +278,27 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientos[i] = balanceString;
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                SeleccionarNumNegativo(i, numPals, 70, posicionesPizarraSeleccionadasActualmente);
+                secuenciaMovimientos[i] = secuenciaString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                SeleccionarNumNegativo(i, cantidadNumeros, 70, posicionesPizarraSeleccionadasActualmente);
             }
             else
             {
-                numPals = Random.Range(6, 9);
-                balanceString = string.Empty;
-                numBalancesString = string.Empty;
+                cantidadNumeros = Random.Range(6, 9);
+                secuenciaString = string.Empty;
+                posicionesString = string.Empty;
                 posicionesPizarraSeleccionadasActualmente.Clear();
-                for (int j = 0; j < numPals; j++)
+                for (int j = 0; j < cantidadNumeros; j++)
                 {
                     while (posicionesPizarraSeleccionadasActualmente.Count < 8)
                     {
@@ -313,19 +313,19 @@ public class ClassRoomGeneracion : MonoBehaviour
 
                     if (j != 0)
                     {
-                        balanceString = balanceString + "_" + (j + 1);
-                        numBalancesString = numBalancesString + "_" + (numAleatorioPos);
+                        secuenciaString = secuenciaString + "_" + (j + 1);
+                        posicionesString = posicionesString + "_" + (numAleatorioPos);
                     }
                     else
                     {
-                        balanceString = (j + 1) + "";
-                        numBalancesString = (numAleatorioPos) + "";
+                        secuenciaString = (j + 1) + "";
+                        posicionesString = (numAleatorioPos) + "";
                     }
                 }
 
-                secuenciaMovimientos[i] = balanceString;
-                secuenciaMovimientosPosicionesPizarra[i] = numBalancesString;
-                SeleccionarNumNegativo(i, numPals, 75, posicionesPizarraSeleccionadasActualmente);
+                secuenciaMovimientos[i] = secuenciaString;
+                secuenciaMovimientosPosicionesPizarra[i] = posicionesString;
+                SeleccionarNumNegativo(i, cantidadNumeros, 75, posicionesPizarraSeleccionadasActualmente);
             }
         }
 
@@ -341,7 +341,7 @@ public class ClassRoomGeneracion : MonoBehaviour
         int numActividad = 0;
         int numAleatorioPos = 0;
 
-        if (posicionesPizarraSeleccionadasActualmente.Count < 8 && Random.Range(0, SECUENCIAMAX) < porcentaje)
+        if (posicionesPizarraSeleccionadasActualmente.Count < 8 && Random.Range(0, 100) < porcentaje)
         {
             numActividad = -Random.Range(1, maxNumeroCadena);
 

@@ -308,7 +308,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 		misDatosConfiguracion[6]=GameConfig.GetExperiencia()+string.Empty;
 
 		PhotonNetwork.player.name=misDatosConfiguracion[1];
-		photonView.RPC("SendReady",PhotonTargets.All,(object[])misDatosConfiguracion);
+		photonView.RPC("SendReady",PhotonTargets.All,misDatosConfiguracion);
 	}
 
 	void Update(){
@@ -641,7 +641,7 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 	IEnumerator AwaitToDatos(PhotonPlayer newPlayer){
 		while(misDatosConfiguracion[0]==null || misDatosConfiguracion[0]==string.Empty)
 			yield return 0;
-		photonView.RPC("SendReady",newPlayer,(object[])misDatosConfiguracion);
+		photonView.RPC("SendReady",newPlayer,misDatosConfiguracion);
 	}
 
 	int NumJugadorDeId(int id){
@@ -739,28 +739,28 @@ public class ClassRoomManager : Photon.MonoBehaviour {
 	}
 
 	public int JugadorMasValioso(){
-		int valor=-1000;
-		int id=0;
+		int rank=-1000;
+		int indice=0;
 		for(int i=0;i<rankPointsUsuarios.Length;i++){
-			if(rankPointsUsuarios[i]>valor){
-				id=i;
-				valor=rankPointsUsuarios[i];
-			}else if(rankPointsUsuarios[i]==valor && experienciaUsuarios[i]>experienciaUsuarios[id]){
-				id=i;
+			if(rankPointsUsuarios[i]>rank){
+				indice=i;
+				rank=rankPointsUsuarios[i];
+			}else if(rankPointsUsuarios[i]==rank && experienciaUsuarios[i]>experienciaUsuarios[indice]){
+				indice=i;
 			}
 		}
-		return id+1;
+		return indice+1;
 	}
 
 	void AsignarCopa(int numJugadorConectado,int ranked,int experiencia){
 		if(BalanceoJuego.GetExpParaNivel5()>experiencia)
 			return;
 
-		int id=JugadorMasValioso();
-		if(id==numJugadorConectado){
+		int mejorJugador=JugadorMasValioso();
+		if(mejorJugador==numJugadorConectado){
 			if(coronaAsignada!=null && jugadores[jugadorMasValiosoActual-1]!=null)
 				jugadores[jugadorMasValiosoActual-1].GetComponent<PlayerClassRoom>().QuitarCorona();
-			jugadorMasValiosoActual=id;
+			jugadorMasValiosoActual=mejorJugador;
 			if(jugadores[numJugadorConectado-1]!=null)
 				jugadores[numJugadorConectado-1].GetComponent<PlayerClassRoom>().AsignarCorona();
 		}

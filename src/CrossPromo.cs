@@ -122,9 +122,9 @@ public class CrossPromo : MonoBehaviour
         botonPopupIMG.material.mainTexture = botonDownloadPopup;
         botonCancelPopupIMG.material.mainTexture = botonXPopup;
 
-        // Despite the name, this enlarges the button to 1.1 times its scale.
-        Vector3 scaleDown = botonPopupIMG.gameObject.transform.localScale * 1.1f;
-        iTween.ScaleTo(botonPopupIMG.gameObject, iTween.Hash("scale", scaleDown, "time", 0.5f, "easetype", "linear", "looptype", "PingPong"));
+        // Enlarges the button to 1.1 times its scale.
+        Vector3 scaleUp = botonPopupIMG.gameObject.transform.localScale * 1.1f;
+        iTween.ScaleTo(botonPopupIMG.gameObject, iTween.Hash("scale", scaleUp, "time", 0.5f, "easetype", "linear", "looptype", "PingPong"));
         fondoPopupIMG.color = new Color(fondoPopupIMG.color.r, fondoPopupIMG.color.g, fondoPopupIMG.color.b, 1);
         iTween.ColorTo(fondoPopupIMG.gameObject, new Color(fondoPopupIMG.color.r, fondoPopupIMG.color.g, fondoPopupIMG.color.b, 1), 0.5f);
         botonCancelPopupIMG.color = new Color(botonCancelPopupIMG.color.r, botonCancelPopupIMG.color.g, botonCancelPopupIMG.color.b, 1);

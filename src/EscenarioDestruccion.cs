@@ -7,11 +7,6 @@ public class EscenarioDestruccion : MonoBehaviour {
 
    
 
-    public EscenarioDestruccion()
-    {
-
-    }
-
     
     void OnTriggerEnter(Collider other)
     {

@@ -424,7 +424,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 		
 		PhotonNetwork.player.name = misDatosConfiguracion[1];
 
-        photonView.RPC("SendReady", PhotonTargets.All, (object[])misDatosConfiguracion);
+        photonView.RPC("SendReady", PhotonTargets.All, misDatosConfiguracion);
         Debug.Log(PhotonNetwork.player.ID  +" ID Network " + misDatosConfiguracion[1]);
 	}
 
@@ -788,7 +788,7 @@ public class FactoryManager : Photon.MonoBehaviour {
 			yield return 0;
 		
 		}
-		photonView.RPC("SendReady",newPlayer,(object[])misDatosConfiguracion);		
+		photonView.RPC("SendReady",newPlayer,misDatosConfiguracion);		
 	}
 	
 	void OnPhotonPlayerDisconnected (PhotonPlayer outPlayer){

@@ -1374,15 +1374,15 @@ public class FitnessManager : Photon.MonoBehaviour
     {
         if (BalanceoJuego.GetExpParaNivel5() <= experiencia)
         {
-            int jugadoresMasValiosos = JugadorMasValioso();
-            if (jugadoresMasValiosos == numJugadorConectado)
+            int mejorJugador = JugadorMasValioso();
+            if (mejorJugador == numJugadorConectado)
             {
                 //QUITAR LA COPA A QUIEN LA TIENE Y DARRSELA AL NUEVO
                 if (coronaAsignada != null && jugadores[numJugadorConectado - 1] != null)
                 {
                     jugadores[jugadorMasValiosoActual - 1].GetComponent<PlayerFitness>().QuitarCorona();
                 }
-                jugadorMasValiosoActual = jugadoresMasValiosos;
+                jugadorMasValiosoActual = mejorJugador;
 
                 if (jugadores[numJugadorConectado - 1] != null)
                 {
@@ -1477,7 +1477,7 @@ public class FitnessManager : Photon.MonoBehaviour
             return;
 
         if(padreVote== null){
-            padreVote = GameObject.Find("VoteOponents") as GameObject;
+            padreVote = GameObject.Find("VoteOponents");
         }
         padreVote.transform.GetChild(FitnessManager.instance.conversorPosiciones[numJugador - 1]).gameObject.SetActive(true);
         jugadoresVotosForze[numJugador - 1] = true;

@@ -159,7 +159,7 @@ public class GameConfig {
 
     public static int GetExperiencia() {
         
-        return int.Parse(info[(int)Tag.GameConfigType.GAME_EXPERIENCIA]); ;
+        return int.Parse(info[(int)Tag.GameConfigType.GAME_EXPERIENCIA]);
     }
 
     public static string GetNickUsuarioLimited()

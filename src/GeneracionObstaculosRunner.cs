@@ -233,7 +233,7 @@ public class GeneracionObstaculosRunner : Photon.MonoBehaviour {
         {
             // Each step waits the current timeRespawn. The first entry therefore comes after the
             // initial 4 seconds, and each later entry after the time stored with the previous one.
-            // RetoObstaculos dereferences numObstaculos, so numReto must match a listed case here.
+            // RetoObstaculos dereferences numObstaculos, so numReto must match a case listed in DefinirRetos.
             if ((Time.time - timeIni) - timeUltimoRespawn > timeRespawn && PhotonNetwork.room != null)
             {
                 RetoObstaculos();

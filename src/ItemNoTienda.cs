@@ -64,9 +64,9 @@ public class ItemNoTienda : IComparable
 
             if (pair.Key.Equals("fecha"))
             {
-                IDictionary precioData = (IDictionary)pair.Value;
+                IDictionary fechaData = (IDictionary)pair.Value;
                 // Throws if the text does not match the exact format, e.g. "2020-01-05 14:30:00".
-                date = DateTime.ParseExact((String)precioData["S"], "yyyy-MM-dd HH:mm:ss", null);
+                date = DateTime.ParseExact((String)fechaData["S"], "yyyy-MM-dd HH:mm:ss", null);
             }
         }
     }
@@ -122,7 +122,7 @@ public class ItemNoTienda : IComparable
     }
 
     /// <summary>
-    /// Ordinal-free string comparison on ids; a null id_item here throws.
+    /// Culture-sensitive string comparison on ids; a null id_item here throws.
     /// </summary>
     public int CompareTo(Object obj)
     {

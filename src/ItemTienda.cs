@@ -86,8 +86,8 @@ public class ItemTienda : IComparable
 
             if (pair.Key.Equals("nivel"))
             {
-                IDictionary premiumData = (IDictionary)pair.Value;
-                nivel = int.Parse((String)premiumData["N"]);
+                IDictionary nivelData = (IDictionary)pair.Value;
+                nivel = int.Parse((String)nivelData["N"]);
             }
 
             if (pair.Key.Equals("fecha"))

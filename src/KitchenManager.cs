@@ -920,7 +920,7 @@ public class KitchenManager : Photon.MonoBehaviour
 			return;
 
 		if (padreVote == null)
-			padreVote = GameObject.Find("VoteOponents") as GameObject;
+			padreVote = GameObject.Find("VoteOponents");
 		padreVote.transform.GetChild(conversorPosiciones[numJugador - 1]).gameObject.SetActive(true);
 		jugadoresVotosForze[numJugador - 1] = true;
 

@@ -62,8 +62,8 @@ public class LumberJackGeneracion : MonoBehaviour {
                 ini = Random.Range(0, 70);
                 tam = Random.Range(20, 30);
                 // The trim keeps ini + tam within SECUENCIAMAX. In this band it never fires (69 +
-                // 29 = 98). Only the last band can overflow: ini 94, tam 7 gives 101, trimmed to
-                // 6, so the range is "94_100".
+                // 29 = 98); later bands can overflow: ini 94, tam 7 gives 101, trimmed to 6, so the
+                // range is "94_100".
                 if ((ini + tam) > SECUENCIAMAX) {
                     tam = tam - ((ini + tam) - SECUENCIAMAX);
                 }

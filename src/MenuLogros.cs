@@ -25,7 +25,7 @@ public class MenuLogros : MonoBehaviour {
 			}
 		}  else {	
 			
-			int betweenHorizontal = posicionY;
+			int posicionYActual = posicionY;
 			
 			for(int i = 0; i < MAX_LOGROS; i++) {
 				logrosMostrados[i] = (GameObject) Instantiate(prefabLogros);
@@ -35,10 +35,10 @@ public class MenuLogros : MonoBehaviour {
 				// Even indexes go in the left column; after each right-hand button the next row
 				// starts lower. Example: y 200, 200, 25, 25, -150.
 				if(i % 2 == 0) {
-					logrosMostrados[i].transform.localPosition = new Vector3(posicionX.x, betweenHorizontal);
+					logrosMostrados[i].transform.localPosition = new Vector3(posicionX.x, posicionYActual);
 				}  else {
-					logrosMostrados[i].transform.localPosition = new Vector3(posicionX.y, betweenHorizontal);
-					betweenHorizontal = betweenHorizontal - separacionY;
+					logrosMostrados[i].transform.localPosition = new Vector3(posicionX.y, posicionYActual);
+					posicionYActual = posicionYActual - separacionY;
 				}
 				
 				logrosMostrados[i].GetComponent<BotonLogro>().Iniciar(LogrosConfig.GetInstance().GetLogroMostrar(i + 1));

@@ -79,7 +79,7 @@ public class NetworkManager : MonoBehaviour {
     /// Waits for the region probe, then connects only if the client is neither connected nor
     /// already connecting, so repeated calls do not start a second connection.
     /// </summary>
-    public System.Collections.IEnumerator Conectar(string nick){
+    public IEnumerator Conectar(string nick){
 
         while(!PingPhoton.comprobado){
             yield return 0;
@@ -329,7 +329,7 @@ public class NetworkManager : MonoBehaviour {
             // so maps must stay within 1 to 9.
             int mapa = int.Parse(PhotonNetwork.room.name[0]+"");
             GameConfig.SetTutorialHecho(mapa,1+"");
-            customGameProperties["Map"] = (int)mapa-1;
+            customGameProperties["Map"] = mapa-1;
             Application.LoadLevel(mapa);
         }
                 
@@ -377,18 +377,18 @@ public class NetworkManager : MonoBehaviour {
         // the same tick get the same name.
         uniqueRoomId = GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
 
-        string [] array;
-        // The array lists which room properties are shown in the lobby for matchmaking; a key
+        string [] propiedadesLobby;
+        // propiedadesLobby lists which room properties are shown in the lobby for matchmaking; a key
         // listed but missing from the properties is simply not shown.
         if((int)customGameProperties["Tipo"]==0){
-            array = new string[3]{"Map","Tipo","Ranked"};
+            propiedadesLobby = new string[3]{"Map","Tipo","Ranked"};
             Debug.Log("** Partida No Amigos");
             
         }else if((int)customGameProperties["Tipo"]==3){
-            array = new string[4]{"Map","Tipo","Ranked","RetoNum"};
+            propiedadesLobby = new string[4]{"Map","Tipo","Ranked","RetoNum"};
 
         }else{
-            array = new string[4]{"Map","Tipo","Own","Nick"};
+            propiedadesLobby = new string[4]{"Map","Tipo","Own","Nick"};
 
         }
 
@@ -396,11 +396,11 @@ public class NetworkManager : MonoBehaviour {
 
             StartCoroutine(WebServices.ReportGame(uniqueRoomId, SeleccionNivel()+"", "1", 0 , "1", false, GameConfig.GetIdUsuario(),false,0));
 
-            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, array);
+            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, propiedadesLobby);
         }else{
             //RANKED
-            array[0]="Ranked";
-            array[1]="Tipo";
+            propiedadesLobby[0]="Ranked";
+            propiedadesLobby[1]="Tipo";
             int mapaElegido = SeleccionNivelRandom();
             customGameProperties["Map"]=mapaElegido;
             // The map number is prefixed to the name so joiners can read it from the room name in
@@ -410,7 +410,7 @@ public class NetworkManager : MonoBehaviour {
             // The web report uses the map zero-based, so map 3 is reported as "2".
             StartCoroutine(WebServices.ReportGameRanking(1, uniqueRoomId, mapaElegido-1+"", "1", 0, GameConfig.GetIdUsuario()));
 
-            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, array);
+            PhotonNetwork.CreateRoom(uniqueRoomId,true, true, GameConfig.MAX_PLAYERS, customGameProperties, propiedadesLobby);
         }
         
     }
@@ -520,29 +520,29 @@ public class NetworkManager : MonoBehaviour {
     public static void CreatePrivateTestRoom(){
 
         uniqueRoomId = "test_" + GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
-        string [] array;
+        string [] propiedadesLobby;
         
         customGameProperties["Ranked"]=0;
 
         if((int)customGameProperties["Tipo"]==0){
-            array = new string[2]{"Map","Tipo"};
+            propiedadesLobby = new string[2]{"Map","Tipo"};
         }else{
-            array = new string[4]{"Map","Tipo","Own","Nick"};
+            propiedadesLobby = new string[4]{"Map","Tipo","Own","Nick"};
         }
         Debug.Log("PARTIDA PRIVADA");
         // Closed, hidden, one-player room, so nobody else can find or join it.
-        PhotonNetwork.CreateRoom(uniqueRoomId,false, false, 1, customGameProperties, array);
+        PhotonNetwork.CreateRoom(uniqueRoomId,false, false, 1, customGameProperties, propiedadesLobby);
         
     }
 
     public static void CreatePrivateRetoRoom(){
 
         uniqueRoomId = "reto_" + GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
-        string [] array;
+        string [] propiedadesLobby;
         customGameProperties["Ranked"]=0;
-        array = new string[3]{"Map","Tipo","RetoNum"};
+        propiedadesLobby = new string[3]{"Map","Tipo","RetoNum"};
         Debug.Log("PARTIDA PRIVADA");
-        PhotonNetwork.CreateRoom(uniqueRoomId,false, false, 1, customGameProperties, array);
+        PhotonNetwork.CreateRoom(uniqueRoomId,false, false, 1, customGameProperties, propiedadesLobby);
         
     }
     
@@ -559,18 +559,18 @@ public class NetworkManager : MonoBehaviour {
         bool open = true;
         uniqueRoomId = GameConfig.GetValue((int)Tag.GameConfigType.GAME_IDUSUARIO) + new TimeSpan(DateTime.Now.Ticks).TotalSeconds+"";
         
-        string [] array;
+        string [] propiedadesLobby;
         if((int)customGameProperties["Tipo"]==0){
-            array = new string[3]{"Map","Tipo","Ranked"};
+            propiedadesLobby = new string[3]{"Map","Tipo","Ranked"};
         }else if((int)customGameProperties["Tipo"]==3){ //RETO
-            array = new string[3]{"Map","Tipo","RetoNum"};
+            propiedadesLobby = new string[3]{"Map","Tipo","RetoNum"};
             open =false;
             visible = false;
         }else{
-            array = new string[4]{"Map","Tipo","Own","Nick"};
+            propiedadesLobby = new string[4]{"Map","Tipo","Own","Nick"};
 
         }
-        PhotonNetwork.CreateRoom(uniqueRoomId,open, visible, GameConfig.MAX_PLAYERS, customGameProperties, array);
+        PhotonNetwork.CreateRoom(uniqueRoomId,open, visible, GameConfig.MAX_PLAYERS, customGameProperties, propiedadesLobby);
         
         Debug.Log("REPETIR PARTIDA");
     }

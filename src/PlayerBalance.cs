@@ -63,7 +63,7 @@ public class PlayerBalance : MonoBehaviour
     {
         yield return null;
 
-        BalanceManager.instance.palosCorrectores[BalanceManager.instance.conversorPosiciones[numJugador - 1]].GetComponent<Renderer>().material.SetColor("_Color", (Color)colores[BalanceManager.instance.conversorPosiciones[numJugador - 1]]);
+        BalanceManager.instance.palosCorrectores[BalanceManager.instance.conversorPosiciones[numJugador - 1]].GetComponent<Renderer>().material.SetColor("_Color", colores[BalanceManager.instance.conversorPosiciones[numJugador - 1]]);
         refObject.GetComponent<MeshFilter>().mesh = marcadores[BalanceManager.instance.conversorPosiciones[numJugador - 1]];
         refObject.transform.localPosition = posicionesRefObject[1] ;
     }

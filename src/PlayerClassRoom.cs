@@ -130,7 +130,7 @@ public class PlayerClassRoom : MonoBehaviour {
 		
 		Debug.Log("MUERE " + numJugador);
 
-        // The manager is told which player number was hit.
+        // The manager throws the eraser at this player number.
         ClassRoomManager.instance.DispararBorrador(numJugador);
 	}
 	

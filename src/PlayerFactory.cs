@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Player character for the factory minigame; unlike the other two, it adds its own trigger
-/// collider and rigidbody at runtime.
+/// Player character for the factory minigame; it adds its own trigger collider and rigidbody at
+/// runtime.
 /// </summary>
 public class PlayerFactory : MonoBehaviour {
 	
@@ -210,7 +210,7 @@ public class PlayerFactory : MonoBehaviour {
 
 		while(!muerteInterna)
 		{
-			// Each pass resets the x offset from 0.25 to 0.
+			// Sets the x offset to 0; PostAwake started it at 0.25.
 			cc.center = new Vector3 (0f, 1f, -1f);
 			yield return 0;
 			cc.center = new Vector3 (0f, 0.95f, -1f);

@@ -490,7 +490,7 @@ public class PlayerRunner : MonoBehaviour {
 	void OnControllerColliderHit (ControllerColliderHit hit) {
 		if (owner && !muerteInterna){
 
-			// Obstacles only kill once the first tutorial is done; the capsule then shrinks to lie
+			// Obstacles only kill once the Runner tutorial is done; the capsule then shrinks to lie
 			// on the ground.
 			if (hit.gameObject.tag == "Obstaculos" && GameConfig.GetTutorialHecho((int)Game.Runner)){
 				RunnerManager.instance.NotificarMorir();

@@ -715,7 +715,7 @@ public class RunnerManager : Photon.MonoBehaviour
             if(i!=bloqueElegidoActual && i != bloqueElegidoAnterior)
                 posibilidadesGeneracionEscenario.Add(i);
         }
-        int bloqueElegido = (int)posibilidadesGeneracionEscenario[Random.Range(0, posibilidadesGeneracionEscenario.Count)];
+        int bloqueElegido = posibilidadesGeneracionEscenario[Random.Range(0, posibilidadesGeneracionEscenario.Count)];
         bloqueElegidoAnterior = bloqueElegidoActual;
         bloqueElegidoActual = bloqueElegido;
 
@@ -1195,7 +1195,7 @@ public class RunnerManager : Photon.MonoBehaviour
         if (!iniciado && !muerto || pausar)
             return;
         
-        extraVel = extraVelInicial + (((float)(Time.time - tiempoInicio)) / 13);
+        extraVel = extraVelInicial + ((Time.time - tiempoInicio) / 13);
         if (extraVel > 10f)
             extraVel = 10f;
     }
@@ -1226,8 +1226,8 @@ public class RunnerManager : Photon.MonoBehaviour
         if(BalanceoJuego.GetExpParaNivel5() <= experiencia)
         {
             
-            int mayorPuntuacion = JugadorMasValioso();
-            if (mayorPuntuacion == numJugadorConectado)
+            int mejorJugador = JugadorMasValioso();
+            if (mejorJugador == numJugadorConectado)
             {
 
                 if (coronaAsignada != null&&jugadores[numJugadorConectado-1]!=null)
@@ -1235,7 +1235,7 @@ public class RunnerManager : Photon.MonoBehaviour
                     jugadores[jugadorMasValiosoActual-1].GetComponent<PlayerRunner>().QuitarCorona();
                 }
 
-                jugadorMasValiosoActual = mayorPuntuacion;
+                jugadorMasValiosoActual = mejorJugador;
                 
                 if (jugadores[numJugadorConectado - 1] != null)
                 {

@@ -52,8 +52,8 @@ public class SocialApi : MonoBehaviour
         //Cargo de mi XML los amigos
         friends = new Dictionary<string, string>();
         friendsFacebook = new Dictionary<string, string>();
-        // A first-run save has no friend lists to read, so friends stays empty and friendsGC and
-        // friendsFacebook keep their earlier values.
+        // A first-run save has no friend lists to read, so friends and friendsFacebook stay empty
+        // and friendsGC keeps its earlier value.
         if (!XMLManager.GetXMLCreadoPrimeraVez())
         {
             // Reads the "-1" list into the fresh friends dictionary; the "0" read below also gets

@@ -55,8 +55,8 @@ public class TutorialFactory : MonoBehaviour
         mensajeBienvenida3.gameObject.SetActive(false);
         bocadillo.gameObject.SetActive(false);
         presentador.gameObject.SetActive(false);
-        // Test mode on both managers is set before forcing the local player ready, so the match
-        // starts without waiting for other players.
+        // Test mode on the manager and the results screen is set before forcing the local player
+        // ready, so the match starts without waiting for other players.
         FactoryManager.instance.testMode = true;
         GanarGui.testMode = true;
         StartCoroutine(FactoryManager.instance.ForzarReady(NetworkManager.numJugadorRoom));
@@ -157,8 +157,8 @@ public class TutorialFactory : MonoBehaviour
         tweenAlphaDedo.enabled = true;
     }
     /// <summary>
-    /// Moves the collider centre up and back again each frame (0, 0.01, 0.02, 0.01) until the match
-    /// ends.
+    /// Moves the collider centre up and back again each frame (0.01, 0.02, 0.01) until the match
+    /// ends, then leaves it at 0.
     /// </summary>
     private IEnumerator MovimientoCollider()
     {

@@ -20,21 +20,21 @@ public class TutorialRope : MonoBehaviour {
     public UILabel consejo;
 
     private TweenAlpha tweenAlphaDedo;
-    private TweenRotation tweenPositionDedo;
+    private TweenRotation tweenRotationDedo;
     private int indice;
     private bool comprobandoMovimiento;
     private float tiempoInicioPausa;
     private float timeUltimoDedo;
     /// <summary>
-    /// Voice cues start at index 2; indices 0 and up to 1 are left for other cues, since index 0 is
-    /// the "alone" message.
+    /// Voice cues start at index 2; indices 0 and 1 are left for other cues, and index 0 is the
+    /// "alone" message.
     /// </summary>
     private int indiceSonido = 2;
 
     void Start ()
     {
         tweenAlphaDedo = dedo.GetComponent<TweenAlpha>();
-        tweenPositionDedo = dedo.GetComponent<TweenRotation>();
+        tweenRotationDedo = dedo.GetComponent<TweenRotation>();
         StartCoroutine(Iniciar());
     }
 
@@ -159,8 +159,8 @@ public class TutorialRope : MonoBehaviour {
     private void IniciarMovimientoDedo()
     {
         timeUltimoDedo = Time.time;
-        tweenPositionDedo.Reset();
-        tweenPositionDedo.enabled = true;
+        tweenRotationDedo.Reset();
+        tweenRotationDedo.enabled = true;
         dedo.SetActive(true);
     }
 }
